@@ -1,0 +1,10 @@
+using SeltaVel.Core.Attributes;
+using SeltaVel.Core.Serialisation.Parameters.Prototypes;
+namespace SeltaVel.Ai.Modules.Behaviour.Examples
+{
+	public enum LookOptions
+	{
+		AtThem,
+		Level
+	}
+}

@@ -1,0 +1,11 @@
+using SeltaVel.Core.Attributes;
+using SeltaVel.Core.Serialisation.Parameters.Prototypes;
+namespace SeltaVel.Ai.Modules.Behaviour
+{
+	public enum SideOptions
+	{
+		Both,
+		Left,
+		Right
+	}
+}

@@ -1,0 +1,327 @@
+using SeltaVel.Ai;
+using SeltaVel.Ai.Interfaces;
+using SeltaVel.Ai.Modules.Adjustment;
+using SeltaVel.Ai.Modules.Behaviour.Examples.Ui;
+using SeltaVel.Ai.Modules.Manoeuvre;
+using SeltaVel.Ai.Modules.Manoeuvre.Support;
+using SeltaVel.Core.Help;
+using SeltaVel.Core.Identifiers;
+using SeltaVel.Core.Logger;
+using SeltaVel.Core.Modding;
+using SeltaVel.Core.Serialisation.Parameters.Prototypes;
+using SeltaVel.Core.Timing;
+using SeltaVel.Localisation;
+using SeltaVel.Localisation.Runtime.FileManagers.Files;
+using SeltaVel.Localisation.Widgets;
+using SeltaVel.Modding;
+using SeltaVel.Ui.Consoles;
+using SeltaVel.Ui.Displayer;
+using SeltaVel.Ui.Displayer.Types;
+using System;
+using UnityEngine;
+
+namespace SeltaVel.Ai.Modules.Manoeuvre
+{
+	/// <summary>
+	/// Fixed-wing style flight: height comes mainly from pitch, turns from yaw or from banking, and
+	/// idling means circling the last waypoint.
+	/// </summary>
+	[AiManoeuvre("###AI_Modules_Manoeuvre_ManoeuvreAirplane.Attribute_AirplaneMovement", "63eb4a9b-5148-4a11-8240-36be3d2aaa67", "Airplane movement", "Uses pitch to control altitude, can roll into turns", RoutineUsage.Aircraft)]
+	public class ManoeuvreAirplane : ManoeuvreAbstract
+	{
+		[LocalSliderScraped(1u, "###AI_Modules_Manoeuvre_Airplane.Attribute_IdleThrust", "<<Idle thrust>>: {0}%", "Uses this much thrust when not in combat and not moving towards a waypoint.", 0f, 100f, 0.1f)]
+		public VarFloatClamp IdleThrust
+		{
+			get;
+			set;
+		} = new VarFloatClamp(100f, 0f, 100f);
+
+		[LocalSliderScraped(2u, "###AI_Modules_Manoeuvre_Airplane.Attribute_IdleCirclingDistance", "<<Idle circling distance>>: {0}m", "When idling circles at this distance around the last waypoint.", 0f, 2000f, 1f)]
+		public VarFloatClamp IdleDistance
+		{
+			get;
+			set;
+		} = new VarFloatClamp(300f, 0f, 2000f);
+
+
+		/// <summary>
+		/// Loaded once for the type in a static initialiser, so every instance shares the same
+		/// localisation file.
+		/// </summary>
+		public static ILocFile _locFile = Loc.GetFile("AI_Modules_Manoeuvre_Airplane");
+
+		public ManoeuvreAirplane()
+		{
+			IconGuid.AlterDefault(new Guid("2754a2f9-2523-4837-a67f-a3a247aede97"));
+			IsUsingVelocityInsteadOfForward.AlterDefault(false);
+			PitchForAltitude.AlterDefault(15f);
+		}
+
+		private Vector3 EulerRotationToEndOn;
+
+		/// <summary>
+		/// Altitude runs first because its output feeds both the yaw and the pitch loops. Yaw and
+		/// pitch receive the same approach angle, so changing how it is computed changes both.
+		/// </summary>
+		protected override void SteerHere(SteerPoint p)
+		{
+			Vector3 eulerAngles = p.RotationToEndOn.eulerAngles;
+			// Pitch is wrapped into -180..180 so that a nose-up reading of 350° becomes -10° and
+			// matches C.Pitch.FDeg. Yaw and roll are left as 0..360.
+			EulerRotationToEndOn = new Vector3(Angles.FixRot180To180(eulerAngles.x), eulerAngles.y, eulerAngles.z);
+
+			float approachAngle = GetApproachAngle(p);
+			float altitudeOut = ControlAltitude(p);
+			ControlYaw(approachAngle, altitudeOut);
+			ControlPitch(p, approachAngle, altitudeOut);
+			ControlRoll(p, approachAngle);
+			ControlForward(p);
+			ControlStrafe(p);
+		}
+
+		public override void OnMovementDisabled()
+		{
+			C?.SetRequest(AiControlType.PrimaryRun, 0f);
+		}
+
+		/// <summary>
+		/// The compliance check is switched off only while idling: there is no valid target and the
+		/// vehicle is within 1.5 × IdleDistance of the waypoint. This is the same test
+		/// GetApproachAngle uses to start circling, so the two must be changed together.
+		/// </summary>
+		public override bool DisableComplianceCheck(SteerPoint p)
+		{
+			if (p.TargetPosition.Valid || p.ActualImpliedTravelDistance > IdleDistance * 1.5f)
+			{
+				return false;
+			}
+
+			return true;
+		}
+
+		protected float GetApproachAngle(SteerPoint p)
+		{
+			if (p.TargetPosition.Valid || p.ActualImpliedTravelDistance > IdleDistance * 1.5f)
+			{
+				return p.Azimuth;
+			}
+
+			// Turns the bearing into a circling heading. With IdleDistance 300: at 300 m the
+			// offset is 90°, which flies a tangent. At 600 m or more the ratio clamps to 1 and the
+			// offset is 30°, which closes in. At 0 m it clamps to -1 and the offset is 150°, which
+			// heads outward.
+			float num = 60f * Mathf.Min(Mathf.Max((p.ActualImpliedTravelDistance - IdleDistance.Us) / IdleDistance.Us, -1f), 1f);
+			float num2 = 90f - num;
+			return Angles.FixRot180To180(p.Azimuth + num2);
+		}
+
+		protected float ControlForward(SteerPoint p)
+		{
+			// Full thrust applies unless the vehicle is idling within IdleDistance + 200 m.
+			// IdleThrust is a percentage, so it is scaled to 0..1 here.
+			float num = 1f;
+			if (!p.TargetPosition.Valid && p.ActualImpliedTravelDistance < IdleDistance + 200f)
+			{
+				num = IdleThrust / 100f;
+			}
+
+			if (num < 0f)
+			{
+				C.MakeRequest(AiControlType.ThrustForward, num);
+			}
+			else
+			{
+				C.MakeRequest(AiControlType.ThrustBackward, 0f - num);
+			}
+
+			return num;
+		}
+
+		protected void ControlPitch(SteerPoint p, float approachAngle, float altitudeOut)
+		{
+			float num = 0f;
+			string text = "Maintaining 0 pitch";
+			// Priority order: a pitch lock from the move command wins, then the banked-turn case,
+			// then the chosen PitchType. If none applies, the set point stays at 0.
+			if (p.PitchLocked && !IgnorePitchLock.Us)
+			{
+				num = Common.PitchControl.NewMeasurement(EulerRotationToEndOn.x, C.Pitch.FDeg, GameTimer.Instance.TimeCache);
+				text = $"Pitch demand of {EulerRotationToEndOn.x}°";
+			}
+			else if (BankingTurnRoll > 0f && Math.Abs(C.Roll.FDeg) > 45f)
+			{
+				// Beyond 45° of roll, pitching swings the nose sideways. The heading error is
+				// therefore fed to the pitch loop, with its sign flipped by the roll direction.
+				approachAngle = ((C.Roll.FDeg > 0f) ? (0f - approachAngle) : approachAngle);
+				num = Common.PitchControl.NewMeasurement(0f, approachAngle, GameTimer.Instance.TimeCache);
+				text = "Pitching to adjust yaw";
+			}
+			else if ((PitchType)PitchTypeToUse == global::SeltaVel.Ai.Modules.Manoeuvre.PitchType.ToTargetPoint)
+			{
+				// The target elevation is limited to ±PitchForAltitude, which defaults to 15° in
+				// this class.
+				float sp = Mathf.Clamp(p.ElevationForAltitudeComponentOnly, 0f - PitchForAltitude, PitchForAltitude);
+				num = Common.PitchControl.NewMeasurement(sp, C.Pitch.FDeg, GameTimer.Instance.TimeCache);
+				text = "Pitching to point at target";
+			}
+			else if ((PitchType)PitchTypeToUse == global::SeltaVel.Ai.Modules.Manoeuvre.PitchType.ForAltitude)
+			{
+				// Negated because a negative pitch output means pitch up, so a positive altitude
+				// demand (climb) becomes nose-up.
+				float num2 = (0f - PitchForAltitude) * altitudeOut;
+				num = Common.PitchControl.NewMeasurement(num2, C.Pitch.FDeg, GameTimer.Instance.TimeCache);
+				text = "Pitching to reach altitude";
+			}
+
+			// Sign convention: a negative output is a pitch-up request and a positive output is a
+			// pitch-down request.
+			if (num < 0f)
+			{
+				C.MakeRequest(AiControlType.PitchUp, 0f - num);
+				Messenger.Write($"{text}. Pitching up ({Rounding.R1(0f - num)})");
+			}
+			else
+			{
+				C.MakeRequest(AiControlType.PitchDown, num);
+				Messenger.Write($"{text}. Pitching down ({Rounding.R1(num)})");
+			}
+		}
+
+		protected void ControlRoll(SteerPoint p, float yawAngle)
+		{
+			float sp = 0f;
+			float num = Mathf.Abs(yawAngle);
+			string text = "Maintaining 0 roll";
+			if (p.RollLocked)
+			{
+				// Negated to match the process variable, which is fed in as -Roll.
+				sp = Angles.FixRot180To180(0f - EulerRotationToEndOn.z);
+				text = $"Achieving roll demand of {EulerRotationToEndOn.z}°";
+			}
+			else if (BankingTurnRoll > 0f && BankingTurnAbove < num)
+			{
+				// Bank grows linearly past BankingTurnAbove. For example, with BankingTurnAbove
+				// 10°, BankingTurnRollRange 40° and a 30° yaw error, the fraction is 0.5, giving
+				// half of BankingTurnRoll. The bank direction follows the sign of the yaw error.
+				float num2 = Mathf.Clamp((num - BankingTurnAbove) / BankingTurnRollRange, 0f, 1f);
+				sp = num2 * BankingTurnRoll;
+				sp *= ((yawAngle > 0f) ? 1 : (-1));
+				text = $"Banking to {Rounding.R0(sp)}°";
+			}
+
+			float num3 = Common.RollControl.NewMeasurement(sp, 0f - C.Roll.FDeg, GameTimer.Instance.TimeCache);
+			if (num3 > 0f)
+			{
+				C.MakeRequest(AiControlType.RollRight, num3);
+				Messenger.Write($"{text}. Rolling right ({Rounding.R1(num3)})");
+			}
+			else
+			{
+				C.MakeRequest(AiControlType.RollLeft, 0f - num3);
+				Messenger.Write($"{text}. Rolling left ({Rounding.R1(0f - num3)})");
+			}
+		}
+
+		protected void ControlYaw(float approachAngle, float altitudeOut)
+		{
+			float num = 0f;
+			string arg = "";
+			// Past 45° of roll, yaw moves the nose up or down, so the yaw loop chases a pitch
+			// target derived from the altitude output. It falls back to 10° when PitchForAltitude
+			// is not positive, and the sign of the output follows the roll side.
+			if (Math.Abs(C.Roll.FDeg) > 45f)
+			{
+				arg = "Yawing to control pitch";
+				float num3 = (0f - (((float)PitchForAltitude > 0f) ? PitchForAltitude.Us : 10f)) * altitudeOut;
+				num = Common.YawControl.NewMeasurement(num3, Angles.FixRot180To180(C.Pitch.FDeg), GameTimer.Instance.TimeCache);
+				num *= 0f - Mathf.Sign(C.Roll.FDeg);
+			}
+			else
+			{
+				num = Common.YawControl.NewMeasurement(0f, 0f - approachAngle, GameTimer.Instance.TimeCache);
+			}
+
+			if (num > 0f)
+			{
+				C.MakeRequest(AiControlType.YawRight, num);
+				Messenger.Write($"{arg}. Yawing right ({Rounding.R1(num)})");
+			}
+			else
+			{
+				C.MakeRequest(AiControlType.YawLeft, 0f - num);
+				Messenger.Write($"{arg}. Yawing left ({Rounding.R1(0f - num)})");
+			}
+		}
+
+		protected float ControlAltitude(SteerPoint p)
+		{
+			// The output is sent to the hover axis and is also returned as the altitude demand
+			// used by yaw and pitch.
+			float num = Common.HoverControl.NewMeasurement(p.GamePos.y, C.CentreOfMass.y, GameTimer.Instance.TimeCache);
+			if (num > 0f)
+			{
+				C.MakeRequest(AiControlType.HoverUp, num);
+			}
+			else
+			{
+				C.MakeRequest(AiControlType.HoverDown, 0f - num);
+			}
+
+			return num;
+		}
+
+		protected void ControlStrafe(SteerPoint p)
+		{
+			// Acts only at 45° of roll or more, where the strafe axis points largely vertically.
+			// The output is inverted for a left roll so it still corrects height.
+			if (!(Mathf.Abs(C.Roll.FDeg) < 45f))
+			{
+				float num = Common.StrafeControl.NewMeasurement(p.GamePos.y, C.CentreOfMass.y, GameTimer.Instance.TimeCache);
+				if (C.Roll.FDeg < 0f)
+				{
+					num = 0f - num;
+				}
+
+				if (num > 0f)
+				{
+					C.MakeRequest(AiControlType.StrafeLeft, num);
+				}
+				else
+				{
+					C.MakeRequest(AiControlType.StrafeRight, 0f - num);
+				}
+			}
+		}
+
+		public override IConsoleUi LaunchUi(GuiActivateType type)
+		{
+			ManoeuvreAirplaneUi manoeuvreAirplaneUi = new ManoeuvreAirplaneUi(this);
+			manoeuvreAirplaneUi.ActivateGui(type);
+			return manoeuvreAirplaneUi;
+		}
+
+		public override MigratePack GetDefaultAdjustments()
+		{
+			// Default altitude limits measured above the surface: 60 m over land, 40 m over water,
+			// and a 600 m ceiling.
+			return new MigratePack(AltRefType.Above)
+			{
+				MinimumAltitudeAboveLand = 60f,
+				MinimumAltitudeAboveWater = 40f,
+				MaximumAltitude = 600f
+			};
+		}
+
+		public override string PitchUsage => "Set point is the target pitch, control variable is the current pitch";
+
+		public override string YawUsage => "In a banking turn this module is used to bring vehicle pitch (control variable) to the desired set point. Otherwise it's used to bring the yaw error to 0.";
+
+		public override string RollUsage => "Set point is a target roll. control variable is our roll. Controls roll-axis equipment";
+
+		public override string HoverUsage => "Set point is our target altitude, control variable is our altitude. Output controls hover-axis equipment. Output also used to determine the pitch set point of the yaw module during a banking turn.";
+
+		public override string StrafeUsage => "When vehicle rolled above 45° strafing shall be used to reach the desired altitude by controlling strafe-axis equipment.";
+
+		public override string ForwardUsage => "Unused";
+	}
+}

@@ -1,0 +1,8 @@
+namespace SeltaVel.Ai.Modules.Manoeuvre
+{
+	public enum PitchType
+	{
+		ToTargetPoint,
+		ForAltitude
+	}
+}
