@@ -5,6 +5,7 @@ using SeltaVel.Ai.Interfaces;
 using SeltaVel.Ai.Modules;
 using SeltaVel.Ai.Modules.Adjustment;
 using SeltaVel.Ai.Modules.Additional.Examples;
+using SeltaVel.Ai.Modules.Behaviour;
 using SeltaVel.Ai.Modules.Behaviour.Examples;
 using SeltaVel.Ai.Modules.Manoeuvre;
 using SeltaVel.Ai.Modules.Manoeuvre.Examples;

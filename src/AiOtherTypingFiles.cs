@@ -19,14 +19,11 @@ using SeltaVel.Core.UniverseRepresentation.Orders;
 using SeltaVel.Core.UniverseRepresentation.Positioning.Frames;
 using SeltaVel.Environments.Specifications;
 using SeltaVel.Modding.Types;
-using SeltaVel.Modding.Types.TypeEvolver;
 using SeltaVel.Ui.Consoles;
 using SeltaVel.Ui.Displayer;
-using SeltaVel.Ui.Displayer.SmallWidgets.WidgetForHovering;
 using SeltaVel.Ui.Displayer.Types;
 using UnityEngine;
 using SeltaVel.Core.Units;
-using Localisation;
 
 namespace SeltaVel.Ai
 {

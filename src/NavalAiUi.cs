@@ -1,9 +1,7 @@
 using SeltaVel.Ai.Modules;
 using SeltaVel.Ai.Modules.Behaviour.Examples;
 using SeltaVel.Localisation;
-using SeltaVel.Localisation.Languages;
 using SeltaVel.Localisation.Runtime.FileManagers.Files;
-using SeltaVel.Modding.StringChanger;
 using SeltaVel.Ui.Consoles;
 using SeltaVel.Ui.Consoles.Getters;
 using SeltaVel.Ui.Consoles.Interpretters.Subjective;

@@ -4,7 +4,6 @@ using SeltaVel.Localisation.Runtime.FileManagers.Files;
 using SeltaVel.Modding;
 using SeltaVel.Ui.Consoles;
 using SeltaVel.Ui.Consoles.Getters;
-using SeltaVel.Ui.Consoles.Interfaces;
 using SeltaVel.Ui.Consoles.Interpretters.Simple;
 using SeltaVel.Ui.Consoles.Interpretters.Subjective.Numbers;
 using SeltaVel.Ui.Consoles.Interpretters.Subjective.Texts;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using SeltaVel.Ai.Modules;
 using SeltaVel.Ai.Modules.Manoeuvre;
 using SeltaVel.Core.Modding;
-using SeltaVel.Localisation.Runtime.Db;
 using SeltaVel.Localisation.Runtime.FileManagers.Files;
 using SeltaVel.Modding;
 using SeltaVel.Ui.Consoles;

@@ -4,8 +4,6 @@ using System.Linq;
 using SeltaVel.Ai.Modules;
 using SeltaVel.Ai.Modules.Manoeuvre;
 using SeltaVel.Core.Gifs.Reader;
-using SeltaVel.Core.IDs;
-using SeltaVel.Localisation.Runtime.Db;
 using SeltaVel.Localisation.Runtime.FileManagers.Files;
 using SeltaVel.Ui.Consoles;
 using SeltaVel.Ui.Consoles.Getters;

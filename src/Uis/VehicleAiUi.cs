@@ -2,8 +2,6 @@ using SeltaVel.Ai.Modules;
 using SeltaVel.Ui.Consoles;
 using SeltaVel.Ui.Displayer;
 using SeltaVel.Core.UniverseRepresentation.Positioning.Frames;
-using SeltaVel.Core.IDs;
-using SeltaVel.Localisation.Runtime.Db;
 using SeltaVel.Localisation.Runtime.FileManagers.Files;
 
 namespace SeltaVel.Ai.Uis

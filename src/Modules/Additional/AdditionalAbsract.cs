@@ -4,7 +4,6 @@ using SeltaVel.Core.Serialisation.Parameters.Prototypes;
 using SeltaVel.Core.Timing;
 using SeltaVel.Core.Widgets;
 using SeltaVel.Ui.Consoles;
-using SeltaVel.Ui.Consoles.Setups;
 
 namespace SeltaVel.Ai.Modules.Additional
 {

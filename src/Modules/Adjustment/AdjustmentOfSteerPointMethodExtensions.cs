@@ -6,7 +6,7 @@ namespace SeltaVel.Ai.Modules.Adjustment
         {
             // Bitwise test that avoids Enum.HasFlag, which boxes its argument and allocates; true
             // if any of the given flags is set.
-            return (value & flags) != AdjustmentOfSteerPointMethod.Off;
+            return (value & flags) != AdjustmentOfSteerPointMethod.None;
         }
     }
 }

@@ -8,7 +8,6 @@ using SeltaVel.Ui.Consoles.Interpretters.Subjective;
 using SeltaVel.Ui.Consoles.Interpretters.Subjective.Numbers;
 using SeltaVel.Ui.Consoles.Segments;
 using SeltaVel.Ui.Displayer;
-using SeltaVel.Ui.Displayer.Interfaces;
 using SeltaVel.Ui.Displayer.Types;
 using SeltaVel.Ui.Tips;
 

@@ -1,6 +1,5 @@
 using SeltaVel.Core.Modding;
 using SeltaVel.Core.Serialisation.Parameters.Prototypes;
-using SeltaVel.Core.Serialisation.Parameters.Prototypes.Interfaces.Data;
 using SeltaVel.Localisation;
 using SeltaVel.Localisation.Runtime.FileManagers.Files;
 using SeltaVel.Localisation.Widgets;

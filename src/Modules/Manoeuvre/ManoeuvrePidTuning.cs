@@ -1,9 +1,7 @@
 using SeltaVel.Ai.Interfaces;
 using SeltaVel.Ai.Modules.Adjustment;
 using SeltaVel.Ai.Modules.Manoeuvre;
-using SeltaVel.Ai.Modules.Manoeuvre.Support;
 using SeltaVel.Core.Help;
-using SeltaVel.Core.Identifiers;
 using SeltaVel.Core.Modding;
 using SeltaVel.Core.Serialisation.Parameters.Prototypes;
 using SeltaVel.Core.Timing;

@@ -4,7 +4,6 @@ using SeltaVel.Core;
 using SeltaVel.Core.Handy.Collisions;
 using SeltaVel.Core.Help;
 using SeltaVel.Core.Logger;
-using SeltaVel.Core.Types;
 using UnityEngine;
 
 namespace SeltaVel.Ai.Modules.Manoeuvre

@@ -6,8 +6,6 @@ using SeltaVel.Ui.Consoles;
 using SeltaVel.Ui.Consoles.Getters;
 using SeltaVel.Ui.Consoles.Interpretters.Simple;
 using SeltaVel.Ui.Consoles.Segments;
-using SeltaVel.Ui.Consoles.Setups.Components;
-using SeltaVel.Ui.Consoles.Setups.Components.External;
 using SeltaVel.Ui.Displayer;
 
 namespace SeltaVel.Ai.Modules.Additional.Examples

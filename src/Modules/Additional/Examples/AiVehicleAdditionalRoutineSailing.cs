@@ -3,7 +3,6 @@ using SeltaVel.Ai.Modules.Additional.Examples.Uis;
 using SeltaVel.Core.Help;
 using SeltaVel.Core.Modding;
 using SeltaVel.Core.Serialisation.Parameters.Prototypes;
-using SeltaVel.Core.Serialisation.Parameters.Prototypes.New;
 using SeltaVel.Core.Timing;
 using SeltaVel.Localisation;
 using SeltaVel.Localisation.Runtime.FileManagers.Files;

@@ -6,7 +6,6 @@ using SeltaVel.Core;
 using SeltaVel.Core.Logger;
 using SeltaVel.Core.Modding;
 using SeltaVel.Core.Serialisation.Parameters.Prototypes;
-using SeltaVel.Core.Serialisation.Parameters.Prototypes.New;
 using SeltaVel.Core.Timing;
 using SeltaVel.Core.Units;
 using SeltaVel.Core.Widgets;

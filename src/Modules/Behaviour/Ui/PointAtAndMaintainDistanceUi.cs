@@ -4,7 +4,7 @@ using SeltaVel.Localisation.Runtime.FileManagers.Files;
 using SeltaVel.Ui.Consoles;
 using SeltaVel.Ui.Consoles.Interpretters.Subjective.Choices;
 using SeltaVel.Ui.Consoles.Interpretters.Subjective.Numbers;
-using SeltaVel.Ui.Consoles.Interpretters.Subjective.Numbers.Quick;
+using static SeltaVel.Ui.Consoles.Interpretters.Subjective.Numbers.Quick;
 using SeltaVel.Ui.Consoles.Segments;
 
 namespace SeltaVel.Ai.Modules.Behaviour.Ui
@@ -61,7 +61,7 @@ namespace SeltaVel.Ai.Modules.Behaviour.Ui
             ScreenSegmentStandard standard3 = BuildDistanceAltitudeSegment(consoleWindow);
             // The toggle joins the distance segment instead of a new one, keeping it beside the
             // distance slider.
-            standard3.AddInterpretter(_focus.Toggle(t => nameof(t.UseCurrentDistanceIfLower)));
+            standard3.AddInterpretter(Toggle(_focus, t => nameof(t.UseCurrentDistanceIfLower)));
             return consoleWindow;
         }
 

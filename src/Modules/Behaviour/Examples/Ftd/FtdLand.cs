@@ -1,9 +1,6 @@
-using SeltaVel.Core.Attributes;
-using SeltaVel.Core.Helpers;
 using SeltaVel.Core.Modding;
 using SeltaVel.Core.Serialisation.Parameters.Prototypes;
 using SeltaVel.Ai.Modules.Adjustment;
-using SeltaVel.Ai.Modules.Combat;
 using SeltaVel.Ai.Modules.Manoeuvre;
 using SeltaVel.Ai.Targetting;
 using SeltaVel.Ui.Consoles;
@@ -11,7 +8,6 @@ using SeltaVel.Ui.Displayer;
 using UnityEngine;
 
 
-using SeltaVel.Ai.Modules.Adjustment.Shapes;
 using SeltaVel.Ai.Modules.Behaviour.Examples.Ui;
 using SeltaVel.Localisation.Widgets;
 

@@ -1,8 +1,6 @@
 namespace SeltaVel.Ai.Modules.Behaviour.Examples.Ftd
 {
-	using SeltaVel.Ai.Types;
 	using SeltaVel.Core;
-	using SeltaVel.Core.Threading.UnityDelegator;
 	using SeltaVel.Localisation;
 	using SeltaVel.Localisation.Runtime.FileManagers.Files;
 	using SeltaVel.Ui.Consoles;

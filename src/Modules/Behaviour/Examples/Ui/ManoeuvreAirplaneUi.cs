@@ -6,7 +6,6 @@ using SeltaVel.Ui.Consoles.Interpretters.Subjective.Choices;
 using SeltaVel.Ui.Consoles.Interpretters.Subjective.Numbers;
 using SeltaVel.Ui.Consoles.Segments;
 using UnityEngine;
-using Label = SeltaVel.Ui.Consoles.Segments.Label;
 
 namespace SeltaVel.Ai.Modules.Behaviour.Examples.Ui {
 	public class ManoeuvreAirplaneUi : ManoeuvreUiAbstract<ManoeuvreAirplane> {

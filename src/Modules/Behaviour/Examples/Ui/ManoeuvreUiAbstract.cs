@@ -1,14 +1,11 @@
-using SeltaVel.Ai.Modules.Adjustment.Shapes;
 using SeltaVel.Ai.Modules.Manoeuvre;
 using SeltaVel.Core.Serialisation.Parameters.Prototypes;
 using SeltaVel.Localisation;
 using SeltaVel.Ui.Consoles;
 using SeltaVel.Ui.Consoles.Interpretters.Simple;
 using SeltaVel.Ui.Consoles.Interpretters.Subjective.Numbers;
-using SeltaVel.Ui.Displayer.Slots.Standard;
 using SeltaVel.Ui.Displayer.Types;
 using UnityEngine;
-using Label = SeltaVel.Ui.Consoles.Segments.Label;
 
 namespace SeltaVel.Ai.Modules.Behaviour.Examples.Ui {
 	/// <summary>

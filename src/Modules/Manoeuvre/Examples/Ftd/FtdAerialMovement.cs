@@ -14,7 +14,6 @@ using SeltaVel.Ui.Consoles;
 using SeltaVel.Ui.Displayer;
 using SeltaVel.Ui.Tips;
 using UnityEngine;
-using Variable = SeltaVel.Core.Widgets.VariableAttribute;
 
 
 namespace SeltaVel.Ai.Modules.Manoeuvre.Examples.Ftd

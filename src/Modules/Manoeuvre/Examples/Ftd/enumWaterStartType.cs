@@ -1,4 +1,3 @@
-using SeltaVel.Core.Attributes;
 using SeltaVel.Core.Serialisation.Parameters.Prototypes;
 namespace SeltaVel.Ai.Modules.Manoeuvre.Examples.Ftd
 {

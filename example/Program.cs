@@ -1,0 +1,317 @@
+// The start: a short console program doing what the game does with the AI module, and printing what came back.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using SeltaVel.Ai;
+using SeltaVel.Ai.Modules;
+using SeltaVel.Ai.Modules.Adjustment;
+using SeltaVel.Core.Drawing;
+using SeltaVel.Core.Modding;
+using SeltaVel.Core.Timing;
+using SeltaVel.Game;
+using SeltaVel.Modding;
+using SeltaVel.Pathfinding.Agents;
+using UnityEngine;
+
+public static class Program
+{
+	private const float Dt = 0.1f;
+
+	public static int Main(string[] args)
+	{
+		CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
+		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+		List<string> words = args.Where(a => !a.Contains('=')).ToList();
+		Dictionary<string, string> options = args.Where(a => a.Contains('=')).Select(a => a.Split('=', 2)).ToDictionary(a => a[0].ToLowerInvariant(), a => a[1]);
+		if (words.Count == 0)
+		{
+			Console.WriteLine("verbs: list | patrol <manoeuvre> [steps] | fleet <manoeuvre> [steps] | fight <behaviour> <manoeuvre> [steps] | extra <additional> [steps] | modes <behaviour> <manoeuvre> | save <file> <routine>... | load <file> | ui [control | control=value]...   options: adjust=Unset|Above|OnWater|OnLand paths=on");
+			return 1;
+		}
+		switch (words[0].ToLowerInvariant())
+		{
+			case "list":
+				List();
+				return 0;
+			case "patrol":
+			case "fleet":
+				return Follow(words[0].ToLowerInvariant() == "fleet", words[1], Steps(words, 2, 300), options);
+			case "fight":
+				return Fight(words[1], words[2], Steps(words, 3, 300), options);
+			case "extra":
+				return Extra(words[1], Steps(words, 2, 100), options);
+			case "modes":
+				return Modes(words[1], words[2], options);
+			case "save":
+				return Save(words[1], words.Skip(2).ToList());
+			case "load":
+				return Load(words[1]);
+			case "ui":
+				return Ui(args.Skip(1).ToList());
+		}
+		Console.WriteLine("unknown verb " + words[0]);
+		return 1;
+	}
+
+	private static int Steps(List<string> words, int index, int fallback) => words.Count > index ? int.Parse(words[index]) : fallback;
+
+	private static void List()
+	{
+		PluginLoader.Instance.Classes.AiBehaviours.ForEach(d => Console.WriteLine("behaviour:  " + d.Name));
+		PluginLoader.Instance.Classes.AiManoeuvres.ForEach(d => Console.WriteLine("manoeuvre:  " + d.Name));
+		PluginLoader.Instance.Classes.AiAdditionals.ForEach(d => Console.WriteLine("additional: " + d.Name));
+	}
+
+	private static T Find<T>(List<T> definitions, string name) where T : AiBaseAttribute =>
+		definitions.FirstOrDefault(d => string.Equals(d.Name, name, StringComparison.OrdinalIgnoreCase))
+		?? throw new ArgumentException("no routine called " + name + "; try: " + string.Join(", ", definitions.Select(d => d.Name)));
+
+	private static AiBaseAttribute FindAny(string name) =>
+		(AiBaseAttribute)PluginLoader.Instance.Classes.AiBehaviours.FirstOrDefault(d => string.Equals(d.Name, name, StringComparison.OrdinalIgnoreCase))
+		?? (AiBaseAttribute)PluginLoader.Instance.Classes.AiManoeuvres.FirstOrDefault(d => string.Equals(d.Name, name, StringComparison.OrdinalIgnoreCase))
+		?? Find(PluginLoader.Instance.Classes.AiAdditionals, name);
+
+	/// <summary>A world, a vehicle of the kind the adjustment suits, an enemy, and the AI the game builds for the vehicle.</summary>
+	private static (World world, Vehicle vehicle, AiMaster ai) Build(VehicleKind kind, Dictionary<string, string> options)
+	{
+		World world = new World().Install();
+		Vector3 start = kind == VehicleKind.Air ? new Vector3(0f, 50f, -600f) : kind == VehicleKind.Ship ? new Vector3(0f, 0f, 200f) : new Vector3(0f, 0f, 520f);
+		Vehicle vehicle = new Vehicle(world, kind, start);
+		if (kind == VehicleKind.Land)
+		{
+			vehicle.Position = new Vector3(start.x, world.TerrainHeight(start), start.z);
+		}
+		Target target = new Target(vehicle.Position + new Vector3(300f, kind == VehicleKind.Air ? 50f : 0f, 500f), new Vector3(-5f, 0f, 0f)) { Observer = vehicle };
+		vehicle.Target = target;
+		AiMaster ai = new AiMaster(vehicle, target, new NavAgent("vehicle"));
+		if (options.TryGetValue("adjust", out string adjust))
+		{
+			ai.Adjustments.AltReferenceType.Us = (AltRefType)Enum.Parse(typeof(AltRefType), adjust, true);
+		}
+		if (options.TryGetValue("paths", out string paths) && paths == "on")
+		{
+			ai.ViewPathsCounter = float.MaxValue;
+		}
+		return (world, vehicle, ai);
+	}
+
+	private static VehicleKind KindFor(string manoeuvre, Dictionary<string, string> options)
+	{
+		options.TryGetValue("adjust", out string adjust);
+		if (string.Equals(adjust, "OnLand", StringComparison.OrdinalIgnoreCase))
+		{
+			return VehicleKind.Land;
+		}
+		if (string.Equals(adjust, "OnWater", StringComparison.OrdinalIgnoreCase) || (manoeuvre.Equals("Ship or tank", StringComparison.OrdinalIgnoreCase) && adjust == null))
+		{
+			return VehicleKind.Ship;
+		}
+		return VehicleKind.Air;
+	}
+
+	private static List<Vector3> WaypointsFor(VehicleKind kind, World world)
+	{
+		switch (kind)
+		{
+			case VehicleKind.Ship:
+				return new List<Vector3> { new Vector3(0f, 0f, 1000f), new Vector3(300f, 0f, 1100f) };
+			case VehicleKind.Land:
+				return new List<Vector3> { new Vector3(100f, 0f, 620f), new Vector3(-80f, 0f, 560f) }.Select(p => new Vector3(p.x, world.TerrainHeight(p), p.z)).ToList();
+			default:
+				return new List<Vector3> { new Vector3(0f, 100f, -300f), new Vector3(300f, 120f, -100f), new Vector3(300f, 80f, -500f) };
+		}
+	}
+
+	/// <summary>One fixed update as the game runs it: the clock, the AI, the queued main-thread work, then physics.</summary>
+	private static void Step(AiMaster ai, Vehicle vehicle)
+	{
+		GameTimer.Instance.Advance(Dt);
+		ai.RunFixedUpdate(new TimeStep(Dt));
+		GameEvents.Callbacks.RunQueued();
+		vehicle.Target?.Step(Dt);
+	}
+
+	private static string Messages(AiMaster ai) =>
+		string.Join(" / ", ai.Pack.Packages.Select(p => p.Messenger.ToString()).Concat(new[] { ai.Adjustments.Messenger.ToString() }).Where(m => m.Length > 0)).Replace("\n", " ");
+
+	private static void Report(int step, AiMaster ai, Vehicle vehicle, string extra = "")
+	{
+		Console.WriteLine($"step {step,4}  pos {vehicle.Position}  heading {vehicle.Rotation.eulerAngles.y:0}  speed {vehicle.Velocity.magnitude:0.0}{extra}");
+		Console.WriteLine($"           requests: {vehicle.DescribeRequests()}");
+		string messages = Messages(ai);
+		if (messages.Length > 0)
+		{
+			Console.WriteLine($"           messages: {messages}");
+		}
+	}
+
+	private static void Run(AiMaster ai, Vehicle vehicle, World world, int steps, Func<string> extra = null)
+	{
+		int every = Math.Max(1, steps / 15);
+		for (int i = 1; i <= steps; i++)
+		{
+			Step(ai, vehicle);
+			if (i % every == 0 || i == steps)
+			{
+				Report(i, ai, vehicle, (extra?.Invoke() ?? "") + $"  terrain below {world.TerrainHeight(vehicle.Position):0}");
+			}
+			vehicle.Step(Dt);
+		}
+		if (ai.ViewPathsCounter > 0f)
+		{
+			VectorLineDrawer drawn = VectorLines.i.Current;
+			Console.WriteLine($"drawn: {drawn.Count("line")} lines, {drawn.Count("arrow")} arrows, {drawn.Count("stick")} altitude sticks, {drawn.Count("circle")} circles, {drawn.Count("arrowhead")} arrow heads");
+		}
+	}
+
+	private static int Follow(bool fleet, string manoeuvreName, int steps, Dictionary<string, string> options)
+	{
+		AiManoeuvre definition = Find(PluginLoader.Instance.Classes.AiManoeuvres, manoeuvreName);
+		VehicleKind kind = KindFor(definition.Name, options);
+		var (world, vehicle, ai) = Build(kind, options);
+		ai.UiOnly.AddManoeuvre(definition);
+		vehicle.Waypoints.Points.AddRange(WaypointsFor(kind, world));
+		vehicle.Waypoints.OrdersFor = fleet ? MovementType.Fleet : MovementType.Manual;
+		if (fleet)
+		{
+			ai.SetFleetMove();
+		}
+		else
+		{
+			ai.SetPatrol();
+		}
+		Console.WriteLine($"{(fleet ? "fleet move" : "patrol")} with {definition.Name} ({kind} vehicle, adjustment {ai.Adjustments.AltReferenceType.Us}); waypoints {string.Join(" ", vehicle.Waypoints.Points)}");
+		Run(ai, vehicle, world, steps, () => $"  waypoint {vehicle.Waypoints.Current + 1} at {Vector3.Distance(vehicle.Position, vehicle.Waypoints.Points[vehicle.Waypoints.Current]):0}m");
+		return 0;
+	}
+
+	private static int Fight(string behaviourName, string manoeuvreName, int steps, Dictionary<string, string> options)
+	{
+		AiBehaviour behaviour = Find(PluginLoader.Instance.Classes.AiBehaviours, behaviourName);
+		AiManoeuvre manoeuvre = Find(PluginLoader.Instance.Classes.AiManoeuvres, manoeuvreName);
+		VehicleKind kind = KindFor(manoeuvre.Name, options);
+		var (world, vehicle, ai) = Build(kind, options);
+		ai.UiOnly.AddManoeuvre(manoeuvre);
+		ai.UiOnly.AddBehaviour(behaviour);
+		vehicle.Waypoints.Points.AddRange(WaypointsFor(kind, world));
+		ai.SetAutomatic();
+		Console.WriteLine($"fight with {behaviour.Name} and {manoeuvre.Name} ({kind} vehicle); target at {vehicle.Target.Position} moving {vehicle.Target.Velocity}");
+		Run(ai, vehicle, world, steps, () => $"  target {vehicle.Target.Position} range {Vector3.Distance(vehicle.Position, vehicle.Target.Position):0}m");
+		return 0;
+	}
+
+	private static int Extra(string additionalName, int steps, Dictionary<string, string> options)
+	{
+		AiAdditional definition = Find(PluginLoader.Instance.Classes.AiAdditionals, additionalName);
+		var (world, vehicle, ai) = Build(VehicleKind.Air, options);
+		vehicle.Position = new Vector3(0f, 5f, -600f);
+		vehicle.Rotation = Quaternion.Euler(-30f, 0f, 10f);
+		vehicle.BalloonsToDeploy = 4;
+		IAiBase routine = ai.UiOnly.AddAdditional(definition);
+		Console.WriteLine($"{definition.Name} added: {routine?.OurId.Name ?? "(no slot free)"}; vehicle 5m above the water, pitched 30° nose up, rolled 10°, 4 balloons, wind {world.WindDirection}");
+		for (int i = 1; i <= steps; i++)
+		{
+			Step(ai, vehicle);
+			if (i % Math.Max(1, steps / 10) == 0 || i == 1)
+			{
+				Report(i, ai, vehicle, "  calls: " + string.Join(", ", vehicle.Calls));
+			}
+			vehicle.Calls.Clear();
+			vehicle.Step(Dt);
+		}
+		return 0;
+	}
+
+	private static int Modes(string behaviourName, string manoeuvreName, Dictionary<string, string> options)
+	{
+		AiBehaviour behaviour = Find(PluginLoader.Instance.Classes.AiBehaviours, behaviourName);
+		AiManoeuvre manoeuvre = Find(PluginLoader.Instance.Classes.AiManoeuvres, manoeuvreName);
+		VehicleKind kind = KindFor(manoeuvre.Name, options);
+		var (world, vehicle, ai) = Build(kind, options);
+		ai.UiOnly.AddManoeuvre(manoeuvre);
+		ai.UiOnly.AddBehaviour(behaviour);
+		vehicle.Waypoints.Points.AddRange(WaypointsFor(kind, world));
+		var modes = new (string name, Action set)[]
+		{
+			("SetAutomatic", ai.SetAutomatic),
+			("SetPatrol", () => { vehicle.Waypoints.OrdersFor = MovementType.Manual; ai.SetPatrol(); }),
+			("SetFleetMove", () => { vehicle.Waypoints.OrdersFor = MovementType.Fleet; ai.SetFleetMove(); }),
+			("SetOn", ai.SetOn),
+			("SetOff", ai.SetOff),
+			("player override", () => { ai.SetAutomatic(); vehicle.PlayerOverriding = true; })
+		};
+		foreach (var (name, set) in modes)
+		{
+			set();
+			ai.Pack.GetSelectedBehaviour(out var selected);
+			Console.WriteLine($"{name}: movement {ai.MovementType}, firing {ai.FiringType}, behaviour {(selected == null ? "none" : selected.OurId.Name)}");
+			for (int i = 1; i <= 5; i++)
+			{
+				Step(ai, vehicle);
+				if (i == 5)
+				{
+					Report(i, ai, vehicle);
+				}
+				vehicle.Step(Dt);
+			}
+		}
+		return 0;
+	}
+
+	private static int Save(string file, List<string> routineNames)
+	{
+		var (_, vehicle, ai) = Build(VehicleKind.Air, new Dictionary<string, string>());
+		foreach (string name in routineNames)
+		{
+			AiBaseAttribute definition = FindAny(name);
+			IAiBase added = definition is AiBehaviour b ? ai.UiOnly.AddBehaviour(b) : definition is AiManoeuvre m ? (IAiBase)ai.UiOnly.AddManoeuvre(m) : ai.UiOnly.AddAdditional((AiAdditional)definition);
+			added.OurId.Name = "My " + definition.Name;
+		}
+		ai.Pack.EnsureSomethingSelected();
+		ai.Common.YawControl.Kp.Us = 0.3f;
+		ai.Adjustments.MaximumAltitude.Us = 750f;
+		ai.Adjustments.AltReferenceType.Us = AltRefType.Above;
+		ai.MovementType = MovementType.Fleet;
+		SeltaVel.Core.JsonPlus.MiscDataSerialisation data = new SeltaVel.Core.JsonPlus.MiscDataSerialisation();
+		ai.Save(data, "vehicle0_");
+		using (FileStream f = File.Create(file))
+		{
+			data.WriteTo(f);
+		}
+		Console.WriteLine("saved to " + file + ":");
+		Print(ai);
+		return 0;
+	}
+
+	private static int Load(string file)
+	{
+		SeltaVel.Core.JsonPlus.MiscDataSerialisation data;
+		using (FileStream f = File.OpenRead(file))
+		{
+			data = SeltaVel.Core.JsonPlus.MiscDataSerialisation.ReadFrom(f);
+		}
+		var (_, vehicle, ai) = Build(VehicleKind.Air, new Dictionary<string, string>());
+		ai.LoadPublicAfterBlocks(data, new SeltaVel.Core.Id.ConfigurationManagerComponentLinker(), "vehicle0_");
+		Console.WriteLine("loaded from " + file + ":");
+		Print(ai);
+		return 0;
+	}
+
+	private static void Print(AiMaster ai)
+	{
+		Console.WriteLine($"movement {ai.MovementType}, firing {ai.FiringType}, selected manoeuvre id {ai.Pack.SelectedManoeuvreId.Us}, selected behaviour id {ai.Pack.SelectedBehaviourId.Us}, slots used {ai.Pack.RoutineAvailability.Used}");
+		foreach (AiBaseAbstract p in ai.Pack.Packages)
+		{
+			Console.WriteLine($"  {p.RoutineType} \"{p.OurId.Name}\" id {p.UniqueId} kind {p.CodeGuid} icon {p.IconGuid.Us}");
+		}
+		Console.WriteLine($"  yaw controller gain {ai.Common.YawControl.Kp.Us}, adjustment {ai.Adjustments.AltReferenceType.Us}, maximum altitude {ai.Adjustments.MaximumAltitude.Us}");
+	}
+
+	private static int Ui(List<string> actions)
+	{
+		Console.WriteLine("the ui verb is not ready yet");
+		return 1;
+	}
+}

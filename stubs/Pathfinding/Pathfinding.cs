@@ -1,0 +1,367 @@
+// Stand-in for the game host: the terrain pathfinder. It plans over a grid of the world's terrain, keeping to cells that meet the request's depth or land rule.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using SeltaVel.Core.Enumerations;
+using SeltaVel.Core.Widgets;
+using SeltaVel.Core.UniverseRepresentation.Positioning.Frames;
+using SeltaVel.Pathfinding.Agents;
+using SeltaVel.Pathfinding.Grids;
+using SeltaVel.Pathfinding.Nodes;
+using SeltaVel.Pathfinding.Requests;
+using SeltaVel.Pathfinding.Requests.NodeManagers;
+using SeltaVel.Profiling;
+using SeltaVel.Profiling.ProfileTypes;
+using UnityEngine;
+
+namespace SeltaVel.Pathfinding.Agents
+{
+	/// <summary>The vehicle as the pathfinder knows it.</summary>
+	public class NavAgent
+	{
+		public NavAgent(string name)
+		{
+			Name = name;
+		}
+
+		public string Name { get; }
+	}
+}
+
+namespace SeltaVel.Pathfinding.Grids
+{
+	/// <summary>Gives the height of the terrain (sea floor or land) under a point.</summary>
+	public interface IAltitudeFinder
+	{
+		float FindAltitudeOfTerrain(UniversalFrame frame, Vector3 point);
+	}
+
+	public static class PathfindingFrameData
+	{
+		public static float GridSampleSize => 10f;
+	}
+
+	public static class PathfindingGridManager
+	{
+		/// <summary>Grid cells per planning step: half the turning circle, at least one cell.</summary>
+		public static int TurningCircleToGridElements(float turningCircle) =>
+			Math.Max(1, Mathf.FloorToInt(turningCircle / (2f * PathfindingFrameData.GridSampleSize)));
+
+		public static float TurningCircleToStepSizeInMetres(float turningCircle) =>
+			TurningCircleToGridElements(turningCircle) * PathfindingFrameData.GridSampleSize;
+	}
+}
+
+namespace SeltaVel.Pathfinding.Nodes
+{
+	public class TerrainNodeExternal
+	{
+		public TerrainNodeExternal(Vector3d position, bool reverse)
+		{
+			UniversalPositionAtWaterLevel = position;
+			Reverse = reverse;
+		}
+
+		public bool Reverse { get; }
+		public Vector3d UniversalPositionAtWaterLevel { get; }
+	}
+}
+
+namespace SeltaVel.Pathfinding.Requests.NodeManagers
+{
+	/// <summary>The planned path: Current is the node last passed, then Next, Future and DistantFuture.</summary>
+	public class NodeManager<TNode, TRequest>
+	{
+		public List<TNode> NodeList { get; } = new List<TNode>();
+		public int NodeCount => NodeList.Count;
+		public bool HasCurrent => NodeList.Count > 0;
+		public bool HasNext => NodeList.Count > 1;
+		public bool HasFuture => NodeList.Count > 2;
+		public bool HasDistantFuture => NodeList.Count > 3;
+		public TNode Current => NodeList[0];
+		public TNode Next => NodeList[1];
+		public TNode Future => NodeList[2];
+		public TNode DistantFuture => NodeList[3];
+		public GameTime SolutionFoundTime { get; } = new GameTime();
+
+		/// <summary>Drops the node we have passed, so Next becomes Current.</summary>
+		public void RemoveLastNode()
+		{
+			if (NodeList.Count > 0)
+			{
+				NodeList.RemoveAt(0);
+			}
+		}
+	}
+}
+
+namespace SeltaVel.Pathfinding.Requests
+{
+	public interface ICoordSetter
+	{
+		void SetOneWorldB(Vector3 point, float weight);
+		void ClearBs();
+		void AddWorldB(Vector3 point, float weight);
+		void Finished();
+	}
+
+	/// <summary>What to plan: from A to the best weighted B, under the key parameters.</summary>
+	public class TerrainPathfindRequest
+	{
+		public TerrainPathfindRequest(object owner)
+		{
+			Owner = owner;
+		}
+
+		public object Owner { get; }
+		public int StepSize { get; set; } = 1;
+		public int NavSolutionPlacementWidth { get; set; }
+		public NodeManager<TerrainNodeExternal, TerrainPathfindRequest> NodeManager { get; } = new NodeManager<TerrainNodeExternal, TerrainPathfindRequest>();
+		public NavAgent Agent { get; private set; }
+		public UniversalFrame Frame { get; private set; }
+		public Vector3 Start { get; private set; }
+		public List<(Vector3 point, float weight)> Bs { get; } = new List<(Vector3, float)>();
+		public float Speed { get; private set; }
+		public float DepthRequired { get; private set; }
+		public float LandRequired { get; private set; }
+		public float MaximumHeightOnLand { get; private set; }
+		public Vector3 Forward { get; private set; }
+		public bool AllowUpwind { get; private set; }
+		public float TurningCircle { get; private set; }
+		public CollisionAvoidType CollisionAvoid { get; private set; }
+		public bool AllowReverse { get; private set; }
+		public bool InReverse { get; private set; }
+
+		public void SetAgent(NavAgent agent) => Agent = agent;
+
+		public ICoordSetter CreateCoordSet(UniversalFrame frame, Vector3 start)
+		{
+			Frame = frame;
+			Start = start;
+			return new CoordSetter(this);
+		}
+
+		public void SetKeyParameters(float speed, float depthRequired, float landRequired, float maximumHeightOnLand, Vector3 forward, bool allowUpwind, float turningCircle, CollisionAvoidType collisionAvoid)
+		{
+			Speed = speed;
+			DepthRequired = depthRequired;
+			LandRequired = landRequired;
+			MaximumHeightOnLand = maximumHeightOnLand;
+			Forward = forward;
+			AllowUpwind = allowUpwind;
+			TurningCircle = turningCircle;
+			CollisionAvoid = collisionAvoid;
+		}
+
+		public void SetReversingParameters(bool allowReverse, bool inReverse)
+		{
+			AllowReverse = allowReverse;
+			InReverse = inReverse;
+		}
+
+		private class CoordSetter : ICoordSetter
+		{
+			private readonly TerrainPathfindRequest _request;
+
+			public CoordSetter(TerrainPathfindRequest request)
+			{
+				_request = request;
+			}
+
+			public void SetOneWorldB(Vector3 point, float weight)
+			{
+				_request.Bs.Clear();
+				_request.Bs.Add((point, weight));
+			}
+
+			public void ClearBs() => _request.Bs.Clear();
+			public void AddWorldB(Vector3 point, float weight) => _request.Bs.Add((point, weight));
+
+			public void Finished()
+			{
+			}
+		}
+	}
+}
+
+namespace SeltaVel.Pathfinding
+{
+	/// <summary>Plans each request at once with an A* search over grid cells that meet the request's rule.</summary>
+	public class TerrainPathfinding
+	{
+		public static TerrainPathfinding Instance { get; } = new TerrainPathfinding();
+
+		/// <summary>The world's terrain; the game sets it.</summary>
+		public IAltitudeFinder AltitudeFinder { get; set; }
+
+		public float WaterLevel { get; set; } = 0f;
+
+		public int RequestsPlanned { get; private set; }
+
+		public void AddRequest(TerrainPathfindRequest request)
+		{
+			List<TerrainNodeExternal> nodes = Plan(request);
+			lock (request.NodeManager)
+			{
+				request.NodeManager.NodeList.Clear();
+				request.NodeManager.NodeList.AddRange(nodes);
+				request.NodeManager.SolutionFoundTime.Now();
+			}
+			RequestsPlanned++;
+		}
+
+		/// <summary>True where the request allows the vehicle to be.</summary>
+		public bool Passable(TerrainPathfindRequest r, Vector3 p)
+		{
+			if (AltitudeFinder == null)
+			{
+				return true;
+			}
+			float terrain = AltitudeFinder.FindAltitudeOfTerrain(r.Frame, p);
+			if (r.DepthRequired > -10000f && WaterLevel - terrain <= r.DepthRequired)
+			{
+				return false;
+			}
+			if (r.LandRequired > -10000f && terrain - WaterLevel <= r.LandRequired)
+			{
+				return false;
+			}
+			if (r.MaximumHeightOnLand > -10000f && terrain > r.MaximumHeightOnLand)
+			{
+				return false;
+			}
+			return true;
+		}
+
+		private List<TerrainNodeExternal> Plan(TerrainPathfindRequest r)
+		{
+			List<TerrainNodeExternal> result = new List<TerrainNodeExternal>();
+			if (r.Bs.Count == 0)
+			{
+				return result;
+			}
+			Vector3 goal = r.Bs.OrderByDescending(b => b.weight).First().point;
+			float cell = PathfindingFrameData.GridSampleSize * Math.Max(1, r.StepSize);
+			Vector3 origin = new Vector3(Math.Min(r.Start.x, goal.x) - 600f, 0f, Math.Min(r.Start.z, goal.z) - 600f);
+			int w = Math.Min(400, (int)((Math.Abs(r.Start.x - goal.x) + 1200f) / cell) + 1);
+			int h = Math.Min(400, (int)((Math.Abs(r.Start.z - goal.z) + 1200f) / cell) + 1);
+			Func<int, int, Vector3> centre = (x, z) => new Vector3(origin.x + (x + 0.5f) * cell, 0f, origin.z + (z + 0.5f) * cell);
+			(int, int) ToCell(Vector3 p) => (Math.Clamp((int)((p.x - origin.x) / cell), 0, w - 1), Math.Clamp((int)((p.z - origin.z) / cell), 0, h - 1));
+			var start = ToCell(r.Start);
+			var end = ToCell(goal);
+			bool[,] passable = new bool[w, h];
+			for (int x = 0; x < w; x++)
+			{
+				for (int z = 0; z < h; z++)
+				{
+					passable[x, z] = Passable(r, centre(x, z));
+				}
+			}
+			// The goal cell may be unreachable (the aim point is on land for a ship): head for the nearest passable cell to it.
+			if (!passable[end.Item1, end.Item2])
+			{
+				float best = float.MaxValue;
+				for (int x = 0; x < w; x++)
+				{
+					for (int z = 0; z < h; z++)
+					{
+						float d = (x - end.Item1) * (x - end.Item1) + (z - end.Item2) * (z - end.Item2);
+						if (passable[x, z] && d < best)
+						{
+							best = d;
+							end = (x, z);
+						}
+					}
+				}
+			}
+			var cameFrom = new Dictionary<(int, int), (int, int)>();
+			var cost = new Dictionary<(int, int), float> { [start] = 0f };
+			var open = new PriorityQueue<(int, int), float>();
+			open.Enqueue(start, 0f);
+			bool found = false;
+			while (open.Count > 0)
+			{
+				var c = open.Dequeue();
+				if (c == end)
+				{
+					found = true;
+					break;
+				}
+				for (int dx = -1; dx <= 1; dx++)
+				{
+					for (int dz = -1; dz <= 1; dz++)
+					{
+						var n = (c.Item1 + dx, c.Item2 + dz);
+						if ((dx == 0 && dz == 0) || n.Item1 < 0 || n.Item2 < 0 || n.Item1 >= w || n.Item2 >= h || (!passable[n.Item1, n.Item2] && n != start))
+						{
+							continue;
+						}
+						float step = (dx != 0 && dz != 0) ? 1.4142f : 1f;
+						float g = cost[c] + step;
+						if (!cost.TryGetValue(n, out float old) || g < old)
+						{
+							cost[n] = g;
+							cameFrom[n] = c;
+							float hx = n.Item1 - end.Item1;
+							float hz = n.Item2 - end.Item2;
+							open.Enqueue(n, g + (float)Math.Sqrt(hx * hx + hz * hz));
+						}
+					}
+				}
+			}
+			if (!found)
+			{
+				return result;
+			}
+			List<(int, int)> cells = new List<(int, int)>();
+			for (var c = end; ; c = cameFrom[c])
+			{
+				cells.Add(c);
+				if (c == start)
+				{
+					break;
+				}
+			}
+			cells.Reverse();
+			Vector3 forward = new Vector3(r.Forward.x, 0f, r.Forward.z).normalized;
+			for (int i = 0; i < cells.Count; i++)
+			{
+				Vector3 p = i == 0 ? new Vector3(r.Start.x, WaterLevel, r.Start.z) : (i == cells.Count - 1 && cells[i] == ToCell(goal) ? new Vector3(goal.x, WaterLevel, goal.z) : centre(cells[i].Item1, cells[i].Item2));
+				p.y = WaterLevel;
+				Vector3 offset = p - new Vector3(r.Start.x, WaterLevel, r.Start.z);
+				// Reversing is planned for nodes close behind us, within the turning circle, when the request allows it.
+				bool reverse = r.AllowReverse && i > 0 && offset.magnitude < r.TurningCircle && Vector3.Dot(offset.normalized, forward) < -0.5f;
+				result.Add(new TerrainNodeExternal(r.Frame.FramePositionToUniversalPosition(p), reverse));
+			}
+			return result;
+		}
+	}
+
+	public class TerrainPathfindingProfile : AbstractModule<TerrainPathfindingProfile>
+	{
+		public IProfile UseLock { get; private set; }
+		public IProfile ViewLock { get; private set; }
+
+		public override void OnAdd(IProfileCollection collection)
+		{
+			Grouping group = new Grouping(collection, "Terrain pathfinding");
+			UseLock = new BasicProfileInDefault(collection, group, "Use lock");
+			ViewLock = new BasicProfileInDefault(collection, group, "View lock");
+		}
+	}
+
+	public static class WaypointCompletion
+	{
+		/// <summary>Reached once within distance of next, or once past the line through next square to the leg from current.</summary>
+		public static bool AssessWaypointReached(Vector3 position, Vector3 current, Vector3 next, float distance)
+		{
+			Vector3 p = new Vector3(position.x - next.x, 0f, position.z - next.z);
+			if (p.magnitude < distance)
+			{
+				return true;
+			}
+			Vector3 leg = new Vector3(next.x - current.x, 0f, next.z - current.z);
+			return leg.sqrMagnitude > 1E-04f && Vector3.Dot(p, leg) > 0f;
+		}
+	}
+}
