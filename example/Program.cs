@@ -7,6 +7,7 @@ using System.Linq;
 using SeltaVel.Ai;
 using SeltaVel.Ai.Modules;
 using SeltaVel.Ai.Modules.Adjustment;
+using SeltaVel.Ai.Modules.Manoeuvre;
 using SeltaVel.Core.Drawing;
 using SeltaVel.Core.Modding;
 using SeltaVel.Core.Timing;
@@ -193,12 +194,12 @@ public static class Program
 		AiManoeuvre manoeuvre = Find(PluginLoader.Instance.Classes.AiManoeuvres, manoeuvreName);
 		VehicleKind kind = KindFor(manoeuvre.Name, options);
 		var (world, vehicle, ai) = Build(kind, options);
-		ai.UiOnly.AddManoeuvre(manoeuvre);
+		ManoeuvreAbstract steering = (ManoeuvreAbstract)ai.UiOnly.AddManoeuvre(manoeuvre);
 		ai.UiOnly.AddBehaviour(behaviour);
 		vehicle.Waypoints.Points.AddRange(WaypointsFor(kind, world));
 		ai.SetAutomatic();
 		Console.WriteLine($"fight with {behaviour.Name} and {manoeuvre.Name} ({kind} vehicle); target at {vehicle.Target.Position} moving {vehicle.Target.Velocity}");
-		Run(ai, vehicle, world, steps, () => $"  target {vehicle.Target.Position} range {Vector3.Distance(vehicle.Position, vehicle.Target.Position):0}m");
+		Run(ai, vehicle, world, steps, () => $"  target {vehicle.Target.Position} range {Vector3.Distance(vehicle.Position, vehicle.Target.Position):0}m  goal {steering.LastSteerPoint?.GamePos} facing {steering.LastSteerPoint?.RotationToEndOn.eulerAngles.y:0}{(steering.LastSteerPoint?.Reverse == true ? " reverse" : "")}");
 		return 0;
 	}
 

@@ -208,7 +208,6 @@ namespace SeltaVel.Ai.Modules.Behaviour.Examples.Ftd
         public void GetWaypoint(IManoeuvre Manoeuvre, SteerPoint p, IAdjustment adjustment, TargetPositionInfo target, float broadsideAngle, float minBroadsideDistanceToMaintain, float enterBelow)
         {
             var pos = C.CentreOfMass;
-            var reverse = false;
             if (state == enumState.closing)
             {
                 // Closing aims at the target itself, letting the adjustment change bearing around
@@ -229,9 +228,8 @@ namespace SeltaVel.Ai.Modules.Behaviour.Examples.Ftd
                 StartAPathfindToAchieveFiringAngle(C.CentreOfMass, list2, -broadsideAngle, target, minBroadsideDistanceToMaintain, enterBelow, adjustment);
                 pos = adjustment.Adjust(p, null, list2.ToArray());
             }
+            // p.Reverse keeps what adjustment.Adjust set from the pathfinder.
             p.SetGoal(pos, SteerPoint.LargeDistance, true);
-            // reverse is never set true here, so the ship always drives forward.
-            p.Reverse = reverse;
             Manoeuvre.GoHere(p);
         }
     }
