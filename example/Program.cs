@@ -84,7 +84,7 @@ public static class Program
 		{
 			vehicle.Position = new Vector3(start.x, world.TerrainHeight(start), start.z);
 		}
-		Target target = new Target(vehicle.Position + new Vector3(300f, kind == VehicleKind.Air ? 50f : 0f, 500f), new Vector3(-5f, 0f, 0f)) { Observer = vehicle };
+		Target target = new Target(vehicle.Position + (kind == VehicleKind.Land ? new Vector3(150f, 0f, 100f) : new Vector3(300f, kind == VehicleKind.Air ? 50f : 0f, 500f)), new Vector3(-5f, 0f, 0f)) { Observer = vehicle };
 		vehicle.Target = target;
 		AiMaster ai = new AiMaster(vehicle, target, new NavAgent("vehicle"));
 		if (options.TryGetValue("adjust", out string adjust))
