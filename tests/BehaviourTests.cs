@@ -1,4 +1,3 @@
-using System.Linq;
 using SeltaVel.Ai;
 using SeltaVel.Ai.Interfaces;
 using SeltaVel.Ai.Modules;
