@@ -7,6 +7,7 @@ using System.Linq;
 using SeltaVel.Ai;
 using SeltaVel.Ai.Modules;
 using SeltaVel.Ai.Modules.Adjustment;
+using SeltaVel.Ai.Modules.Manoeuvre;
 using SeltaVel.Core.Drawing;
 using SeltaVel.Core.Modding;
 using SeltaVel.Core.Timing;
@@ -231,7 +232,8 @@ public static class Program
 		VehicleKind kind = KindFor(manoeuvre.Name, options);
 		var (world, vehicle, ai) = Build(kind, options);
 		ai.UiOnly.AddManoeuvre(manoeuvre);
-		ai.UiOnly.AddBehaviour(behaviour);
+		IAiBase added = ai.UiOnly.AddBehaviour(behaviour);
+		ai.UiOnly.AddAdditional(Find(PluginLoader.Instance.Classes.AiAdditionals, "Thruster balancing"));
 		vehicle.Waypoints.Points.AddRange(WaypointsFor(kind, world));
 		var modes = new (string name, Action set)[]
 		{
@@ -240,19 +242,21 @@ public static class Program
 			("SetFleetMove", () => { vehicle.Waypoints.OrdersFor = MovementType.Fleet; ai.SetFleetMove(); }),
 			("SetOn", ai.SetOn),
 			("SetOff", ai.SetOff),
+			("EnableBehaviour", () => ai.EnableBehaviour(added.UniqueId)),
 			("player override", () => { ai.SetAutomatic(); vehicle.PlayerOverriding = true; })
 		};
 		foreach (var (name, set) in modes)
 		{
 			set();
 			ai.Pack.GetSelectedBehaviour(out var selected);
-			Console.WriteLine($"{name}: movement {ai.MovementType}, firing {ai.FiringType}, behaviour {(selected == null ? "none" : selected.OurId.Name)}");
-			for (int i = 1; i <= 5; i++)
+			Console.WriteLine($"{name}: movement {ai.MovementType}, firing {ai.FiringType}, behaviour {(selected == null ? "none" : selected.OurId.Name)}, set requests: {string.Join(", ", vehicle.SetRequests)}");
+			vehicle.Calls.Clear();
+			for (int i = 1; i <= 10; i++)
 			{
 				Step(ai, vehicle);
-				if (i == 5)
+				if (i == 10)
 				{
-					Report(i, ai, vehicle);
+					Report(i, ai, vehicle, "  additional routine calls: " + string.Join(", ", vehicle.Calls));
 				}
 				vehicle.Step(Dt);
 			}
@@ -268,6 +272,10 @@ public static class Program
 			AiBaseAttribute definition = FindAny(name);
 			IAiBase added = definition is AiBehaviour b ? ai.UiOnly.AddBehaviour(b) : definition is AiManoeuvre m ? (IAiBase)ai.UiOnly.AddManoeuvre(m) : ai.UiOnly.AddAdditional((AiAdditional)definition);
 			added.OurId.Name = "My " + definition.Name;
+			if (added is ManoeuvreAbstract manoeuvre)
+			{
+				manoeuvre.WanderDistance.Us = 120f;
+			}
 		}
 		ai.Pack.EnsureSomethingSelected();
 		ai.Common.YawControl.Kp.Us = 0.3f;
@@ -304,7 +312,7 @@ public static class Program
 		Console.WriteLine($"movement {ai.MovementType}, firing {ai.FiringType}, selected manoeuvre id {ai.Pack.SelectedManoeuvreId.Us}, selected behaviour id {ai.Pack.SelectedBehaviourId.Us}, slots used {ai.Pack.RoutineAvailability.Used}");
 		foreach (AiBaseAbstract p in ai.Pack.Packages)
 		{
-			Console.WriteLine($"  {p.RoutineType} \"{p.OurId.Name}\" id {p.UniqueId} kind {p.CodeGuid} icon {p.IconGuid.Us}");
+			Console.WriteLine($"  {p.RoutineType} \"{p.OurId.Name}\" id {p.UniqueId} kind {p.CodeGuid} icon {p.IconGuid.Us}{(p is ManoeuvreAbstract m ? $", wander distance {m.WanderDistance.Us}" : "")}");
 		}
 		Console.WriteLine($"  yaw controller gain {ai.Common.YawControl.Kp.Us}, adjustment {ai.Adjustments.AltReferenceType.Us}, maximum altitude {ai.Adjustments.MaximumAltitude.Us}");
 	}

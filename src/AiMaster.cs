@@ -162,7 +162,6 @@ namespace SeltaVel.Ai
 
 		public T AddBehaviour<T>(T definition) where T : BehaviourAbstract
 		{
-			Pack.RoutineAvailability.Used++;
 			// A package whose id is already present is not set up or added, and null is returned.
 			if (Pack.Packages.Any((AiBaseAbstract t) => t.OurId.Equals(definition.OurId)))
 			{
@@ -175,7 +174,6 @@ namespace SeltaVel.Ai
 
 		public T AddAdditional<T>(T definition) where T : AdditionalAbsract
 		{
-			Pack.RoutineAvailability.Used++;
 			if (Pack.Packages.Any((AiBaseAbstract t) => t.OurId.Equals(definition.OurId)))
 			{
 				return null;
@@ -337,6 +335,11 @@ namespace SeltaVel.Ai
 			if (serialiser.GetByteSaver(keyRoot + "AI", out var data))
 			{
 				Pack.Load(data, SaveCriteria.Full, null);
+				foreach (AiBaseAbstract package in Pack.Packages)
+				{
+					(package as IBehaviour)?.PostLoadInitiate(linker);
+					(package as IAiVehicleAdditionalRoutine)?.PostLoadInitiate(linker);
+				}
 			}
 		}
 

@@ -83,6 +83,11 @@ namespace SeltaVel.Ai
             // they may receive a null interface if none is assigned yet.
             T package = base.NewPackage(system);
             package.Setup(PlatformInterface, Common);
+            // Takes the slot that RemovePackage frees and Load recounts.
+            if (package.RoutineType != AiRoutineType.Manoeuvre)
+            {
+                RoutineAvailability.Used++;
+            }
             return package;
         }
 

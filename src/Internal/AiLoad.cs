@@ -40,7 +40,7 @@ namespace SeltaVel.Ai.Internal
                 }
             }
             SuperSaverBytesWithId superSaver2;
-            if (serialiser.GetByteSaver(keyRoot + "aidata", out superSaver2))
+            if (!serialiser.GetByteSaver(keyRoot + "aidata", out superSaver2))
             {
                 AdvLogger.LogWarning("Did not manage to load the Data Variables (header not found).", LogOptions.WriteToLog);
             }

@@ -54,7 +54,7 @@ namespace SeltaVel.Ai.Internal
             SuperSaverBytesWithId superSaverBytesWithId = new SuperSaverBytesWithId(true);
             // DataKey 1 matches the id given to the data block below, which is what AiLoad checks.
             SaveStub saveStub = new SaveStub(toSave.CodeGuid, 1, enabled, type);
-            saveStub.Save(superSaverBytesWithId, SaveCriteria.BROADCAST);
+            saveStub.Save(superSaverBytesWithId, SaveCriteria.SAVE);
             uint num = 0U;
             superSaverBytesWithId.Serialise(ByteStore.MegaBytes, ref num, 0UL, AiSave.BytesToLoadAndSaveWith);
             SuperSaverBytesWithId s = new SuperSaverBytesWithId(true);
