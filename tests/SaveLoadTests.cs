@@ -104,6 +104,25 @@ namespace SeltaVel.Tests
 		}
 
 		[Fact]
+		public void LoadingIntoTheSameRoutineReachesItsChangeActionsAsALoad()
+		{
+			Harness h = Air();
+			var start = (FtdWaterStart)h.Ai.UiOnly.AddAdditional(Harness.Additional("FTD Water Start"));
+			start.Enabled.Us = false;
+			MiscDataSerialisation data = new MiscDataSerialisation();
+			h.Ai.Save(data, "v_");
+			start.Enabled.Us = true;
+			start.DeployState.Us = FtdWaterStart.DeploymentState.Deployed;
+
+			h.Ai.LoadPublicAfterBlocks(data, new ConfigurationManagerComponentLinker(), "v_");
+
+			// Disabled by the load, which a change action must not take for the user's switch to Idle.
+			Assert.Same(start, Assert.Single(h.Ai.Pack.Packages));
+			Assert.False(start.Enabled);
+			Assert.Equal(FtdWaterStart.DeploymentState.Deployed, start.DeployState.Us);
+		}
+
+		[Fact]
 		public void ARoutineOfAnUnknownKindIsLeftOut()
 		{
 			Harness h = Air();

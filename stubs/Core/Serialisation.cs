@@ -481,21 +481,25 @@ namespace SeltaVel.Core.Serialisation.Parameters.Prototypes
 			{
 				return false;
 			}
+			List<TSystem> previous = Packages.ToList();
 			Packages.Clear();
 			for (uint i = 0; s.TryGet(PackageKey | i, out byte[] bytes); i++)
 			{
 				SuperSaverBytesWithId inner = SuperSaverBytesWithId.FromBytes(bytes);
-				inner.TryGet(1, out byte[] guid);
-				TSystem system = MakeSystem(new Guid(guid));
+				inner.TryGet(1, out byte[] guidBytes);
+				inner.TryGet(2, out byte[] data);
+				SuperSaverBytesWithId dataSaver = SuperSaverBytesWithId.FromBytes(data);
+				dataSaver.TryGet(HeaderKey, out byte[] header);
+				uint uniqueId = BitConverter.ToUInt32(header, 0);
+				Guid guid = new Guid(guidBytes);
+				// A package already here with the same id and kind is loaded in place (its change actions see the load); others are built anew.
+				TSystem system = previous.FirstOrDefault(p => p.UniqueId == uniqueId && GetIdOfSystem(p) == guid) ?? MakeSystem(guid);
 				if (system == null)
 				{
 					continue;
 				}
-				inner.TryGet(2, out byte[] data);
-				SuperSaverBytesWithId dataSaver = SuperSaverBytesWithId.FromBytes(data);
 				system.Load(dataSaver, criteria, version);
-				dataSaver.TryGet(HeaderKey, out byte[] header);
-				system.UniqueId = BitConverter.ToUInt32(header, 0);
+				system.UniqueId = uniqueId;
 				Packages.Add(system);
 			}
 			return true;
