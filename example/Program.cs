@@ -211,14 +211,19 @@ public static class Program
 		vehicle.BalloonsToDeploy = 4;
 		IAiBase routine = ai.UiOnly.AddAdditional(definition);
 		Console.WriteLine($"{definition.Name} added: {routine?.OurId.Name ?? "(no slot free)"}; vehicle 5m above the water, pitched 30° nose up, rolled 10°, 4 balloons, wind {world.WindDirection}");
-		for (int i = 1; i <= steps; i++)
+		for (int i = 1; i <= steps + 20; i++)
 		{
-			Step(ai, vehicle);
-			if (i % Math.Max(1, steps / 10) == 0 || i == 1)
+			if (i == steps + 1 && routine is SeltaVel.Ai.Modules.Additional.IAiVehicleAdditionalRoutine additional)
 			{
-				Report(i, ai, vehicle, "  calls: " + string.Join(", ", vehicle.Calls));
+				additional.Enabled.Us = false;
+				Console.WriteLine("routine disabled");
 			}
-			vehicle.Calls.Clear();
+			Step(ai, vehicle);
+			if (i % Math.Max(1, steps / 10) == 0 || i == 1 || i == steps + 1 || i == steps + 20)
+			{
+				Report(i, ai, vehicle, "  calls since last report: " + string.Join(", ", vehicle.Calls));
+				vehicle.Calls.Clear();
+			}
 			vehicle.Step(Dt);
 		}
 		return 0;

@@ -47,16 +47,10 @@ namespace SeltaVel.Core.Help
 		/// <summary>Bearing of direction from forward about world up; positive to the right.</summary>
 		public static float Azimuth(Vector3 forward, Vector3 direction) => SignedAngleInPlane(forward, direction, Vector3.up);
 
-		/// <summary>Angle of direction from forward about forward's horizontal right axis; positive below, as pitch is.</summary>
-		public static float Elevation(Vector3 forward, Vector3 direction)
-		{
-			Vector3 right = Vector3.Cross(Vector3.up, forward);
-			if (right.sqrMagnitude < 1E-08f)
-			{
-				right = Vector3.right;
-			}
-			return SignedAngleInPlane(forward, direction, right);
-		}
+		/// <summary>Angle of direction below the horizon less that of forward, whatever the bearing; positive below, as pitch is.</summary>
+		public static float Elevation(Vector3 forward, Vector3 direction) => Below(direction) - Below(forward);
+
+		private static float Below(Vector3 v) => v.sqrMagnitude < 1E-10f ? 0f : (float)(Math.Asin(Mathf.Clamp(-v.y / v.magnitude, -1f, 1f)) * 180.0 / Math.PI);
 
 		/// <summary>Roll (z), pitch (x) and yaw (y) of the rotation, each in -180..180.</summary>
 		public static void SanitiseRollPitchYaw(Quaternion rotation, out float roll, out float pitch, out float yaw)

@@ -73,9 +73,9 @@ namespace SeltaVel.Game
 
 		public object GetWrappedPlatform() => this;
 		public Speed Speed => new Speed(Velocity.magnitude, SpeedUnit.MetersPerSecond);
-		public Angle Roll => new Angle(Rotation.eulerAngles.z, AngleUnit.Degrees);
-		public Angle Pitch => new Angle(Rotation.eulerAngles.x, AngleUnit.Degrees);
-		public Angle Yaw => new Angle(Rotation.eulerAngles.y, AngleUnit.Degrees);
+		public Angle Roll => new Angle(Rotation.eulerAngles.z, AngleUnit.Degrees).Minus180To180;
+		public Angle Pitch => new Angle(Rotation.eulerAngles.x, AngleUnit.Degrees).Minus180To180;
+		public Angle Yaw => new Angle(Rotation.eulerAngles.y, AngleUnit.Degrees).Minus180To180;
 		public IWind GetWind() => World;
 		public Vector3 Forward => Rotation * Vector3.forward;
 		public Quaternion SafeRotation => Rotation;

@@ -116,7 +116,7 @@ namespace SeltaVel.Ai.Modules.Manoeuvre
 		protected float ControlForward(SteerPoint p)
 		{
 			// Full thrust applies unless the vehicle is idling within IdleDistance + 200 m.
-			// IdleThrust is a percentage, so it is scaled to 0..1 here.
+			// IdleThrust is a percentage, so it is scaled to 0..1 here and sent as forward thrust.
 			float num = 1f;
 			if (!p.TargetPosition.Valid && p.ActualImpliedTravelDistance < IdleDistance + 200f)
 			{
@@ -125,11 +125,11 @@ namespace SeltaVel.Ai.Modules.Manoeuvre
 
 			if (num < 0f)
 			{
-				C.MakeRequest(AiControlType.ThrustForward, num);
+				C.MakeRequest(AiControlType.ThrustBackward, 0f - num);
 			}
 			else
 			{
-				C.MakeRequest(AiControlType.ThrustBackward, 0f - num);
+				C.MakeRequest(AiControlType.ThrustForward, num);
 			}
 
 			return num;
@@ -275,7 +275,7 @@ namespace SeltaVel.Ai.Modules.Manoeuvre
 			if (!(Mathf.Abs(C.Roll.FDeg) < 45f))
 			{
 				float num = Common.StrafeControl.NewMeasurement(p.GamePos.y, C.CentreOfMass.y, GameTimer.Instance.TimeCache);
-				if (C.Roll.FDeg < 0f)
+				if (C.Roll.FDeg > 0f)
 				{
 					num = 0f - num;
 				}
