@@ -153,7 +153,7 @@ namespace SeltaVel.Ai.Modules.Additional.Examples
                     }
 
                     Angle pitch = base.C.Pitch;
-                    // While deployed and pitched nose-down past 25 degrees, full forward thrust is
+                    // While deployed and pitched nose-up past 25 degrees, full forward thrust is
                     // requested.
                     if (pitch.Minus180To180.FDeg < -25f)
                     {
