@@ -6,6 +6,7 @@ using SeltaVel.Ai.Interfaces;
 using SeltaVel.Ai.Modules.Adjustment;
 using SeltaVel.Ai.Modules.Manoeuvre;
 using SeltaVel.Core.Timing;
+using SeltaVel.Core.Units;
 using SeltaVel.Game;
 using UnityEngine;
 using Xunit;
@@ -103,6 +104,28 @@ namespace SeltaVel.Tests
 			Assert.True(h.Vehicle.GetRequest(AiControlType.YawRight) > 0f, h.Vehicle.DescribeRequests());
 			h.Run(300);
 			Assert.True(Vector3.Distance(h.Vehicle.Position, h.Vehicle.Waypoints.Points[0]) < 60f, h.Vehicle.Position.ToString());
+		}
+
+		/// <summary>The shared helpers turn towards their goal in Unity's convention (yaw right clockwise, positive pitch nose down, positive z roll left).</summary>
+		[Fact]
+		public void CommonHelpersTurnTowardsTheirGoal()
+		{
+			Vehicle v = new Vehicle(new World(), VehicleKind.Air, Vector3.zero);
+			string Asked(Quaternion rotation, Action<AiVehicleManoeuvreCommonVariables, SteerPoint> act)
+			{
+				v.Requests.Clear();
+				act(new AiVehicleManoeuvreCommonVariables(0) { PlatformInterface = v }, new SteerPoint(Vector3.zero, rotation, Vector3.zero, false));
+				return string.Join(" ", v.Requests.Select(r => r.type));
+			}
+
+			Assert.Equal("YawRight", Asked(Quaternion.Euler(0f, 350f, 0f), (c, p) => c.YawToWorldAngle(p, 10f)));
+			Assert.Equal("YawLeft", Asked(Quaternion.Euler(0f, 10f, 0f), (c, p) => c.YawToWorldAngle(p, 350f)));
+			Assert.Equal("YawRight", Asked(Quaternion.identity, (c, p) => c.CancelYawToTarget(new Angle(30f, AngleUnit.Degrees))));
+			Assert.Equal("RollRight", Asked(Quaternion.Euler(0f, 0f, 10f), (c, p) => c.RollPlatformToThisPlatformRollAngle(Angle.Zero, p, 0f)));
+			Assert.Equal("PitchUp", Asked(Quaternion.Euler(10f, 0f, 0f), (c, p) => c.PitchPlatformToThisPitchAngle(Angle.Zero, p, 0f)));
+			Assert.Equal("PitchUp", Asked(Quaternion.identity, (c, p) => c.ChangePitchToHitTarget(p, -10f)));
+			Assert.Equal("HoverUp", Asked(Quaternion.identity, (c, p) => c.HoverToAltitude(p, 100f)));
+			Assert.Equal("", Asked(Quaternion.Euler(80f, 0f, 0f), (c, p) => c.HoverToAltitude(p, 100f)));
 		}
 
 		[Fact]
