@@ -116,9 +116,11 @@ public static class Program
 		switch (kind)
 		{
 			case VehicleKind.Ship:
-				return new List<Vector3> { new Vector3(0f, 0f, 1000f), new Vector3(300f, 0f, 1100f) };
+				// Beyond the island, then on its shore (moved out to deep enough water).
+				return new List<Vector3> { new Vector3(0f, 0f, 1000f), new Vector3(150f, 0f, 650f) };
 			case VehicleKind.Land:
-				return new List<Vector3> { new Vector3(100f, 0f, 620f), new Vector3(-80f, 0f, 560f) }.Select(p => new Vector3(p.x, world.TerrainHeight(p), p.z)).ToList();
+				// Across the island, then out at sea beyond it (moved onto land: it stops at the shore).
+				return new List<Vector3> { new Vector3(0f, 0f, 700f), new Vector3(600f, 0f, 600f) }.Select(p => new Vector3(p.x, world.TerrainHeight(p), p.z)).ToList();
 			default:
 				return new List<Vector3> { new Vector3(0f, 100f, -300f), new Vector3(300f, 120f, -100f), new Vector3(300f, 80f, -500f) };
 		}
@@ -150,15 +152,19 @@ public static class Program
 	private static void Run(AiMaster ai, Vehicle vehicle, World world, int steps, Func<string> extra = null)
 	{
 		int every = Math.Max(1, steps / 15);
+		float lowest = float.MaxValue, highest = float.MinValue;
 		for (int i = 1; i <= steps; i++)
 		{
 			Step(ai, vehicle);
+			lowest = Math.Min(lowest, world.TerrainHeight(vehicle.Position));
+			highest = Math.Max(highest, world.TerrainHeight(vehicle.Position));
 			if (i % every == 0 || i == steps)
 			{
 				Report(i, ai, vehicle, (extra?.Invoke() ?? "") + $"  terrain below {world.TerrainHeight(vehicle.Position):0}");
 			}
 			vehicle.Step(Dt);
 		}
+		Console.WriteLine($"adjustment {ai.Adjustments.AltReferenceType.Us}; terrain under the vehicle: lowest {lowest:0.0}m, highest {highest:0.0}m");
 		if (ai.ViewPathsCounter > 0f)
 		{
 			VectorLineDrawer drawn = VectorLines.i.Current;

@@ -60,7 +60,7 @@ namespace SeltaVel.Ai
 					Vector3 framePosition = PlanetList.MainFrame.UniversalPositionToFramePosition(item.Last.UniversalPosition);
 					Vector3 framePosition2 = PlanetList.MainFrame.UniversalPositionToFramePosition(item.Next.UniversalPosition);
 					Quaternion quaternion = PlanetList.MainFrame.UniversalRotationToFrameRotation(item.Last.UniversalRotation);
-					Quaternion quaternion2 = PlanetList.MainFrame.UniversalRotationToFrameRotation(item.Last.UniversalRotation);
+					Quaternion quaternion2 = PlanetList.MainFrame.UniversalRotationToFrameRotation(item.Next.UniversalRotation);
 					_obj.PlatformInterface.AdjustOrderPoint(obj.Pack.Movement.Us, ref framePosition, ref quaternion);
 					_obj.PlatformInterface.AdjustOrderPoint(obj.Pack.Movement.Us, ref framePosition2, ref quaternion2);
 					if (item.IsLast)

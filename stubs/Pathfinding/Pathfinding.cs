@@ -233,6 +233,11 @@ namespace SeltaVel.Pathfinding
 			return true;
 		}
 
+		/// <summary>
+		/// Plans on a grid whose cell is the turning circle's planning step (PathfindingGridManager), keeping to cells that
+		/// meet the rule across the request's avoidance width. Each B's weight scales the cost of the path to it and the
+		/// cheapest is planned to, so a lower weight is preferred. A B on a failing cell is replaced by the nearest passing cell.
+		/// </summary>
 		private List<TerrainNodeExternal> Plan(TerrainPathfindRequest r)
 		{
 			List<TerrainNodeExternal> result = new List<TerrainNodeExternal>();
@@ -240,64 +245,111 @@ namespace SeltaVel.Pathfinding
 			{
 				return result;
 			}
-			Vector3 goal = r.Bs.OrderByDescending(b => b.weight).First().point;
-			float cell = PathfindingFrameData.GridSampleSize * Math.Max(1, r.StepSize);
-			Vector3 origin = new Vector3(Math.Min(r.Start.x, goal.x) - 600f, 0f, Math.Min(r.Start.z, goal.z) - 600f);
-			int w = Math.Min(400, (int)((Math.Abs(r.Start.x - goal.x) + 1200f) / cell) + 1);
-			int h = Math.Min(400, (int)((Math.Abs(r.Start.z - goal.z) + 1200f) / cell) + 1);
+			float cell = PathfindingGridManager.TurningCircleToStepSizeInMetres(r.TurningCircle);
+			float minX = Math.Min(r.Start.x, r.Bs.Min(b => b.point.x)) - 600f;
+			float minZ = Math.Min(r.Start.z, r.Bs.Min(b => b.point.z)) - 600f;
+			Vector3 origin = new Vector3(minX, 0f, minZ);
+			int w = Math.Min(400, (int)((Math.Max(r.Start.x, r.Bs.Max(b => b.point.x)) + 600f - minX) / cell) + 1);
+			int h = Math.Min(400, (int)((Math.Max(r.Start.z, r.Bs.Max(b => b.point.z)) + 600f - minZ) / cell) + 1);
 			Func<int, int, Vector3> centre = (x, z) => new Vector3(origin.x + (x + 0.5f) * cell, 0f, origin.z + (z + 0.5f) * cell);
 			(int, int) ToCell(Vector3 p) => (Math.Clamp((int)((p.x - origin.x) / cell), 0, w - 1), Math.Clamp((int)((p.z - origin.z) / cell), 0, h - 1));
-			var start = ToCell(r.Start);
-			var end = ToCell(goal);
+			// The vehicle's half width either side of a cell's centre must pass too.
+			float half = r.NavSolutionPlacementWidth * PathfindingFrameData.GridSampleSize / 2f;
 			bool[,] passable = new bool[w, h];
 			for (int x = 0; x < w; x++)
 			{
 				for (int z = 0; z < h; z++)
 				{
-					passable[x, z] = Passable(r, centre(x, z));
+					Vector3 c = centre(x, z);
+					passable[x, z] = Passable(r, c) && Passable(r, c + new Vector3(half, 0f, 0f)) && Passable(r, c - new Vector3(half, 0f, 0f)) && Passable(r, c + new Vector3(0f, 0f, half)) && Passable(r, c - new Vector3(0f, 0f, half));
 				}
 			}
-			// The goal cell may be unreachable (the aim point is on land for a ship): head for the nearest passable cell to it.
-			if (!passable[end.Item1, end.Item2])
+			var start = ToCell(r.Start);
+			List<(int, int)> cells = null;
+			Vector3 goal = Vector3.zero;
+			float bestCost = float.MaxValue;
+			foreach (var b in r.Bs)
 			{
-				float best = float.MaxValue;
-				for (int x = 0; x < w; x++)
+				var aim = ToCell(b.point);
+				var end = aim;
+				if (!passable[aim.Item1, aim.Item2])
 				{
-					for (int z = 0; z < h; z++)
+					float best = float.MaxValue;
+					for (int x = 0; x < w; x++)
 					{
-						float d = (x - end.Item1) * (x - end.Item1) + (z - end.Item2) * (z - end.Item2);
-						if (passable[x, z] && d < best)
+						for (int z = 0; z < h; z++)
 						{
-							best = d;
-							end = (x, z);
+							float d = (x - aim.Item1) * (x - aim.Item1) + (z - aim.Item2) * (z - aim.Item2);
+							if (passable[x, z] && d < best)
+							{
+								best = d;
+								end = (x, z);
+							}
 						}
 					}
 				}
+				List<(int, int)> path = Search(passable, start, end, out float cost);
+				if (path != null && cost * b.weight < bestCost)
+				{
+					bestCost = cost * b.weight;
+					cells = path;
+					goal = b.point;
+				}
 			}
+			if (cells == null)
+			{
+				return result;
+			}
+			Vector3 startAtWater = new Vector3(r.Start.x, WaterLevel, r.Start.z);
+			List<Vector3> points = cells.Select((c, i) => i == 0 ? startAtWater : (i == cells.Count - 1 && c == ToCell(goal) ? new Vector3(goal.x, WaterLevel, goal.z) : centre(c.Item1, c.Item2) + new Vector3(0f, WaterLevel, 0f))).ToList();
+			Vector3 forward = new Vector3(r.Forward.x, 0f, r.Forward.z).normalized;
+			// Backing up is planned, when allowed, only if the path ends within the turning circle: each leg from a node that
+			// heads behind the nose is driven in reverse (more than 120° off it, or just behind while already reversing).
+			bool closeEnd = r.AllowReverse && (points[points.Count - 1] - startAtWater).magnitude < r.TurningCircle;
+			for (int i = 0; i < points.Count; i++)
+			{
+				bool reverse = closeEnd && i < points.Count - 1 && Vector3.Dot((points[i + 1] - points[i]).normalized, forward) < (r.InReverse ? 0f : -0.5f);
+				result.Add(new TerrainNodeExternal(r.Frame.FramePositionToUniversalPosition(points[i]), reverse));
+			}
+			return result;
+		}
+
+		/// <summary>A* from start to end over passable cells (the start itself may fail), no corner cutting; null if there is no way.</summary>
+		private static List<(int, int)> Search(bool[,] passable, (int, int) start, (int, int) end, out float total)
+		{
+			int w = passable.GetLength(0);
+			int h = passable.GetLength(1);
+			bool Open((int, int) n) => n.Item1 >= 0 && n.Item2 >= 0 && n.Item1 < w && n.Item2 < h && (passable[n.Item1, n.Item2] || n == start);
 			var cameFrom = new Dictionary<(int, int), (int, int)>();
 			var cost = new Dictionary<(int, int), float> { [start] = 0f };
 			var open = new PriorityQueue<(int, int), float>();
 			open.Enqueue(start, 0f);
-			bool found = false;
+			total = 0f;
 			while (open.Count > 0)
 			{
 				var c = open.Dequeue();
 				if (c == end)
 				{
-					found = true;
-					break;
+					total = cost[c];
+					List<(int, int)> cells = new List<(int, int)> { c };
+					while (c != start)
+					{
+						c = cameFrom[c];
+						cells.Add(c);
+					}
+					cells.Reverse();
+					return cells;
 				}
 				for (int dx = -1; dx <= 1; dx++)
 				{
 					for (int dz = -1; dz <= 1; dz++)
 					{
 						var n = (c.Item1 + dx, c.Item2 + dz);
-						if ((dx == 0 && dz == 0) || n.Item1 < 0 || n.Item2 < 0 || n.Item1 >= w || n.Item2 >= h || (!passable[n.Item1, n.Item2] && n != start))
+						if ((dx == 0 && dz == 0) || !Open(n) || (dx != 0 && dz != 0 && (!Open((c.Item1 + dx, c.Item2)) || !Open((c.Item1, c.Item2 + dz)))))
 						{
 							continue;
 						}
-						float step = (dx != 0 && dz != 0) ? 1.4142f : 1f;
-						float g = cost[c] + step;
+						float g = cost[c] + ((dx != 0 && dz != 0) ? 1.4142f : 1f);
 						if (!cost.TryGetValue(n, out float old) || g < old)
 						{
 							cost[n] = g;
@@ -309,31 +361,7 @@ namespace SeltaVel.Pathfinding
 					}
 				}
 			}
-			if (!found)
-			{
-				return result;
-			}
-			List<(int, int)> cells = new List<(int, int)>();
-			for (var c = end; ; c = cameFrom[c])
-			{
-				cells.Add(c);
-				if (c == start)
-				{
-					break;
-				}
-			}
-			cells.Reverse();
-			Vector3 forward = new Vector3(r.Forward.x, 0f, r.Forward.z).normalized;
-			for (int i = 0; i < cells.Count; i++)
-			{
-				Vector3 p = i == 0 ? new Vector3(r.Start.x, WaterLevel, r.Start.z) : (i == cells.Count - 1 && cells[i] == ToCell(goal) ? new Vector3(goal.x, WaterLevel, goal.z) : centre(cells[i].Item1, cells[i].Item2));
-				p.y = WaterLevel;
-				Vector3 offset = p - new Vector3(r.Start.x, WaterLevel, r.Start.z);
-				// Reversing is planned for nodes close behind us, within the turning circle, when the request allows it.
-				bool reverse = r.AllowReverse && i > 0 && offset.magnitude < r.TurningCircle && Vector3.Dot(offset.normalized, forward) < -0.5f;
-				result.Add(new TerrainNodeExternal(r.Frame.FramePositionToUniversalPosition(p), reverse));
-			}
-			return result;
+			return null;
 		}
 	}
 
