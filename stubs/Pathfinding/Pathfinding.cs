@@ -62,6 +62,7 @@ namespace SeltaVel.Pathfinding.Nodes
 			Reverse = reverse;
 		}
 
+		/// <summary>The leg from this node to the next is driven in reverse.</summary>
 		public bool Reverse { get; }
 		public Vector3d UniversalPositionAtWaterLevel { get; }
 	}
