@@ -123,7 +123,7 @@ public static class Program
 				// Across the island, then out at sea beyond it (moved onto land: it stops at the shore).
 				return new List<Vector3> { new Vector3(0f, 0f, 700f), new Vector3(600f, 0f, 600f) }.Select(p => new Vector3(p.x, world.TerrainHeight(p), p.z)).ToList();
 			default:
-				return new List<Vector3> { new Vector3(0f, 100f, -300f), new Vector3(300f, 120f, -100f), new Vector3(300f, 80f, -500f) };
+				return new List<Vector3> { new Vector3(0f, 100f, -300f), new Vector3(300f, 90f, -100f), new Vector3(300f, 80f, -500f) };
 		}
 	}
 

@@ -127,7 +127,7 @@ namespace SeltaVel.Tests
 		{
 			var f = new Fight<FtdNaval>("Naval", VehicleKind.Ship, Sea, North(Sea, 400f)).At(North(Sea, 400f));
 			Assert.Equal("Closing on target", f.Said);
-			Assert.True(f.Goal.z > Sea.z + 5f && Mathf.Abs(f.Goal.x) < 15f, "closes on the target: " + f.Goal);
+			Assert.True(f.Goal.z > Sea.z + 5f && Mathf.Abs(Angles.Azimuth(Vector3.forward, f.Goal - Sea)) < 20f, "closes on the target: " + f.Goal);
 			Assert.Equal("Closing on target", f.At(North(Sea, 250f)).Said);
 			Assert.Equal("Right broadside", f.At(North(Sea, 190f)).Said);
 			Assert.Equal("Right broadside", f.At(North(Sea, 290f)).Said);
