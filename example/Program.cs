@@ -7,12 +7,15 @@ using System.Linq;
 using SeltaVel.Ai;
 using SeltaVel.Ai.Modules;
 using SeltaVel.Ai.Modules.Adjustment;
+using SeltaVel.Ai.Uis;
 using SeltaVel.Core.Drawing;
 using SeltaVel.Core.Modding;
 using SeltaVel.Core.Timing;
 using SeltaVel.Game;
 using SeltaVel.Modding;
 using SeltaVel.Pathfinding.Agents;
+using SeltaVel.Ui.Consoles.Interpretters;
+using SeltaVel.Ui.Displayer;
 using UnityEngine;
 
 public static class Program
@@ -309,9 +312,29 @@ public static class Program
 		Console.WriteLine($"  yaw controller gain {ai.Common.YawControl.Kp.Us}, adjustment {ai.Adjustments.AltReferenceType.Us}, maximum altitude {ai.Adjustments.MaximumAltitude.Us}");
 	}
 
+	/// <summary>
+	/// Opens the Vehicle AI window on a ship's AI with a behaviour, a manoeuvre and an additional routine and prints the open
+	/// windows; each action presses ("label", "right:label" for a right click, "label#2" for the second such) or sets
+	/// ("label=value") a control in whichever open window shows it; then prints the open windows again.
+	/// </summary>
 	private static int Ui(List<string> actions)
 	{
-		Console.WriteLine("the ui verb is not ready yet");
-		return 1;
+		var (_, _, ai) = Build(VehicleKind.Ship, new Dictionary<string, string>());
+		ai.UiOnly.AddBehaviour(Find(PluginLoader.Instance.Classes.AiBehaviours, "Naval"));
+		ai.UiOnly.AddManoeuvre(Find(PluginLoader.Instance.Classes.AiManoeuvres, "Ship or tank"));
+		ai.UiOnly.AddAdditional(Find(PluginLoader.Instance.Classes.AiAdditionals, "Sailing"));
+		ai.Pack.EnsureSomethingSelected();
+		new VehicleAiUi(ai).ActivateGui(GuiActivateType.Run);
+		Console.WriteLine(GuiDisplayer.GetSingleton().Dump());
+		foreach (string action in actions)
+		{
+			string[] parts = action.Split('=', 2);
+			bool right = parts[0].StartsWith("right:", StringComparison.OrdinalIgnoreCase);
+			Interpretter control = GuiDisplayer.GetSingleton().Find(right ? parts[0].Substring(6) : parts[0]);
+			bool done = control != null && (parts.Length == 2 ? control.Set(parts[1]) : right ? control.RightClick() : control.Press());
+			Console.WriteLine($"\n> {action}: " + (control == null ? "no such control in the open windows" : (done ? "" : "nothing happens on ") + control.Describe()));
+		}
+		Console.WriteLine("\n" + GuiDisplayer.GetSingleton().Dump());
+		return 0;
 	}
 }

@@ -68,7 +68,7 @@ public class NavalAiUi : BaseRoutineUi<FtdNaval>
             // The extra sentence is only added when a positive minimum range is set.
             if (I.MinimumBroadsideDistanceToMaintain > 0)
             {
-                text += _locFile.Format("String_NotAllow", "When broadsiding do not allow them closer than {0} metres, disengaging and retreating when neccessary.", I.MinimumBroadsideDistanceToMaintain.ToString());
+                text += _locFile.Format("String_NotAllow", " When broadsiding do not allow them closer than {0} metres, disengaging and retreating when neccessary.", I.MinimumBroadsideDistanceToMaintain.ToString());
 
             }
 

@@ -102,6 +102,7 @@ namespace SeltaVel.Ai.Uis
                 // like matches what it does.
                 FadeOut = M.m<IAi>((IAi I) => I.Pack.RoutineAvailability.IsFull)
             });
+            ListCapacity();
         }
     }
 }

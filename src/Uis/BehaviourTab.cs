@@ -98,6 +98,7 @@ namespace SeltaVel.Ai.Uis
 			subjectiveButton.FadeOut = M.m<IAi>((IAi I) => I.Pack.RoutineAvailability.IsFull);
 			// This code identifies the add button for tooltips and help.
 			subjectiveButton.ToolTipCode = "add behaviour";
+			base.ListCapacity();
 		}
 
 		public static ILocFile _locFile;

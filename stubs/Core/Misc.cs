@@ -54,7 +54,7 @@ namespace SeltaVel.Core.HandyFlags
 
 namespace SeltaVel.Core.Enumerations
 {
-	/// <summary>DoNotAvoid, Everyone and FriendlyOnly are the names the settings window uses for None, AvoidAllObjects and AvoidEnemy.</summary>
+	/// <summary>DoNotAvoid and Everyone are the names the settings window uses for None and AvoidAllObjects; FriendlyOnly (avoid only friendlies) is not AvoidEnemy.</summary>
 	public enum CollisionAvoidType
 	{
 		None = 0,
@@ -62,7 +62,7 @@ namespace SeltaVel.Core.Enumerations
 		AvoidAllObjects = 1,
 		Everyone = 1,
 		AvoidEnemy = 2,
-		FriendlyOnly = 2
+		FriendlyOnly = 3
 	}
 
 	public enum ObservationState

@@ -212,16 +212,43 @@ namespace SeltaVel.Ui.Consoles
 		public void SelectTab(ConsoleUiScreen tab)
 		{
 			Screen = tab;
-			tab.TriggerRebuild();
+			tab.EnsureBuilt();
 			tab.OnSelectTab?.Invoke();
 		}
 
 		public void SetSizeAndPosition(ScaledRectangle rectangle) => Rectangle = rectangle;
 
+		/// <summary>The window's close button, its tabs' names (pressing one selects it), then the current tab's controls.</summary>
 		public IEnumerable<Interpretter> Controls()
 		{
 			Screen?.EnsureBuilt();
-			return Screen == null ? Enumerable.Empty<Interpretter>() : Screen.Controls();
+			IEnumerable<Interpretter> tabs = AllScreens.Count > 1 ? AllScreens.Select(s => new Tab(this, s)) : Enumerable.Empty<Interpretter>();
+			return new Interpretter[] { new Close(this) }.Concat(tabs).Concat(Screen == null ? Enumerable.Empty<Interpretter>() : Screen.Controls());
+		}
+
+		private class Tab : Interpretter
+		{
+			private readonly ConsoleWindow _window;
+			private readonly ConsoleUiScreen _tab;
+
+			public Tab(ConsoleWindow window, ConsoleUiScreen tab)
+			{
+				_window = window;
+				_tab = tab;
+			}
+
+			public override string Label => Clean(_tab.Name?.Text);
+			public override bool Press() { _window.SelectTab(_tab); return true; }
+		}
+
+		private class Close : Interpretter
+		{
+			private readonly ConsoleWindow _window;
+
+			public Close(ConsoleWindow window) => _window = window;
+
+			public override string Label => "close " + _window.Title;
+			public override bool Press() { _window.CloseWindow(); return true; }
 		}
 
 		public string Dump()

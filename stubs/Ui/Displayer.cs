@@ -38,6 +38,34 @@ namespace SeltaVel.Ui.Displayer
 
 		/// <summary>The controls of every open window, the most recently opened window first.</summary>
 		public IEnumerable<Interpretter> Controls() => Active.AsEnumerable().Reverse().ToList().SelectMany(a => a.Controls().ToList());
+
+		/// <summary>
+		/// The control a user means by a label or tool tip code (a tab by its name, a window's close button by "close " and its title):
+		/// the first whose label equals it, else starts with it, else contains it, ignoring case; "label#2" takes the second.
+		/// </summary>
+		public Interpretter Find(string label)
+		{
+			int hash = label.LastIndexOf('#');
+			int nth = 1;
+			if (hash > 0 && int.TryParse(label.Substring(hash + 1), out nth))
+			{
+				label = label.Substring(0, hash);
+			}
+			else
+			{
+				nth = 1;
+			}
+			List<Interpretter> all = Controls().ToList();
+			foreach (Func<string, bool> test in new Func<string, bool>[] { l => l.Equals(label, StringComparison.OrdinalIgnoreCase), l => l.StartsWith(label, StringComparison.OrdinalIgnoreCase), l => l.IndexOf(label, StringComparison.OrdinalIgnoreCase) >= 0 })
+			{
+				List<Interpretter> found = all.Where(i => test(i.Label) || (i.ToolTipCode != null && test(i.ToolTipCode))).ToList();
+				if (found.Count >= nth)
+				{
+					return found[nth - 1];
+				}
+			}
+			return null;
+		}
 	}
 }
 

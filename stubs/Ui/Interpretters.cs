@@ -160,7 +160,7 @@ namespace SeltaVel.Ui.Consoles.Interpretters.Simple
 		public override string Label => Clean(_text.Get());
 	}
 
-	/// <summary>A drop-down list: the selected item is shown; Set picks an item by its name.</summary>
+	/// <summary>A drop-down list: the selected item is shown; Set picks an item by its name (or the start of it) or its value.</summary>
 	public class DropDown<TFocus, TItem> : Interpretter
 	{
 		private readonly TFocus _focus;
@@ -182,7 +182,8 @@ namespace SeltaVel.Ui.Consoles.Interpretters.Simple
 
 		public override bool Set(string value)
 		{
-			DropDownMenuAltItem<TItem> item = _menu.Items.FirstOrDefault(i => string.Equals(Clean(i.Name), value, StringComparison.OrdinalIgnoreCase) || string.Equals(i.ObjectForAction?.ToString(), value, StringComparison.OrdinalIgnoreCase));
+			DropDownMenuAltItem<TItem> item = _menu.Items.FirstOrDefault(i => string.Equals(Clean(i.Name), value, StringComparison.OrdinalIgnoreCase) || string.Equals(i.ObjectForAction?.ToString(), value, StringComparison.OrdinalIgnoreCase))
+				?? _menu.Items.FirstOrDefault(i => Clean(i.Name).StartsWith(value, StringComparison.OrdinalIgnoreCase));
 			if (item == null)
 			{
 				return false;

@@ -297,11 +297,11 @@ namespace SeltaVel.Ai.Modules.Adjustment
             //this bit is to manage not riding over enemies
             if (this.CollisionAvoidSettings.Us != CollisionAvoidType.None && this.CollisionWarning != null)
             {
-                // With AvoidEnemy, only hostile teams move the altitude; any other non-None
-                // setting obeys every warning.
-                if (this.CollisionAvoidSettings.Us == CollisionAvoidType.AvoidEnemy)
+                // With FriendlyOnly, only our own and friendly teams move the altitude; any other
+                // non-None setting obeys every warning.
+                if (this.CollisionAvoidSettings.Us == CollisionAvoidType.FriendlyOnly)
                 {
-                    if (this.PlatformInterface.GetTeamRelationship(this.CollisionWarning.OtherObjectTeam) == TeamRelationship.Hostile)
+                    if (this.PlatformInterface.GetTeamRelationship(this.CollisionWarning.OtherObjectTeam) != TeamRelationship.Hostile)
                     {
                         pointY = this.CollisionWarning.AltitudeToMoveTo;
                     }

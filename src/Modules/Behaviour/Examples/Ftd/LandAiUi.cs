@@ -25,7 +25,7 @@ namespace SeltaVel.Ai.Modules.Behaviour.Examples.Ftd
 		/// </summary>
 		protected override ConsoleWindow BuildInterface(string suggestedName = "")
 		{
-			var consoleWindow = base.BuildInterface(LandAiUi._locFile.Get("WindowTitle", "Naval AI editor", true));
+			var consoleWindow = base.BuildInterface(LandAiUi._locFile.Get("WindowTitle", "Land AI editor", true));
 			consoleWindow.DisplayTextPrompt = false;
 			consoleWindow.Screen.CreateHeader(LandAiUi._locFile.Get("Header_BroadsideSettings", "Broadside settings", true), (IToolTip)new ToolTip(LandAiUi._locFile.Get("Header_BroadsideSettings_Tip", "Configure the broadside / charge behaviour of the AI", true), 200f), InsertPosition.EndOfCurrentSegment, false);
 			// Table segments are 2 by 4 here. SqueezeTable is turned off on each one so the bars
@@ -86,7 +86,7 @@ namespace SeltaVel.Ai.Modules.Behaviour.Examples.Ftd
 				I.BroadsideBracket.Lower.ToString(),
 				I.NominalBroadsideAngle,
 				I.BroadsideBracket.Upper
-			}) + (((float)I.MinimumBroadsideDistanceToMaintain > 0f) ? LandAiUi._locFile.Format("String_NotAllow", "When broadsiding do not allow them closer than {0} metres, disengaging and retreating when neccessary.", new object[]
+			}) + (((float)I.MinimumBroadsideDistanceToMaintain > 0f) ? LandAiUi._locFile.Format("String_NotAllow", " When broadsiding do not allow them closer than {0} metres, disengaging and retreating when neccessary.", new object[]
 			{
 				I.MinimumBroadsideDistanceToMaintain.ToString()
 			}) : "") + LandAiUi._locFile.Format("String_WillApproach", " Will approach to within {0} metres of a friendly player when no enemies are present.", new object[]
