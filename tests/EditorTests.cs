@@ -17,6 +17,11 @@ namespace SeltaVel.Tests
 	{
 		private readonly Harness _h = new Harness(VehicleKind.Air, new Vector3(0f, 50f, 0f));
 
+		public EditorTests()
+		{
+			_h.Ai.Pack.RoutineAvailability.Available = 4;
+		}
+
 		private IAiBase Add(string name)
 		{
 			var c = PluginLoader.Instance.Classes;
