@@ -149,8 +149,8 @@ namespace SeltaVel.Tests
 		[InlineData(50f, 400f, 50f, -1, CollisionAvoidType.AvoidAllObjects, 70f, 95f)]
 		[InlineData(-50f, 400f, 50f, -1, CollisionAvoidType.AvoidAllObjects, 60f, 65f)]
 		[InlineData(0f, 400f, 100f, -1, CollisionAvoidType.AvoidAllObjects, 70f, 100f)]
-		[InlineData(0f, 400f, 50f, (int)TeamRelationship.Hostile, CollisionAvoidType.AvoidEnemy, 120f, 150f)]
-		[InlineData(0f, 400f, 50f, (int)TeamRelationship.Friendly, CollisionAvoidType.AvoidEnemy, 120f, 120f)]
+		[InlineData(0f, 400f, 50f, (int)TeamRelationship.Hostile, CollisionAvoidType.FriendlyOnly, 120f, 120f)]
+		[InlineData(0f, 400f, 50f, (int)TeamRelationship.Friendly, CollisionAvoidType.FriendlyOnly, 120f, 150f)]
 		[InlineData(0f, 400f, 50f, (int)TeamRelationship.Friendly, CollisionAvoidType.AvoidAllObjects, 120f, 150f)]
 		[InlineData(0f, 400f, 50f, (int)TeamRelationship.Hostile, CollisionAvoidType.None, 120f, 120f)]
 		public void AboveClampsTheHeight(float velocityZ, float maximum, float waterClearance, int warningFrom, CollisionAvoidType avoid, float pointY, float expectedY)

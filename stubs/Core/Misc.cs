@@ -54,14 +54,13 @@ namespace SeltaVel.Core.HandyFlags
 
 namespace SeltaVel.Core.Enumerations
 {
-	/// <summary>DoNotAvoid, Everyone and FriendlyOnly are the names the settings window uses for None, AvoidAllObjects and AvoidEnemy.</summary>
+	/// <summary>DoNotAvoid and Everyone are the names the settings window uses for None and AvoidAllObjects; FriendlyOnly avoids only friendly vehicles.</summary>
 	public enum CollisionAvoidType
 	{
 		None = 0,
 		DoNotAvoid = 0,
 		AvoidAllObjects = 1,
 		Everyone = 1,
-		AvoidEnemy = 2,
 		FriendlyOnly = 2
 	}
 
