@@ -28,7 +28,7 @@ public static class Program
 		CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
 		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		List<string> words = args.Where(a => !a.Contains('=')).ToList();
-		Dictionary<string, string> options = args.Where(a => a.Contains('=')).Select(a => a.Split('=', 2)).ToDictionary(a => a[0].ToLowerInvariant(), a => a[1]);
+		Dictionary<string, string> options = args.Where(a => a.Contains('=')).Select(a => a.Split('=', 2)).GroupBy(a => a[0].ToLowerInvariant()).ToDictionary(g => g.Key, g => g.Last()[1]);
 		if (words.Count == 0)
 		{
 			Console.WriteLine("verbs: list | patrol <manoeuvre> [steps] | fleet <manoeuvre> [steps] | fight <behaviour> <manoeuvre> [steps] | extra <additional> [steps] | modes <behaviour> <manoeuvre> | save <file> <routine>... | load <file> | ui [control | control=value]...   options: adjust=Unset|Above|OnWater|OnLand paths=on");
@@ -339,6 +339,8 @@ public static class Program
 	private static int Ui(List<string> actions)
 	{
 		var (_, _, ai) = Build(VehicleKind.Ship, new Dictionary<string, string>());
+		// The vehicle's four AI cards give four routine slots.
+		ai.Pack.RoutineAvailability.Available = 4;
 		ai.UiOnly.AddBehaviour(Find(PluginLoader.Instance.Classes.AiBehaviours, "Naval"));
 		ai.UiOnly.AddManoeuvre(Find(PluginLoader.Instance.Classes.AiManoeuvres, "Ship or tank"));
 		ai.UiOnly.AddAdditional(Find(PluginLoader.Instance.Classes.AiAdditionals, "Sailing"));
