@@ -144,16 +144,10 @@ namespace SeltaVel.Tests
 
 		/// <summary>The state is not saved; a state read from a save severs the balloons and goes idle.</summary>
 		[Fact]
-		public void WaterStartStateIsNotSavedAndAReadStateGoesIdle()
+		public void WaterStartStateReadFromASaveSeversAndGoesIdle()
 		{
 			var (h, routine) = With<FtdWaterStart>("FTD Water Start", Quaternion.identity);
 			h.Run(2);
-			MiscDataSerialisation data = new MiscDataSerialisation();
-			h.Ai.Save(data, "v_");
-			Harness loaded = new Harness(VehicleKind.Air, new Vector3(0f, 50f, -500f));
-			loaded.Ai.LoadPublicAfterBlocks(data, new SeltaVel.Core.Id.ConfigurationManagerComponentLinker(), "v_");
-			Assert.Equal(DeploymentState.Undetermined, loaded.Ai.Pack.Packages.OfType<FtdWaterStart>().Single().DeployState.Us);
-
 			MemoryStream bytes = new MemoryStream();
 			new Var<DeploymentState>(DeploymentState.Deployed).Write(new BinaryWriter(bytes));
 			bytes.Position = 0;

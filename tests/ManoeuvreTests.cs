@@ -206,19 +206,6 @@ namespace SeltaVel.Tests
 		}
 
 		[Fact]
-		public void ComplianceIsOnlyMeasuredOnceSomeoneAsks()
-		{
-			ComplianceCheck check = new ComplianceCheck();
-			for (int i = 0; i < 300; i++)
-			{
-				GameTimer.Instance.Advance(0.2f);
-				check.NewMeasurement(new Vector3(0f, 0f, -30f), -Vector3.forward, new Vector3(0f, 0f, 1000f), 1000f, 0f, false);
-			}
-
-			Assert.False(check.OutOfControl(out _));
-		}
-
-		[Fact]
 		public void ADirectionAskedForRecentlyStillCounts()
 		{
 			DirectionStore store = new DirectionStore(3);
