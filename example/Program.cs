@@ -197,17 +197,23 @@ public static class Program
 		return 0;
 	}
 
-	private static int Fight(string behaviourName, string manoeuvreName, int steps, Dictionary<string, string> options)
+	/// <summary>An AI with the named manoeuvre and behaviour, on a vehicle of the kind the manoeuvre suits, with its waypoints.</summary>
+	private static (World world, Vehicle vehicle, AiMaster ai, ManoeuvreAbstract manoeuvre, IAiBase behaviour) Armed(string behaviourName, string manoeuvreName, Dictionary<string, string> options)
 	{
-		AiBehaviour behaviour = Find(PluginLoader.Instance.Classes.AiBehaviours, behaviourName);
 		AiManoeuvre manoeuvre = Find(PluginLoader.Instance.Classes.AiManoeuvres, manoeuvreName);
 		VehicleKind kind = KindFor(manoeuvre.Name, options);
 		var (world, vehicle, ai) = Build(kind, options);
 		ManoeuvreAbstract steering = (ManoeuvreAbstract)ai.UiOnly.AddManoeuvre(manoeuvre);
-		ai.UiOnly.AddBehaviour(behaviour);
+		IAiBase behaviour = ai.UiOnly.AddBehaviour(Find(PluginLoader.Instance.Classes.AiBehaviours, behaviourName));
 		vehicle.Waypoints.Points.AddRange(WaypointsFor(kind, world));
+		return (world, vehicle, ai, steering, behaviour);
+	}
+
+	private static int Fight(string behaviourName, string manoeuvreName, int steps, Dictionary<string, string> options)
+	{
+		var (world, vehicle, ai, steering, _) = Armed(behaviourName, manoeuvreName, options);
 		ai.SetAutomatic();
-		Console.WriteLine($"fight with {behaviour.Name} and {manoeuvre.Name} ({kind} vehicle); target at {vehicle.Target.Position} moving {vehicle.Target.Velocity}");
+		Console.WriteLine($"fight with {behaviourName} and {manoeuvreName} ({vehicle.Kind} vehicle); target at {vehicle.Target.Position} moving {vehicle.Target.Velocity}");
 		Run(ai, vehicle, world, steps, () => $"  target {vehicle.Target.Position} range {Vector3.Distance(vehicle.Position, vehicle.Target.Position):0}m  goal {steering.LastSteerPoint?.GamePos} facing {steering.LastSteerPoint?.RotationToEndOn.eulerAngles.y:0}{(steering.LastSteerPoint?.Reverse == true ? " reverse" : "")}");
 		return 0;
 	}
@@ -241,14 +247,8 @@ public static class Program
 
 	private static int Modes(string behaviourName, string manoeuvreName, Dictionary<string, string> options)
 	{
-		AiBehaviour behaviour = Find(PluginLoader.Instance.Classes.AiBehaviours, behaviourName);
-		AiManoeuvre manoeuvre = Find(PluginLoader.Instance.Classes.AiManoeuvres, manoeuvreName);
-		VehicleKind kind = KindFor(manoeuvre.Name, options);
-		var (world, vehicle, ai) = Build(kind, options);
-		ai.UiOnly.AddManoeuvre(manoeuvre);
-		IAiBase added = ai.UiOnly.AddBehaviour(behaviour);
+		var (_, vehicle, ai, _, added) = Armed(behaviourName, manoeuvreName, options);
 		ai.UiOnly.AddAdditional(Find(PluginLoader.Instance.Classes.AiAdditionals, "Thruster balancing"));
-		vehicle.Waypoints.Points.AddRange(WaypointsFor(kind, world));
 		var modes = new (string name, Action set)[]
 		{
 			("SetAutomatic", ai.SetAutomatic),

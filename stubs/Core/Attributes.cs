@@ -6,7 +6,6 @@ namespace SeltaVel.Core.Widgets
 {
 	public enum SaveModifier
 	{
-		None,
 		DontAutoSave,
 		EmbeddedInStructures,
 		SaveOnly
@@ -23,12 +22,10 @@ namespace SeltaVel.Core.Widgets
 		{
 			Id = id;
 			Name = name;
-			Description = description;
 		}
 
 		public uint Id { get; }
 		public string Name { get; }
-		public string Description { get; }
 	}
 
 	[AttributeUsage(AttributeTargets.Property | AttributeTargets.Field, AllowMultiple = true)]
@@ -86,30 +83,24 @@ namespace SeltaVel.Localisation.Widgets
 	public class LocalSliderScrapedAttribute : Attribute
 	{
 		public LocalSliderScrapedAttribute(uint id, string key, string text, string description, float min, float max, float step)
-			: this(id, key, text, description, min, max, step, float.NaN)
+			: this(id, key, text, description, min, max, step, 0f)
 		{
 		}
 
 		public LocalSliderScrapedAttribute(uint id, string key, string text, string description, float min, float max, float step, float defaultValue)
 		{
 			Id = id;
-			Key = key;
 			Text = text;
-			Description = description;
 			Min = min;
 			Max = max;
 			Step = step;
-			DefaultValue = defaultValue;
 		}
 
 		public uint Id { get; }
-		public string Key { get; }
 		public string Text { get; }
-		public string Description { get; }
 		public float Min { get; }
 		public float Max { get; }
 		public float Step { get; }
-		public float DefaultValue { get; }
 	}
 
 	/// <summary>Names a saved variable: its id and text.</summary>
@@ -119,14 +110,10 @@ namespace SeltaVel.Localisation.Widgets
 		public LocalVariableScrapedAttribute(uint id, string key, string text, string description, params object[] args)
 		{
 			Id = id;
-			Key = key;
 			Text = text;
-			Description = description;
 		}
 
 		public uint Id { get; }
-		public string Key { get; }
 		public string Text { get; }
-		public string Description { get; }
 	}
 }

@@ -62,8 +62,6 @@ namespace SeltaVel.Core.Serialisation.Parameters.Prototypes
 			set => Set(value, ChangeFunctionCallType.ChangedByCode);
 		}
 
-		public T Default => _default;
-
 		protected virtual T Limit(T value) => value;
 
 		protected void Set(T value, ChangeFunctionCallType reason)
@@ -605,8 +603,6 @@ namespace SeltaVel.Core.JsonPlus
 	public class MiscDataSerialisation
 	{
 		private readonly SortedDictionary<string, byte[]> _entries = new SortedDictionary<string, byte[]>();
-
-		public IEnumerable<string> Keys => _entries.Keys;
 
 		public bool GetByteSaver(string key, out SuperSaverBytesWithId saver)
 		{

@@ -111,29 +111,25 @@ namespace SeltaVel.Pathfinding.Requests
 	{
 		public TerrainPathfindRequest(object owner)
 		{
-			Owner = owner;
 		}
 
-		public object Owner { get; }
 		public int StepSize { get; set; } = 1;
 		public int NavSolutionPlacementWidth { get; set; }
 		public NodeManager<TerrainNodeExternal, TerrainPathfindRequest> NodeManager { get; } = new NodeManager<TerrainNodeExternal, TerrainPathfindRequest>();
-		public NavAgent Agent { get; private set; }
 		public UniversalFrame Frame { get; private set; }
 		public Vector3 Start { get; private set; }
 		public List<(Vector3 point, float weight)> Bs { get; } = new List<(Vector3, float)>();
-		public float Speed { get; private set; }
 		public float DepthRequired { get; private set; }
 		public float LandRequired { get; private set; }
 		public float MaximumHeightOnLand { get; private set; }
 		public Vector3 Forward { get; private set; }
-		public bool AllowUpwind { get; private set; }
 		public float TurningCircle { get; private set; }
-		public CollisionAvoidType CollisionAvoid { get; private set; }
 		public bool AllowReverse { get; private set; }
 		public bool InReverse { get; private set; }
 
-		public void SetAgent(NavAgent agent) => Agent = agent;
+		public void SetAgent(NavAgent agent)
+		{
+		}
 
 		public ICoordSetter CreateCoordSet(UniversalFrame frame, Vector3 start)
 		{
@@ -144,14 +140,11 @@ namespace SeltaVel.Pathfinding.Requests
 
 		public void SetKeyParameters(float speed, float depthRequired, float landRequired, float maximumHeightOnLand, Vector3 forward, bool allowUpwind, float turningCircle, CollisionAvoidType collisionAvoid)
 		{
-			Speed = speed;
 			DepthRequired = depthRequired;
 			LandRequired = landRequired;
 			MaximumHeightOnLand = maximumHeightOnLand;
 			Forward = forward;
-			AllowUpwind = allowUpwind;
 			TurningCircle = turningCircle;
-			CollisionAvoid = collisionAvoid;
 		}
 
 		public void SetReversingParameters(bool allowReverse, bool inReverse)
@@ -197,8 +190,6 @@ namespace SeltaVel.Pathfinding
 
 		public float WaterLevel { get; set; } = 0f;
 
-		public int RequestsPlanned { get; private set; }
-
 		public void AddRequest(TerrainPathfindRequest request)
 		{
 			List<TerrainNodeExternal> nodes = Plan(request);
@@ -208,7 +199,6 @@ namespace SeltaVel.Pathfinding
 				request.NodeManager.NodeList.AddRange(nodes);
 				request.NodeManager.SolutionFoundTime.Now();
 			}
-			RequestsPlanned++;
 		}
 
 		/// <summary>True where the request allows the vehicle to be.</summary>

@@ -51,27 +51,24 @@ namespace SeltaVel.Profiling.ProfileTypes
 	{
 		public Grouping(IProfileCollection collection, string name)
 		{
-			Name = name;
 		}
-
-		public string Name { get; }
 	}
 
-	/// <summary>Adds up the game time between each Start and Finish.</summary>
+	/// <summary>A timing entry; with the profiler off it records nothing.</summary>
 	public class BasicProfileInDefault : IProfile
 	{
-		private float _started;
-
 		public BasicProfileInDefault(IProfileCollection collection, Grouping parent, string name)
 		{
-			Name = name;
 		}
 
-		public string Name { get; }
-		public float Total { get; private set; }
+		public float Start() => 0f;
 
-		public float Start() => _started = (float)Environment.TickCount64 / 1000f;
-		public void Finish(float startTime) => Total += (float)Environment.TickCount64 / 1000f - startTime;
-		public void Finish() => Finish(_started);
+		public void Finish(float startTime)
+		{
+		}
+
+		public void Finish()
+		{
+		}
 	}
 }

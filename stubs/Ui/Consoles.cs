@@ -44,36 +44,21 @@ namespace SeltaVel.Ui.Consoles
 	{
 		public PixelSizing(float size, Dimension dimension)
 		{
-			Size = size;
 		}
-
-		public float Size { get; }
 	}
 
 	public class ScaledSizing
 	{
 		public ScaledSizing(float size, Dimension dimension)
 		{
-			Size = size;
 		}
-
-		public float Size { get; }
 	}
 
 	public class ScaledRectangle
 	{
 		public ScaledRectangle(float x, float y, float width, float height)
 		{
-			X = x;
-			Y = y;
-			Width = width;
-			Height = height;
 		}
-
-		public float X { get; }
-		public float Y { get; }
-		public float Width { get; }
-		public float Height { get; }
 	}
 
 	public static class WindowSizing
@@ -92,11 +77,9 @@ namespace SeltaVel.Ui.Consoles
 		public Content(string text, IToolTip tip, string code)
 		{
 			Text = text;
-			Tip = tip;
 		}
 
 		public string Text { get; }
-		public IToolTip Tip { get; }
 	}
 
 	public interface IConsoleWindowToGoverningUi
@@ -184,7 +167,6 @@ namespace SeltaVel.Ui.Consoles
 		public ScaledSizing MinimumWindowWidth { get; set; }
 		public ScaledSizing MinimumWindowHeight { get; set; }
 		public BackgroundType BackgroundType { get; set; }
-		public ScaledRectangle Rectangle { get; private set; }
 
 		private ConsoleUiScreen _screen;
 
@@ -216,7 +198,9 @@ namespace SeltaVel.Ui.Consoles
 			tab.OnSelectTab?.Invoke();
 		}
 
-		public void SetSizeAndPosition(ScaledRectangle rectangle) => Rectangle = rectangle;
+		public void SetSizeAndPosition(ScaledRectangle rectangle)
+		{
+		}
 
 		/// <summary>The window's close button, its tabs' names (pressing one selects it), then the current tab's controls.</summary>
 		public IEnumerable<Interpretter> Controls()

@@ -29,9 +29,9 @@ namespace SeltaVel.Ui.Displayer
 
 		public List<SeltaVel.Ui.Displayer.Types.GuiAbstractBase> Active { get; } = new List<SeltaVel.Ui.Displayer.Types.GuiAbstractBase>();
 
-		public int Arrangements { get; private set; }
-
-		public void EvenOutUisAcrossTheScreen() => Arrangements++;
+		public void EvenOutUisAcrossTheScreen()
+		{
+		}
 
 		/// <summary>Every open window as text.</summary>
 		public string Dump() => string.Join("\n\n", Active.Select(a => a.Dump()));
