@@ -31,7 +31,7 @@ public static class Program
 		Dictionary<string, string> options = args.Where(a => a.Contains('=')).Select(a => a.Split('=', 2)).GroupBy(a => a[0].ToLowerInvariant()).ToDictionary(g => g.Key, g => g.Last()[1]);
 		if (words.Count == 0)
 		{
-			Console.WriteLine("verbs: list | patrol <manoeuvre> [steps] | fleet <manoeuvre> [steps] | fight <behaviour> <manoeuvre> [steps] | extra <additional> [steps] | modes <behaviour> <manoeuvre> | save <file> <routine>... | load <file> | ui [control | control=value]...   options: adjust=Unset|Above|OnWater|OnLand paths=on");
+			Console.WriteLine("verbs: list | patrol <manoeuvre> [steps] | fleet <manoeuvre> [steps] | fight <behaviour> <manoeuvre> [steps] | extra <additional> [steps] | modes <behaviour> <manoeuvre> | save <file> <routine>... | load <file> | ui [control | control=value]...   options: adjust=Unset|Above|OnWater|OnLand paths=on turnrate=<degrees per second> message=<MessageType>:<value>");
 			return 1;
 		}
 		switch (words[0].ToLowerInvariant())
@@ -83,6 +83,10 @@ public static class Program
 		World world = new World().Install();
 		Vector3 start = kind == VehicleKind.Air ? new Vector3(0f, 50f, -600f) : kind == VehicleKind.Ship ? new Vector3(0f, 0f, 200f) : new Vector3(0f, 0f, 520f);
 		Vehicle vehicle = new Vehicle(world, kind, start);
+		if (options.TryGetValue("turnrate", out string turnRate))
+		{
+			vehicle.TurnRate = float.Parse(turnRate);
+		}
 		if (kind == VehicleKind.Land)
 		{
 			vehicle.Position = new Vector3(start.x, world.TerrainHeight(start), start.z);
@@ -90,6 +94,8 @@ public static class Program
 		Target target = new Target(vehicle.Position + (kind == VehicleKind.Land ? new Vector3(150f, 0f, 100f) : new Vector3(300f, kind == VehicleKind.Air ? 50f : 0f, 500f)), new Vector3(-5f, 0f, 0f)) { Observer = vehicle };
 		vehicle.Target = target;
 		AiMaster ai = new AiMaster(vehicle, target, new NavAgent("vehicle"));
+		// The game asks whether the vehicle has lost control; the first question turns measuring on.
+		ai.Common.Compliance.OutOfControl(out _);
 		if (options.TryGetValue("adjust", out string adjust))
 		{
 			ai.Adjustments.AltReferenceType.Us = (AltRefType)Enum.Parse(typeof(AltRefType), adjust, true);
@@ -144,7 +150,7 @@ public static class Program
 
 	private static void Report(int step, AiMaster ai, Vehicle vehicle, string extra = "")
 	{
-		Console.WriteLine($"step {step,4}  pos {vehicle.Position}  heading {vehicle.Rotation.eulerAngles.y:0}  speed {vehicle.Velocity.magnitude:0.0}{extra}");
+		Console.WriteLine($"step {step,4}  pos {vehicle.Position}  heading {vehicle.Rotation.eulerAngles.y:0}  speed {vehicle.Velocity.magnitude:0.0}{extra}{(ai.Common.Compliance.OutOfControl(out float lost) ? $"  out of control for {lost:0}s" : "")}");
 		Console.WriteLine($"           requests: {vehicle.DescribeRequests()}");
 		string messages = Messages(ai);
 		if (messages.Length > 0)
@@ -153,13 +159,19 @@ public static class Program
 		}
 	}
 
-	private static void Run(AiMaster ai, Vehicle vehicle, World world, int steps, Func<string> extra = null)
+	private static void Run(AiMaster ai, Vehicle vehicle, World world, int steps, Dictionary<string, string> options, Func<string> extra = null)
 	{
 		int every = Math.Max(1, steps / 15);
 		float lowest = float.MaxValue, highest = float.MinValue;
 		for (int i = 1; i <= steps; i++)
 		{
 			Step(ai, vehicle);
+			// After the first step, whose default adjustments would overwrite the altitude limits.
+			if (i == 1 && options.TryGetValue("message", out string message))
+			{
+				string[] parts = message.Split(':');
+				ai.Pack.ExternalMessage((MessageType)Enum.Parse(typeof(MessageType), parts[0], true), float.Parse(parts[1]));
+			}
 			lowest = Math.Min(lowest, world.TerrainHeight(vehicle.Position));
 			highest = Math.Max(highest, world.TerrainHeight(vehicle.Position));
 			if (i % every == 0 || i == steps)
@@ -193,7 +205,7 @@ public static class Program
 			ai.SetPatrol();
 		}
 		Console.WriteLine($"{(fleet ? "fleet move" : "patrol")} with {definition.Name} ({kind} vehicle, adjustment {ai.Adjustments.AltReferenceType.Us}); waypoints {string.Join(" ", vehicle.Waypoints.Points)}");
-		Run(ai, vehicle, world, steps, () => $"  waypoint {vehicle.Waypoints.Current + 1} at {Vector3.Distance(vehicle.Position, vehicle.Waypoints.Points[vehicle.Waypoints.Current]):0}m");
+		Run(ai, vehicle, world, steps, options, () => $"  waypoint {vehicle.Waypoints.Current + 1} at {Vector3.Distance(vehicle.Position, vehicle.Waypoints.Points[vehicle.Waypoints.Current]):0}m");
 		return 0;
 	}
 
@@ -214,7 +226,7 @@ public static class Program
 		var (world, vehicle, ai, steering, _) = Armed(behaviourName, manoeuvreName, options);
 		ai.SetAutomatic();
 		Console.WriteLine($"fight with {behaviourName} and {manoeuvreName} ({vehicle.Kind} vehicle); target at {vehicle.Target.Position} moving {vehicle.Target.Velocity}");
-		Run(ai, vehicle, world, steps, () => $"  target {vehicle.Target.Position} range {Vector3.Distance(vehicle.Position, vehicle.Target.Position):0}m  goal {steering.LastSteerPoint?.GamePos} facing {steering.LastSteerPoint?.RotationToEndOn.eulerAngles.y:0}{(steering.LastSteerPoint?.Reverse == true ? " reverse" : "")}");
+		Run(ai, vehicle, world, steps, options, () => $"  target {vehicle.Target.Position} range {Vector3.Distance(vehicle.Position, vehicle.Target.Position):0}m  goal {steering.LastSteerPoint?.GamePos} facing {steering.LastSteerPoint?.RotationToEndOn.eulerAngles.y:0}{(steering.LastSteerPoint?.Reverse == true ? " reverse" : "")}");
 		return 0;
 	}
 
