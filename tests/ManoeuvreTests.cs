@@ -83,6 +83,17 @@ namespace SeltaVel.Tests
 			Assert.True(h.Vehicle.GetRequest(upwards) > 0f, h.Vehicle.DescribeRequests());
 		}
 
+		/// <summary>Rolled past 60° either way, the plane steers its pitch with yaw.</summary>
+		[Theory]
+		[InlineData(70f)]
+		[InlineData(-70f)]
+		public void PlaneRolledPast60SteersPitchWithYaw(float roll)
+		{
+			Harness h = Follow("Plane", VehicleKind.Air, new Vector3(0f, 200f, 400f), 1, roll);
+
+			Assert.Contains("Steady the nose during turn", h.Ai.Pack.Packages[0].Messenger.ToString());
+		}
+
 		[Fact]
 		public void EmptyAsksNothing()
 		{
@@ -123,6 +134,9 @@ namespace SeltaVel.Tests
 			Assert.Equal("YawRight", Asked(Quaternion.identity, (c, p) => c.CancelYawToTarget(new Angle(30f, AngleUnit.Degrees))));
 			Assert.Equal("RollRight", Asked(Quaternion.Euler(0f, 0f, 10f), (c, p) => c.RollPlatformToThisPlatformRollAngle(Angle.Zero, p, 0f)));
 			Assert.Equal("PitchUp", Asked(Quaternion.Euler(10f, 0f, 0f), (c, p) => c.PitchPlatformToThisPitchAngle(Angle.Zero, p, 0f)));
+			// Across ±180° the short way round: 170° to -170° is 20° on.
+			Assert.Equal("RollLeft", Asked(Quaternion.Euler(0f, 0f, 170f), (c, p) => c.RollPlatformToThisPlatformRollAngle(new Angle(170f, AngleUnit.Degrees), p, 0f)));
+			Assert.Equal("PitchDown", Asked(Quaternion.Euler(80f, 0f, 0f), (c, p) => c.PitchPlatformToThisPitchAngle(new Angle(-170f, AngleUnit.Degrees), p, 0f)));
 			Assert.Equal("PitchUp", Asked(Quaternion.identity, (c, p) => c.ChangePitchToHitTarget(p, -10f)));
 			Assert.Equal("HoverUp", Asked(Quaternion.identity, (c, p) => c.HoverToAltitude(p, 100f)));
 			Assert.Equal("", Asked(Quaternion.Euler(80f, 0f, 0f), (c, p) => c.HoverToAltitude(p, 100f)));

@@ -96,7 +96,7 @@ namespace SeltaVel.Ai.Common
 
 
             var degrees = Angles.FixRot180To180(currentAngle);
-            Angles.PrepareAnglesForPid(ref desiredAngle, p.PlatformRollAngle);
+            Angles.PrepareAnglesForPid(ref desiredAngle, degrees);
             var value = RollControl.NewMeasurement(degrees, desiredAngle, time);
 
             // A positive output asks for RollRight and a negative one for RollLeft, both with the
@@ -114,7 +114,7 @@ namespace SeltaVel.Ai.Common
 
             var desiredAngle = p.PlatformPitchAngle;
 
-            Angles.PrepareAnglesForPid(ref desiredAngle, p.PlatformPitchAngle);
+            Angles.PrepareAnglesForPid(ref desiredAngle, degrees);
             var value = PitchControl.NewMeasurement(degrees, desiredAngle, time);
 
             // For this method a negative output maps to PitchUp. In ChangePitchToHitTarget a

@@ -132,7 +132,7 @@ namespace SeltaVel.Ai.Modules.Manoeuvre
                 // gives a direction two thirds towards the slide. At zero velocity the normalized
                 // term is zero and this falls back to the nose.
                 OurForwardOrVelocity = (r * ourVelocity.normalized + p * OurForward) / (r + p);
-                OurForwardOrVelocity.Normalize();
+                OurForwardOrVelocity = OurForwardOrVelocity.normalized;
             }
             else
             {

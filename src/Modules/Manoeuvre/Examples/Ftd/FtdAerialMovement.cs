@@ -228,7 +228,7 @@ namespace SeltaVel.Ai.Modules.Manoeuvre.Examples.Ftd
 			}
 			// In a steep bank, or past 60 degrees roll either way, pitch is steered by yaw instead
 			// of the pitch controller.
-			if ((Mathf.Abs(point.PlatformRollAngle) >= (float)this.RollToExtremeAngle * 0.4f && rollingToTurn) || point.PlatformRollAngle > 60f)
+			if ((Mathf.Abs(point.PlatformRollAngle) >= (float)this.RollToExtremeAngle * 0.4f && rollingToTurn) || Mathf.Abs(point.PlatformRollAngle) > 60f)
 			{
 				this.Messenger.Write(FtdAerialMovement._locFile.Get("Display_Steady", "Steady the nose during turn"));
 				this.YawToAffectPitchDuringTurn(point, elev);
