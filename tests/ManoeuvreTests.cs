@@ -145,7 +145,7 @@ namespace SeltaVel.Tests
 		[Fact]
 		public void IdlingStartsOnceTheDistanceInsideTheIdleRangeStopsShrinking()
 		{
-			IdleDistanceModulecs idle = new IdleDistanceModulecs();
+			IdleDistanceModule idle = new IdleDistanceModule();
 			bool[] seen = new[] { 40f, 30f, 30f, 60f, 45f, 44f, 49f }.Select(d => idle.RunLogic(d, 50f)).ToArray();
 
 			Assert.Equal(new[] { false, false, true, false, false, false, true }, seen);

@@ -3,7 +3,7 @@ namespace SeltaVel.Ai.Modules.Manoeuvre
     /// <summary>
     /// Decides when to stop approaching a waypoint that is already inside the idle distance.
     /// </summary>
-    public class IdleDistanceModulecs
+    public class IdleDistanceModule
     {
         /// <summary>
         /// -1 marks "no distance recorded yet"; real distances are never negative, so it cannot

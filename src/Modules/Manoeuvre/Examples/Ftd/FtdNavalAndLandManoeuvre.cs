@@ -263,7 +263,7 @@ namespace SeltaVel.Ai.Modules.Manoeuvre.Examples.Ftd
 			};
 		}
 
-		public IdleDistanceModulecs IdlingModule = new IdleDistanceModulecs();
+		public IdleDistanceModule IdlingModule = new IdleDistanceModule();
 
 		public static ILocFile _locFile;
 	}
