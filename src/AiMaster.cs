@@ -57,21 +57,21 @@ namespace SeltaVel.Ai
 				IEnumerable<Pack<UniversalTransform>> enumerable = orders.EnumeratePoints();
 				foreach (Pack<UniversalTransform> item in enumerable)
 				{
-					Vector3 framePosition = PlanetList.MainFrame.UniversalPositionToFramePosition(item.Last.UniversalPosition);
-					Vector3 framePosition2 = PlanetList.MainFrame.UniversalPositionToFramePosition(item.Next.UniversalPosition);
-					Quaternion quaternion = PlanetList.MainFrame.UniversalRotationToFrameRotation(item.Last.UniversalRotation);
-					Quaternion quaternion2 = PlanetList.MainFrame.UniversalRotationToFrameRotation(item.Next.UniversalRotation);
-					_obj.PlatformInterface.AdjustOrderPoint(obj.Pack.Movement.Us, ref framePosition, ref quaternion);
-					_obj.PlatformInterface.AdjustOrderPoint(obj.Pack.Movement.Us, ref framePosition2, ref quaternion2);
+					Vector3 lastPosition = PlanetList.MainFrame.UniversalPositionToFramePosition(item.Last.UniversalPosition);
+					Vector3 nextPosition = PlanetList.MainFrame.UniversalPositionToFramePosition(item.Next.UniversalPosition);
+					Quaternion lastRotation = PlanetList.MainFrame.UniversalRotationToFrameRotation(item.Last.UniversalRotation);
+					Quaternion nextRotation = PlanetList.MainFrame.UniversalRotationToFrameRotation(item.Next.UniversalRotation);
+					_obj.PlatformInterface.AdjustOrderPoint(obj.Pack.Movement.Us, ref lastPosition, ref lastRotation);
+					_obj.PlatformInterface.AdjustOrderPoint(obj.Pack.Movement.Us, ref nextPosition, ref nextRotation);
 					if (item.IsLast)
 					{
-						VectorLines.i.Current.Arrow(framePosition, framePosition2, Color.magenta, 1f, combineBefore: true, 2f);
+						VectorLines.i.Current.Arrow(lastPosition, nextPosition, Color.magenta, 1f, combineBefore: true, 2f);
 					}
 					else
 					{
-						VectorLines.i.Current.Line(framePosition, framePosition2, Color.magenta, 1f, combineBefore: true);
+						VectorLines.i.Current.Line(lastPosition, nextPosition, Color.magenta, 1f, combineBefore: true);
 					}
-					VectorLines.i.Current.AltitudeStick(framePosition2, Color.magenta, 1f, 2f, 0f);
+					VectorLines.i.Current.AltitudeStick(nextPosition, Color.magenta, 1f, 2f, 0f);
 				}
 			}
 		}
@@ -134,10 +134,10 @@ namespace SeltaVel.Ai
 			{
 				return null;
 			}
-			AiBaseAbstract obj = Helper.ConstructModClass<AiBaseAbstract, BehaviourDefault>(definition.TheType);
-			obj.Setup(PlatformInterface, Pack.Common);
-			Pack.NewPackage(obj);
-			return obj as IBehaviour;
+			AiBaseAbstract routine = Helper.ConstructModClass<AiBaseAbstract, BehaviourDefault>(definition.TheType);
+			routine.Setup(PlatformInterface, Pack.Common);
+			Pack.NewPackage(routine);
+			return routine as IBehaviour;
 		}
 
 		IAiVehicleAdditionalRoutine IMainConstructAiUserInterface.AddAdditional(AiAdditional definition)
@@ -146,18 +146,18 @@ namespace SeltaVel.Ai
 			{
 				return null;
 			}
-			AiBaseAbstract obj = Helper.ConstructModClass<AiBaseAbstract, AiVehicleAdditionalRoutineDefault>(definition.TheType);
-			obj.Setup(PlatformInterface, Pack.Common);
-			Pack.NewPackage(obj);
-			return obj as IAiVehicleAdditionalRoutine;
+			AiBaseAbstract routine = Helper.ConstructModClass<AiBaseAbstract, AiVehicleAdditionalRoutineDefault>(definition.TheType);
+			routine.Setup(PlatformInterface, Pack.Common);
+			Pack.NewPackage(routine);
+			return routine as IAiVehicleAdditionalRoutine;
 		}
 
 		IManoeuvre IMainConstructAiUserInterface.AddManoeuvre(AiManoeuvre definition)
 		{
-			AiBaseAbstract obj = Helper.ConstructModClass<AiBaseAbstract, ManoeuvreDefault>(definition.TheType);
-			obj.Setup(PlatformInterface, Pack.Common);
-			Pack.NewPackage(obj);
-			return obj as IManoeuvre;
+			AiBaseAbstract routine = Helper.ConstructModClass<AiBaseAbstract, ManoeuvreDefault>(definition.TheType);
+			routine.Setup(PlatformInterface, Pack.Common);
+			Pack.NewPackage(routine);
+			return routine as IManoeuvre;
 		}
 
 		public T AddBehaviour<T>(T definition) where T : BehaviourAbstract
@@ -230,12 +230,12 @@ namespace SeltaVel.Ai
 				// Paths show only when this vehicle is viewed from its slot, is on the player's
 				// team, and the player is planning orders with path drawing on. A positive
 				// ViewPathsCounter forces them on regardless.
-				bool flag = PlatformInterface.ObservationState == ObservationState.Slot && PlatformInterface.IsPlayerTeam && GameEvents.UserInputInterface.Mode == UserInputModes.PlaningOrders && GameEvents.UserInputInterface.DrawPaths;
-				flag = flag || ViewPathsCounter > 0f;
+				bool showPaths = PlatformInterface.ObservationState == ObservationState.Slot && PlatformInterface.IsPlayerTeam && GameEvents.UserInputInterface.Mode == UserInputModes.PlaningOrders && GameEvents.UserInputInterface.DrawPaths;
+				showPaths = showPaths || ViewPathsCounter > 0f;
 				// The counter falls by one per fixed update. Setting it to 3 shows paths for three
 				// more updates.
 				ViewPathsCounter -= 1f;
-				AiDisplayOptions displayOptions = (AiDisplayOptions)(flag ? 1 : 0);
+				AiDisplayOptions displayOptions = (AiDisplayOptions)(showPaths ? 1 : 0);
 				Adjustments.DisplayOptions = displayOptions;
 				Adjustments.CollisionWarning = PlatformInterface.GetCollisionWarning();
 				bool hasManoeuvre = Pack.GetSelectedManoeuvre(out var manoeuvre);
@@ -248,7 +248,7 @@ namespace SeltaVel.Ai
 						Adjustments.Migrate(manoeuvre.GetDefaultAdjustments());
 					}
 					SteerPoint steerPoint = new SteerPoint(PlatformInterface.CentreOfMass, PlatformInterface.SafeRotation, PlatformInterface.iVelocities.VelocityVector, manoeuvre.IsUsingVelocityInsteadOfForward);
-					bool flag2 = true;
+					bool followOrders = true;
 					if (Pack.GetSelectedBehaviour(out var behaviour))
 					{
 						if (Adjustments.AltReferenceType == AltRefType.Unset)
@@ -262,22 +262,22 @@ namespace SeltaVel.Ai
 							// so order following is skipped.
 							if (behaviour.Move(Adjustments, manoeuvre, steerPoint, steerPoint.TargetPosition, displayOptions))
 							{
-								flag2 = false;
+								followOrders = false;
 							}
 						}
 					}
 					// Reached when there is no selected behaviour, when movement is not Automatic,
 					// or when the behaviour declined to steer.
-					if (flag2)
+					if (followOrders)
 					{
 						Vector3 point = Vector3.zero;
 						Quaternion rotation = Quaternion.identity;
 						IOrderInterface orderInterface = PlatformInterface.Orders((MovementType)Pack.Movement, manoeuvre.OrderReachedThreshold);
 						IUniversalTransformReturn ret = null;
-						OrderValidity point2 = orderInterface.GetPoint(ref ret);
+						OrderValidity validity = orderInterface.GetPoint(ref ret);
 						// Any other validity falls back to the vehicle's own position and
 						// rotation, which places the goal at the centre of mass.
-						if (point2 == OrderValidity.BaseOrder || point2 == OrderValidity.Order)
+						if (validity == OrderValidity.BaseOrder || validity == OrderValidity.Order)
 						{
 							PlatformInterface.GetOrderPosAndRot(ret, (MovementType)Pack.Movement, out point, out rotation);
 						}
@@ -288,26 +288,26 @@ namespace SeltaVel.Ai
 						}
 						// Wandering applies to real orders only, never to base orders or the
 						// fallback.
-						if (point2 == OrderValidity.Order)
+						if (validity == OrderValidity.Order)
 						{
 							_wander.AdjustPoint(ref point, PlatformInterface.CentreOfMass, manoeuvre.WanderDistance);
 						}
 						// Only the adjusted height is copied back. The ground distance below is
 						// measured to the unadjusted order point.
-						Vector3 vector = Adjustments.Adjust(steerPoint, _pointAdjust, new PointWeight[] { new PointWeight(point, 1f) });
-						point.y = vector.y;
-						float num = Vectors.GroundDistance(PlatformInterface.CentreOfMass - point);
+						Vector3 adjusted = Adjustments.Adjust(steerPoint, _pointAdjust, new PointWeight[] { new PointWeight(point, 1f) });
+						point.y = adjusted.y;
+						float distance = Vectors.GroundDistance(PlatformInterface.CentreOfMass - point);
 						// While more orders are queued, the reported distance is always
 						// LargeDistance, whatever the distance to the current point.
 						if (orderInterface.MultipleOrders)
 						{
-							num = SteerPoint.LargeDistance;
+							distance = SteerPoint.LargeDistance;
 						}
 						if (displayOptions.HasFlag(AiDisplayOptions.Paths))
 						{
 							_renderCallback.Enqueue(orderInterface);
 						}
-						steerPoint.SetGoal(vector, num, rotation);
+						steerPoint.SetGoal(adjusted, distance, rotation);
 						manoeuvre?.GoHere(steerPoint);
 					}
 				}
@@ -316,10 +316,10 @@ namespace SeltaVel.Ai
 			// overriding controls.
 			foreach (AiBaseAbstract package in Pack.Packages)
 			{
-				IAiVehicleAdditionalRoutine iAiVehicleAdditionalRoutine = package as IAiVehicleAdditionalRoutine;
-				if (iAiVehicleAdditionalRoutine != null && (bool)iAiVehicleAdditionalRoutine.Enabled)
+				IAiVehicleAdditionalRoutine additional = package as IAiVehicleAdditionalRoutine;
+				if (additional != null && (bool)additional.Enabled)
 				{
-					iAiVehicleAdditionalRoutine.Run(dt);
+					additional.Run(dt);
 				}
 			}
 			if (P.Active)

@@ -163,12 +163,12 @@ namespace SeltaVel.Ai
             AiBaseAbstract routine = null;
             for (int i = 0; i < Packages.Count; i++)
             {
-                AiBaseAbstract t2 = Packages[i];
+                AiBaseAbstract package = Packages[i];
                 // There is no fallback for behaviours here; EnsureSomethingSelected supplies one
                 // by writing the id.
-                if (t2.RoutineType == AiRoutineType.Behaviour && t2.UniqueId == SelectedBehaviourId.Us)
+                if (package.RoutineType == AiRoutineType.Behaviour && package.UniqueId == SelectedBehaviourId.Us)
                 {
-                    routine = t2;
+                    routine = package;
                     break;
                 }
             }

@@ -54,14 +54,14 @@ public class VariableControllerUi : ConsoleUi<VariableControllerMaster>
 
         _pidTab = new PidGraphTab(window, _focus);
 
-        var tab2 = new PidInfoTab(window);
+        var infoTab = new PidInfoTab(window);
 
         // Clears any screens already made so that the window holds only the graph tab and the info
         // tab.
         window.AllScreens.Clear();
 
         window.AllScreens.Add(_pidTab);
-        window.AllScreens.Add(tab2);
+        window.AllScreens.Add(infoTab);
 
         // The graph tab is the screen shown when the window first opens.
         window.Screen = _pidTab;

@@ -33,8 +33,7 @@ namespace SeltaVel.Ai.Internal
             SuperSaverBytesWithId superSaver;
             if (serialiser.GetByteSaver(keyRoot + "aicommon", out superSaver))
             {
-                bool flag = !common.Load(superSaver, SaveCriteria.SAVE, null);
-                if (flag)
+                if (!common.Load(superSaver, SaveCriteria.SAVE, null))
                 {
                     AdvLogger.LogWarning("Did not manage to load the Common Variables (header not found).", LogOptions.WriteToLog);
                 }
@@ -46,13 +45,13 @@ namespace SeltaVel.Ai.Internal
             }
             // Keys are read as MOD0, MOD1 and so on, counting up without gaps. Loading stops at
             // the first index that is missing, so any record after a gap is never read.
-            int num = 0;
+            int index = 0;
             byte[] bytes = null;
             while (serialiser.GetBytes(string.Concat(new object[]
             {
                 keyRoot,
                 "MOD",
-                num++
+                index++
             }), ref bytes))
             {
                 AiLoad.LoadOne(bytes, ManoeuvreRoutines, behaviourRoutines, additionalRoutines);
@@ -67,42 +66,36 @@ namespace SeltaVel.Ai.Internal
         public static void LoadOne(byte[] bytes, IRoutineSelector<IManoeuvre> manoeuvreRoutines, IRoutineSelector<IBehaviour> behaviourRoutines, AiRoutineStoreMultiSelect<IAiVehicleAdditionalRoutine> additionalRoutines)
         {
             SuperSaverBytesWithId superSaverBytesWithId = new SuperSaverBytesWithId(false);
-            uint num = 0U;
-            bool flag = superSaverBytesWithId.Deserialise(bytes, ref num, AiSave.BytesToLoadAndSaveWith) == 0UL;
-            if (flag)
+            uint offset = 0U;
+            if (superSaverBytesWithId.Deserialise(bytes, ref offset, AiSave.BytesToLoadAndSaveWith) == 0UL)
             {
                 SaveStub saveStub = new SaveStub(0);
                 // The stub only says which routine class to build and whether it is selected. The
                 // routine itself is read from the second block.
                 saveStub.Load(superSaverBytesWithId, SaveCriteria.SAVE, new Version(0, 0));
                 // AiSave always writes DataKey as 1, so here the second block's id must be 1.
-                bool flag2 = (int)superSaverBytesWithId.Deserialise(bytes, ref num, AiSave.BytesToLoadAndSaveWith) == saveStub.DataKey.Us;
-                if (flag2)
+                if ((int)superSaverBytesWithId.Deserialise(bytes, ref offset, AiSave.BytesToLoadAndSaveWith) == saveStub.DataKey.Us)
                 {
-                    bool flag3 = saveStub.Type.Us == AiRoutineType.Behaviour;
-                    if (flag3)
+                    if (saveStub.Type.Us == AiRoutineType.Behaviour)
                     {
                         AiLoad.LoadTheBehaviourRoutine(saveStub, superSaverBytesWithId, behaviourRoutines);
                     }
                     else
                     {
-                        bool flag4 = saveStub.Type.Us == AiRoutineType.Manoeuvre;
-                        if (flag4)
+                        if (saveStub.Type.Us == AiRoutineType.Manoeuvre)
                         {
                             AiLoad.LoadTheManoeuvreRoutine(saveStub, superSaverBytesWithId, manoeuvreRoutines);
                         }
                         else
                         {
-                            bool flag5 = saveStub.Type.Us == AiRoutineType.Additional;
-                            if (flag5)
+                            if (saveStub.Type.Us == AiRoutineType.Additional)
                             {
                                 AiLoad.LoadTheAdditionalRoutine(saveStub, superSaverBytesWithId, additionalRoutines);
                             }
                             else
                             {
                                 // Any other type value is ignored without a message.
-                                bool flag6 = saveStub.Type.Us == AiRoutineType.None;
-                                if (flag6)
+                                if (saveStub.Type.Us == AiRoutineType.None)
                                 {
                                     AdvLogger.LogWarning("No AI routine type set", LogOptions.WriteToLog);
                                 }
@@ -119,16 +112,14 @@ namespace SeltaVel.Ai.Internal
         private static void LoadTheManoeuvreRoutine(SaveStub stub, SuperSaverBytesWithId ss, IRoutineSelector<IManoeuvre> manoeuvreRoutines)
         {
             AiManoeuvre aiManoeuvre = PluginLoader.Instance.Classes.AiManoeuvres.FirstOrDefault((AiManoeuvre t) => t.Identifier == stub.CodeGuid.Us);
-            bool flag = aiManoeuvre != null;
-            if (flag)
+            if (aiManoeuvre != null)
             {
                 IManoeuvre manoeuvre = Helper.ConstructModClass<IManoeuvre, ManoeuvreDefault>(aiManoeuvre.TheType.Name);
                 Help.LoadAll(ss, manoeuvre, SaveCriteria.SAVE, new Version(0, 0));
                 // The routine must be added before it is selected, because SelectThis only stores
                 // the id. AddThisRoutine throws if that id is already in the store.
                 manoeuvreRoutines.AddThisRoutine(manoeuvre.OurId, manoeuvre);
-                bool us = stub.Selected.Us;
-                if (us)
+                if (stub.Selected.Us)
                 {
                     manoeuvreRoutines.SelectThis(manoeuvre.OurId);
                 }
@@ -138,16 +129,14 @@ namespace SeltaVel.Ai.Internal
         private static void LoadTheBehaviourRoutine(SaveStub stub, SuperSaverBytesWithId ss, IRoutineSelector<IBehaviour> behaviourRoutines)
         {
             AiBehaviour aiBehaviour = PluginLoader.Instance.Classes.AiBehaviours.FirstOrDefault((AiBehaviour t) => t.Identifier == stub.CodeGuid.Us);
-            bool flag = aiBehaviour != null;
-            if (flag)
+            if (aiBehaviour != null)
             {
                 // Data is loaded after construction, so the saved values replace the ones set by
                 // the constructor.
                 IBehaviour behaviour = Helper.ConstructModClass<IBehaviour, BehaviourDefault>(aiBehaviour.TheType.Name);
                 Help.LoadAll(ss, behaviour, SaveCriteria.SAVE, null);
                 behaviourRoutines.AddThisRoutine(behaviour.OurId, behaviour);
-                bool us = stub.Selected.Us;
-                if (us)
+                if (stub.Selected.Us)
                 {
                     behaviourRoutines.SelectThis(behaviour.OurId);
                 }
@@ -157,8 +146,7 @@ namespace SeltaVel.Ai.Internal
         private static void LoadTheAdditionalRoutine(SaveStub stub, SuperSaverBytesWithId ss, AiRoutineStoreMultiSelect<IAiVehicleAdditionalRoutine> additionalRoutines)
         {
             AiAdditional aiAdditional = PluginLoader.Instance.Classes.AiAdditionals.FirstOrDefault((AiAdditional t) => t.Identifier == stub.CodeGuid.Us);
-            bool flag = aiAdditional != null;
-            if (flag)
+            if (aiAdditional != null)
             {
                 IAiVehicleAdditionalRoutine aiVehicleAdditionalRoutine = Helper.ConstructModClass<IAiVehicleAdditionalRoutine, AiVehicleAdditionalRoutineDefault>(aiAdditional.TheType.Name);
                 Help.LoadAll(ss, aiVehicleAdditionalRoutine, SaveCriteria.SAVE, null);

@@ -21,20 +21,18 @@ namespace SeltaVel.Ai.Internal
         /// </summary>
         public bool GetSelected(out T routine)
         {
-            bool flag = this.SelectedRoutineReference.IsValidReference;
-            if (flag)
+            if (this.SelectedRoutineReference.IsValidReference)
             {
-                bool flag2 = base.Routines.TryGetValue(this.SelectedRoutineReference.Reference, out routine);
-                if (flag2)
+                if (base.Routines.TryGetValue(this.SelectedRoutineReference.Reference, out routine))
                 {
                     return true;
                 }
-                routine = base.Routines.Values.FirstOrDefault<T>();
+                routine = base.Routines.Values.FirstOrDefault();
                 return true;
             }
             else
             {
-                routine = base.Routines.Values.FirstOrDefault<T>();
+                routine = base.Routines.Values.FirstOrDefault();
                 return false;
             }
         }
@@ -58,8 +56,7 @@ namespace SeltaVel.Ai.Internal
         public override void DeleteRoutine(ComponentId id)
         {
             base.Routines.Remove(id);
-            bool flag = this.SelectedRoutineReference.Is(id);
-            if (flag)
+            if (this.SelectedRoutineReference.Is(id))
             {
                 this.SelectedRoutineReference.ClearReference();
             }
@@ -78,10 +75,9 @@ namespace SeltaVel.Ai.Internal
         /// </summary>
         public void EnsureSomethingSelected()
         {
-            bool flag = this.Count > 0 && !this.IsAnySelected;
-            if (flag)
+            if (this.Count > 0 && !this.IsAnySelected)
             {
-                this.SelectThis(base.Routines.First<System.Collections.Generic.KeyValuePair<ComponentId, T>>().Key);
+                this.SelectThis(base.Routines.First().Key);
             }
         }
 

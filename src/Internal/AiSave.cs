@@ -29,24 +29,24 @@ namespace SeltaVel.Ai.Internal
             // One counter runs across all three stores, in the order manoeuvres, behaviours,
             // additionals. AiLoad relies on the keys having no gaps. For example, two manoeuvres
             // and one behaviour give MOD0, MOD1 and MOD2.
-            int num = 0;
-            foreach (System.Collections.Generic.KeyValuePair<SeltaVel.Core.Id.ComponentId, IManoeuvre> keyValuePair in ManoeuvreRoutines.All())
+            int index = 0;
+            foreach (System.Collections.Generic.KeyValuePair<SeltaVel.Core.Id.ComponentId, IManoeuvre> entry in ManoeuvreRoutines.All())
             {
-                AiSave.SaveOne(serialiser, keyRoot + "MOD" + num++, keyValuePair.Value, ManoeuvreRoutines.IsSelected(keyValuePair.Key), AiRoutineType.Manoeuvre);
+                AiSave.SaveOne(serialiser, keyRoot + "MOD" + index++, entry.Value, ManoeuvreRoutines.IsSelected(entry.Key), AiRoutineType.Manoeuvre);
             }
-            foreach (System.Collections.Generic.KeyValuePair<SeltaVel.Core.Id.ComponentId, IBehaviour> keyValuePair2 in behaviourRouines.All())
+            foreach (System.Collections.Generic.KeyValuePair<SeltaVel.Core.Id.ComponentId, IBehaviour> entry in behaviourRouines.All())
             {
-                AiSave.SaveOne(serialiser, keyRoot + "MOD" + num++, keyValuePair2.Value, behaviourRouines.IsSelected(keyValuePair2.Key), AiRoutineType.Behaviour);
+                AiSave.SaveOne(serialiser, keyRoot + "MOD" + index++, entry.Value, behaviourRouines.IsSelected(entry.Key), AiRoutineType.Behaviour);
             }
-            foreach (System.Collections.Generic.KeyValuePair<SeltaVel.Core.Id.ComponentId, IAiVehicleAdditionalRoutine> keyValuePair3 in additionalRoutines.All())
+            foreach (System.Collections.Generic.KeyValuePair<SeltaVel.Core.Id.ComponentId, IAiVehicleAdditionalRoutine> entry in additionalRoutines.All())
             {
-                AiSave.SaveOne(serialiser, keyRoot + "MOD" + num++, keyValuePair3.Value, keyValuePair3.Value.Enabled, AiRoutineType.Additional);
+                AiSave.SaveOne(serialiser, keyRoot + "MOD" + index++, entry.Value, entry.Value.Enabled, AiRoutineType.Additional);
             }
         }
 
         /// <summary>
         /// Writes a stub block with id 0, followed by the routine's data block with id 1. Both go
-        /// into the shared ByteStore.MegaBytes buffer, and num keeps track of how many bytes have
+        /// into the shared ByteStore.MegaBytes buffer, and byteCount keeps track of how many bytes have
         /// been used.
         /// </summary>
         public static void SaveOne(MiscDataSerialisation serialiser, string keyRoot, IAiBase toSave, bool enabled, AiRoutineType type)
@@ -55,13 +55,13 @@ namespace SeltaVel.Ai.Internal
             // DataKey 1 matches the id given to the data block below, which is what AiLoad checks.
             SaveStub saveStub = new SaveStub(toSave.CodeGuid, 1, enabled, type);
             saveStub.Save(superSaverBytesWithId, SaveCriteria.SAVE);
-            uint num = 0U;
-            superSaverBytesWithId.Serialise(ByteStore.MegaBytes, ref num, 0UL, AiSave.BytesToLoadAndSaveWith);
+            uint byteCount = 0U;
+            superSaverBytesWithId.Serialise(ByteStore.MegaBytes, ref byteCount, 0UL, AiSave.BytesToLoadAndSaveWith);
             SuperSaverBytesWithId s = new SuperSaverBytesWithId(true);
             Help.SaveAll(s, toSave, SaveCriteria.SAVE);
-            s.Serialise(ByteStore.MegaBytes, ref num, 1UL, AiSave.BytesToLoadAndSaveWith);
-            // Only the first num bytes of the shared buffer are encoded and stored under this key.
-            string bytes = ByteStore.TruncateAsBase64(num);
+            s.Serialise(ByteStore.MegaBytes, ref byteCount, 1UL, AiSave.BytesToLoadAndSaveWith);
+            // Only the first byteCount bytes of the shared buffer are encoded and stored under this key.
+            string bytes = ByteStore.TruncateAsBase64(byteCount);
             serialiser.DumpBytes(keyRoot, bytes);
         }
     }

@@ -110,11 +110,11 @@ namespace SeltaVel.Ai.SeaSurfacePaths
 		/// Converts to universal coordinates only when no pathfinding frame is given; otherwise the
 		/// point is passed through as it is.
 		/// </summary>
-		private Vector3 ConvertCoords(Vector3 point, UniversalFrame frame, UniversalFrame frame2)
+		private Vector3 ConvertCoords(Vector3 point, UniversalFrame frame, UniversalFrame constructFrame)
 		{
 			if (frame == null)
 			{
-				return frame2.FramePositionToUniversalPosition(point).ToSingle();
+				return constructFrame.FramePositionToUniversalPosition(point).ToSingle();
 			}
 			return point;
 		}

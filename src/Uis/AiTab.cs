@@ -55,9 +55,9 @@ namespace SeltaVel.Ai.Uis
 		{
 			// Buttons are square. They take the larger of the HUD key size and the common style
 			// height, so they never end up shorter than the text rows.
-			float num = Mathf.Max((float)ConsoleStyles.Instance.HudKeyDimension, ConsoleStyles.Instance.HeightOfCommonStyles);
-			PixelSizing heightPrescribed = new PixelSizing(num, Dimension.Height);
-			PixelSizing widthPrescribed = new PixelSizing(num, Dimension.Width);
+			float buttonSize = Mathf.Max((float)ConsoleStyles.Instance.HudKeyDimension, ConsoleStyles.Instance.HeightOfCommonStyles);
+			PixelSizing heightPrescribed = new PixelSizing(buttonSize, Dimension.Height);
+			PixelSizing widthPrescribed = new PixelSizing(buttonSize, Dimension.Width);
 			// A routine supplied by a simple AI card matches by either its behaviour or its
 			// manoeuvre guid. Such routines cannot be deleted from here.
 			ISimpleAI isimpleAI = this._focus.SimpleAIs.FirstOrDefault((ISimpleAI I) => I.BehaviourGuid.Equals(routine.OurId.Guid) || I.ManeouvreGuid.Equals(routine.OurId.Guid));

@@ -113,7 +113,7 @@ namespace SeltaVel.Ai.Modules.Adjustment
         public Vector3 Adjust(SteerPoint steerPoint, PointSeaSurfaceAdjustingData seaSurfaceAdjustingData, params PointWeight[] pointWeights)
         {
             bool reverse;
-            Vector3 vector3;
+            Vector3 aimPoint;
             if ((AltRefType)AltReferenceType == AltRefType.OnWater)
             {
                 // Terrain-aware placement runs before pathfinding, so the pathfinder sees points
@@ -126,11 +126,11 @@ namespace SeltaVel.Ai.Modules.Adjustment
 
                 // Needs SeaSurfacePathfindTool and PlatformInterface to be assigned when the type
                 // is OnWater or OnLand.
-                vector3 = this.SeaSurfacePathfindTool.GetPointToAimFor(this.PlatformInterface, this.Options, this.DisplayOptions, out reverse, pointWeights);
+                aimPoint = this.SeaSurfacePathfindTool.GetPointToAimFor(this.PlatformInterface, this.Options, this.DisplayOptions, out reverse, pointWeights);
                 // Ships keep the mean waypoint height rather than the surface height, e.g. points
                 // at y 10 and 30 give 20 before clamping.
-                vector3.y = ((IEnumerable<PointWeight>)pointWeights).Average((Func<PointWeight, float>)(t => t.Point.y));
-                vector3.y = this.AdjustFlightAltitude(steerPoint, vector3.y);
+                aimPoint.y = pointWeights.Average(t => t.Point.y);
+                aimPoint.y = this.AdjustFlightAltitude(steerPoint, aimPoint.y);
             }
             else if ((AltRefType)AltReferenceType == AltRefType.OnLand)
             {
@@ -140,41 +140,41 @@ namespace SeltaVel.Ai.Modules.Adjustment
                     seaSurfaceAdjustingData.Place(steerPoint.OurPos, pointWeights, this.Messenger);
                 }
 
-                vector3 = this.SeaSurfacePathfindTool.GetPointToAimFor(this.PlatformInterface, this.Options, this.DisplayOptions, out reverse, pointWeights);
+                aimPoint = this.SeaSurfacePathfindTool.GetPointToAimFor(this.PlatformInterface, this.Options, this.DisplayOptions, out reverse, pointWeights);
                 // Land vehicles keep the pathfinder's height and are only clamped.
-                vector3.y = this.AdjustFlightAltitude(steerPoint, vector3.y);
+                aimPoint.y = this.AdjustFlightAltitude(steerPoint, aimPoint.y);
             }
             else if ((AltRefType)AltReferenceType == AltRefType.Above)
             {
                 reverse = false;
-                vector3 = pointWeights.FirstOrDefault<PointWeight>().Point;
+                aimPoint = pointWeights.FirstOrDefault().Point;
                 // Caps the aim point at 100m from the vehicle, so altitude clamping uses terrain
                 // near the vehicle rather than at a far waypoint.
-                vector3 = Vectors.UpperLimitOnDistance(vector3, steerPoint.OurPos, 100f);
-                vector3.y = this.AdjustFlightAltitude(steerPoint, vector3.y);
+                aimPoint = Vectors.UpperLimitOnDistance(aimPoint, steerPoint.OurPos, 100f);
+                aimPoint.y = this.AdjustFlightAltitude(steerPoint, aimPoint.y);
             }
             else
             {
                 // Unset type: the first weighted point is used unchanged, with no altitude
                 // clamping.
                 reverse = false;
-                vector3 = pointWeights.FirstOrDefault<PointWeight>().Point;
+                aimPoint = pointWeights.FirstOrDefault().Point;
             }
 
-            if (this.DisplayOptions.HasFlag((Enum)AiDisplayOptions.Paths))
+            if (this.DisplayOptions.HasFlag(AiDisplayOptions.Paths))
             {
                 // Queued only; the line is drawn later by the callback.
-                this._lineRenderCallback.Enqueue(steerPoint.OurPos, vector3);
+                this._lineRenderCallback.Enqueue(steerPoint.OurPos, aimPoint);
             }
 
             steerPoint.Reverse = reverse;
             // The NaN point is logged but still returned.
-            if (Vectors.HasNan(vector3))
+            if (Vectors.HasNan(aimPoint))
             {
-                AdvLogger.LogError(string.Format("The adjusted point has a NaN in it | {0}. {1}. point 0 was {2}.", (object)((object)vector3).ToString(), (object)AltReferenceType.Us, (object)pointWeights[0].Point), (LogOptions)26);
+                AdvLogger.LogError(string.Format("The adjusted point has a NaN in it | {0}. {1}. point 0 was {2}.", aimPoint.ToString(), AltReferenceType.Us, pointWeights[0].Point), (LogOptions)26);
             }
 
-            return vector3;
+            return aimPoint;
         }
 
         /// <summary>
@@ -321,7 +321,7 @@ namespace SeltaVel.Ai.Modules.Adjustment
 
             // Takes the higher of the terrain now and at the predicted position, so a rising slope
             // ahead lifts the point early.
-            pointY = (float)Math.Max(pointY, maxTerrainAlong + this.MinimumAltitudeAboveLand.Us);
+            pointY = Math.Max(pointY, maxTerrainAlong + this.MinimumAltitudeAboveLand.Us);
 
             //this is the minimum altitude we need to go above water
             pointY = Mathf.Max(pointY, this.PlatformInterface.GetWaterLevel(steerPoint.OurPos) + this.MinimumAltitudeAboveWater.Us);
@@ -343,12 +343,12 @@ namespace SeltaVel.Ai.Modules.Adjustment
 
 
             //get the altitude above terrain now and in the future.  The lower value is the one we need to use
-            float r1 = futurePos.y - futureTerrainAlt;
-            float r2 = p.OurPos.y - currentTerrainAlt;
+            float futureClearance = futurePos.y - futureTerrainAlt;
+            float currentClearance = p.OurPos.y - currentTerrainAlt;
             // Passes the higher terrain height out for the clamp in AdjustFlightAltitude.
             maxTerrainAlt = Mathf.Max(futureTerrainAlt, currentTerrainAlt);
 
-            return Mathf.Min(r1, r2);
+            return Mathf.Min(futureClearance, currentClearance);
         }
 
         public string DescribeAltitudeClamping()
@@ -357,16 +357,16 @@ namespace SeltaVel.Ai.Modules.Adjustment
             {
                 // Only the magnitude of the water clearance is shown; its sign is put into words
                 // as above or below.
-                return Adjustment._locFile.Format("Return_AltitudeLimited", "Waypoints have their altitude <<limited to {0}m>>. Following this they are adjusted so that they are <<at least {1}m above land>> and finally adjusted so that they are <<{2}m {3} the wave level>>.", (object)this.MaximumAltitude, (object)this.MinimumAltitudeAboveLand, (object)Math.Abs((float)this.MinimumAltitudeAboveWater), (object)(((Var<float>)this.MinimumAltitudeAboveWater).Us >= 0.0f ? Adjustment._locFile.Get("String_Above", "above", true) : Adjustment._locFile.Get("String_Below", "below", true)));
+                return Adjustment._locFile.Format("Return_AltitudeLimited", "Waypoints have their altitude <<limited to {0}m>>. Following this they are adjusted so that they are <<at least {1}m above land>> and finally adjusted so that they are <<{2}m {3} the wave level>>.", this.MaximumAltitude, this.MinimumAltitudeAboveLand, Math.Abs((float)this.MinimumAltitudeAboveWater), (((Var<float>)this.MinimumAltitudeAboveWater).Us >= 0.0f ? Adjustment._locFile.Get("String_Above", "above", true) : Adjustment._locFile.Get("String_Below", "below", true)));
             }
 
             // Every non-Above type, Unset included, gets the surface pathfinding description.
-            return Adjustment._locFile.Format("Return_WaypointsConverted", "<<Waypoints are converted to ocean/terrain height due to surface pathfinding>>. Waypoints then have their altitude <<limited to {0}m>>. Following this they are adjusted so that they are <<at least {1}m above land>> and finally adjusted so that they are <<{2}m {3} the wave level>>.", (object)this.MaximumAltitude, (object)this.MinimumAltitudeAboveLand, (object)Math.Abs((float)this.MinimumAltitudeAboveWater), (object)(((Var<float>)this.MinimumAltitudeAboveWater).Us >= 0.0f ? Adjustment._locFile.Get("String_Above", "above", true) : Adjustment._locFile.Get("String_Below", "below", true)));
+            return Adjustment._locFile.Format("Return_WaypointsConverted", "<<Waypoints are converted to ocean/terrain height due to surface pathfinding>>. Waypoints then have their altitude <<limited to {0}m>>. Following this they are adjusted so that they are <<at least {1}m above land>> and finally adjusted so that they are <<{2}m {3} the wave level>>.", this.MaximumAltitude, this.MinimumAltitudeAboveLand, Math.Abs((float)this.MinimumAltitudeAboveWater), (((Var<float>)this.MinimumAltitudeAboveWater).Us >= 0.0f ? Adjustment._locFile.Get("String_Above", "above", true) : Adjustment._locFile.Get("String_Below", "below", true)));
         }
 
         public string DescribeTurningCircle()
         {
-            return Adjustment._locFile.Format("Return_TurningCircle", "Vehicle has a turning circle of {0} meters. It will use a pathfinding grid size of {1}m which equates to a step size on the full resolution grid of {2} elements.", (object)this.TurningCircle, (object)PathfindingGridManager.TurningCircleToStepSizeInMetres((float)this.TurningCircle), (object)PathfindingGridManager.TurningCircleToGridElements((float)this.TurningCircle));
+            return Adjustment._locFile.Format("Return_TurningCircle", "Vehicle has a turning circle of {0} meters. It will use a pathfinding grid size of {1}m which equates to a step size on the full resolution grid of {2} elements.", this.TurningCircle, PathfindingGridManager.TurningCircleToStepSizeInMetres((float)this.TurningCircle), PathfindingGridManager.TurningCircleToGridElements((float)this.TurningCircle));
         }
 
         /// <summary>
@@ -378,20 +378,20 @@ namespace SeltaVel.Ai.Modules.Adjustment
             {
                 if ((double)((Var<float>)this.LandHeightRequired).Us >= 0.0)
                 {
-                    return Adjustment._locFile.Format("Return_TankStayOnLand", "Tank will stay on land with a height above water greater than {0}m.", (object)this.LandHeightRequired);
+                    return Adjustment._locFile.Format("Return_TankStayOnLand", "Tank will stay on land with a height above water greater than {0}m.", this.LandHeightRequired);
                 }
                 else
                 {
                     // Negated, so -2 reads as water no deeper than 2m.
-                    return Adjustment._locFile.Format("Return_TankStayOnLandAndShallowWater", "Tank can travel on land <<and in water no deeper than {0}m>>.", (object)-(float)this.LandHeightRequired);
+                    return Adjustment._locFile.Format("Return_TankStayOnLandAndShallowWater", "Tank can travel on land <<and in water no deeper than {0}m>>.", -(float)this.LandHeightRequired);
                 }
             }
             else if ((AltRefType)AltReferenceType == AltRefType.OnWater)
             {
                 if ((double)((Var<float>)this.WaterDepthRequired).Us >= 0.0)
-                    return Adjustment._locFile.Format("Return_StayOnWater", "Ship will stay on water with a depth greater than {0}m.", (object)this.WaterDepthRequired);
+                    return Adjustment._locFile.Format("Return_StayOnWater", "Ship will stay on water with a depth greater than {0}m.", this.WaterDepthRequired);
                 else
-                    return Adjustment._locFile.Format("Return_ShipStayOnWaterAndShallowLand", "Ship will stay on water <<and land no deeper than {0}m>>.", (object)-(float)this.WaterDepthRequired);
+                    return Adjustment._locFile.Format("Return_ShipStayOnWaterAndShallowLand", "Ship will stay on water <<and land no deeper than {0}m>>.", -(float)this.WaterDepthRequired);
             }
 
             return "";

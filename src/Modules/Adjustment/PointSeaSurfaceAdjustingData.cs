@@ -242,7 +242,7 @@ namespace SeltaVel.Ai.Modules.Adjustment
             for (float bearing = BearingChange; bearing <= 180f; bearing += BearingChange)
             {
                 Vector3 positiveOffset = QuaternionExtensions.Euler(0f, bearing, 0f) * offset;
-                Vector3 negativeOffset = QuaternionExtensions.Euler(0f, 0f - bearing, 0f) * offset;
+                Vector3 negativeOffset = QuaternionExtensions.Euler(0f, -bearing, 0f) * offset;
                 Vector3 positivePoint = thisPoint + positiveOffset;
                 Vector3 negativePoint = thisPoint + negativeOffset;
                 if (_checker.Check(positivePoint))

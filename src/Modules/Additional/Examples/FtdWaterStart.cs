@@ -187,7 +187,7 @@ namespace SeltaVel.Ai.Modules.Additional.Examples
                 float correction = rollControl.NewMeasurement(rollTo, measurement, timeCache);
                 if (correction < 0f)
                 {
-                    base.C.MakeRequest(AiControlType.RollRight, 0f - correction);
+                    base.C.MakeRequest(AiControlType.RollRight, -correction);
                 }
                 else
                 {
