@@ -91,13 +91,13 @@ namespace SeltaVel.Ai.Common
 
         public void RollPlatformToThisPlatformRollAngle(Angle angle, SteerPoint p, float time)
         {
-            var currentAngle = angle.FDeg;
-            var desiredAngle = p.PlatformRollAngle;
+            var targetAngle = angle.FDeg;
+            var platformAngle = p.PlatformRollAngle;
 
 
-            var degrees = Angles.FixRot180To180(currentAngle);
-            Angles.PrepareAnglesForPid(ref desiredAngle, degrees);
-            var value = RollControl.NewMeasurement(degrees, desiredAngle, time);
+            var degrees = Angles.FixRot180To180(targetAngle);
+            Angles.PrepareAnglesForPid(ref platformAngle, degrees);
+            var value = RollControl.NewMeasurement(degrees, platformAngle, time);
 
             // A positive output asks for RollRight and a negative one for RollLeft, both with the
             // absolute value. An output of exactly 0 sends no request.
@@ -108,14 +108,14 @@ namespace SeltaVel.Ai.Common
 
         public void PitchPlatformToThisPitchAngle(Angle angle, SteerPoint p, float time)
         {
-            var currentAngle = angle.FDeg;
+            var targetAngle = angle.FDeg;
 
-            var degrees = Angles.FixRot180To180(currentAngle);
+            var degrees = Angles.FixRot180To180(targetAngle);
 
-            var desiredAngle = p.PlatformPitchAngle;
+            var platformAngle = p.PlatformPitchAngle;
 
-            Angles.PrepareAnglesForPid(ref desiredAngle, degrees);
-            var value = PitchControl.NewMeasurement(degrees, desiredAngle, time);
+            Angles.PrepareAnglesForPid(ref platformAngle, degrees);
+            var value = PitchControl.NewMeasurement(degrees, platformAngle, time);
 
             // For this method a negative output maps to PitchUp. In ChangePitchToHitTarget a
             // positive output maps to PitchUp instead, because there the controller arguments are

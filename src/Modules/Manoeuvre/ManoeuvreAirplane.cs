@@ -108,9 +108,9 @@ namespace SeltaVel.Ai.Modules.Manoeuvre
 			// offset is 90°, which flies a tangent. At 600 m or more the ratio clamps to 1 and the
 			// offset is 30°, which closes in. At 0 m it clamps to -1 and the offset is 150°, which
 			// heads outward.
-			float num = 60f * Mathf.Min(Mathf.Max((p.ActualImpliedTravelDistance - IdleDistance.Us) / IdleDistance.Us, -1f), 1f);
-			float num2 = 90f - num;
-			return Angles.FixRot180To180(p.Azimuth + num2);
+			float closingShift = 60f * Mathf.Min(Mathf.Max((p.ActualImpliedTravelDistance - IdleDistance.Us) / IdleDistance.Us, -1f), 1f);
+			float circlingOffset = 90f - closingShift;
+			return Angles.FixRot180To180(p.Azimuth + circlingOffset);
 		}
 
 		protected float ControlForward(SteerPoint p)
@@ -137,86 +137,86 @@ namespace SeltaVel.Ai.Modules.Manoeuvre
 
 		protected void ControlPitch(SteerPoint p, float approachAngle, float altitudeOut)
 		{
-			float num = 0f;
-			string text = "Maintaining 0 pitch";
+			float pitchOut = 0f;
+			string reason = "Maintaining 0 pitch";
 			// Priority order: a pitch lock from the move command wins, then the banked-turn case,
 			// then the chosen PitchType. If none applies, the set point stays at 0.
 			if (p.PitchLocked && !IgnorePitchLock.Us)
 			{
-				num = Common.PitchControl.NewMeasurement(EulerRotationToEndOn.x, C.Pitch.FDeg, GameTimer.Instance.TimeCache);
-				text = $"Pitch demand of {EulerRotationToEndOn.x}°";
+				pitchOut = Common.PitchControl.NewMeasurement(EulerRotationToEndOn.x, C.Pitch.FDeg, GameTimer.Instance.TimeCache);
+				reason = $"Pitch demand of {EulerRotationToEndOn.x}°";
 			}
 			else if (BankingTurnRoll > 0f && Math.Abs(C.Roll.FDeg) > 45f)
 			{
 				// Beyond 45° of roll, pitching swings the nose sideways. The heading error is
 				// therefore fed to the pitch loop, with its sign flipped by the roll direction.
-				approachAngle = ((C.Roll.FDeg > 0f) ? (0f - approachAngle) : approachAngle);
-				num = Common.PitchControl.NewMeasurement(0f, approachAngle, GameTimer.Instance.TimeCache);
-				text = "Pitching to adjust yaw";
+				approachAngle = ((C.Roll.FDeg > 0f) ? (-approachAngle) : approachAngle);
+				pitchOut = Common.PitchControl.NewMeasurement(0f, approachAngle, GameTimer.Instance.TimeCache);
+				reason = "Pitching to adjust yaw";
 			}
 			else if ((PitchType)PitchTypeToUse == global::SeltaVel.Ai.Modules.Manoeuvre.PitchType.ToTargetPoint)
 			{
 				// The target elevation is limited to ±PitchForAltitude, which defaults to 15° in
 				// this class.
-				float sp = Mathf.Clamp(p.ElevationForAltitudeComponentOnly, 0f - PitchForAltitude, PitchForAltitude);
-				num = Common.PitchControl.NewMeasurement(sp, C.Pitch.FDeg, GameTimer.Instance.TimeCache);
-				text = "Pitching to point at target";
+				float sp = Mathf.Clamp(p.ElevationForAltitudeComponentOnly, -PitchForAltitude, PitchForAltitude);
+				pitchOut = Common.PitchControl.NewMeasurement(sp, C.Pitch.FDeg, GameTimer.Instance.TimeCache);
+				reason = "Pitching to point at target";
 			}
 			else if ((PitchType)PitchTypeToUse == global::SeltaVel.Ai.Modules.Manoeuvre.PitchType.ForAltitude)
 			{
 				// Negated because a negative pitch output means pitch up, so a positive altitude
 				// demand (climb) becomes nose-up.
-				float num2 = (0f - PitchForAltitude) * altitudeOut;
-				num = Common.PitchControl.NewMeasurement(num2, C.Pitch.FDeg, GameTimer.Instance.TimeCache);
-				text = "Pitching to reach altitude";
+				float climbPitch = -PitchForAltitude * altitudeOut;
+				pitchOut = Common.PitchControl.NewMeasurement(climbPitch, C.Pitch.FDeg, GameTimer.Instance.TimeCache);
+				reason = "Pitching to reach altitude";
 			}
 
 			// Sign convention: a negative output is a pitch-up request and a positive output is a
 			// pitch-down request.
-			if (num < 0f)
+			if (pitchOut < 0f)
 			{
-				C.MakeRequest(AiControlType.PitchUp, 0f - num);
-				Messenger.Write($"{text}. Pitching up ({Rounding.R1(0f - num)})");
+				C.MakeRequest(AiControlType.PitchUp, -pitchOut);
+				Messenger.Write($"{reason}. Pitching up ({Rounding.R1(-pitchOut)})");
 			}
 			else
 			{
-				C.MakeRequest(AiControlType.PitchDown, num);
-				Messenger.Write($"{text}. Pitching down ({Rounding.R1(num)})");
+				C.MakeRequest(AiControlType.PitchDown, pitchOut);
+				Messenger.Write($"{reason}. Pitching down ({Rounding.R1(pitchOut)})");
 			}
 		}
 
 		protected void ControlRoll(SteerPoint p, float yawAngle)
 		{
 			float sp = 0f;
-			float num = Mathf.Abs(yawAngle);
-			string text = "Maintaining 0 roll";
+			float yawError = Mathf.Abs(yawAngle);
+			string reason = "Maintaining 0 roll";
 			if (p.RollLocked)
 			{
 				// Negated to match the process variable, which is fed in as -Roll.
-				sp = Angles.FixRot180To180(0f - EulerRotationToEndOn.z);
-				text = $"Achieving roll demand of {EulerRotationToEndOn.z}°";
+				sp = Angles.FixRot180To180(-EulerRotationToEndOn.z);
+				reason = $"Achieving roll demand of {EulerRotationToEndOn.z}°";
 			}
-			else if (BankingTurnRoll > 0f && BankingTurnAbove < num)
+			else if (BankingTurnRoll > 0f && BankingTurnAbove < yawError)
 			{
 				// Bank grows linearly past BankingTurnAbove. For example, with BankingTurnAbove
 				// 10°, BankingTurnRollRange 40° and a 30° yaw error, the fraction is 0.5, giving
 				// half of BankingTurnRoll. The bank direction follows the sign of the yaw error.
-				float num2 = Mathf.Clamp((num - BankingTurnAbove) / BankingTurnRollRange, 0f, 1f);
-				sp = num2 * BankingTurnRoll;
+				float bankFraction = Mathf.Clamp((yawError - BankingTurnAbove) / BankingTurnRollRange, 0f, 1f);
+				sp = bankFraction * BankingTurnRoll;
 				sp *= ((yawAngle > 0f) ? 1 : (-1));
-				text = $"Banking to {Rounding.R0(sp)}°";
+				reason = $"Banking to {Rounding.R0(sp)}°";
 			}
 
-			float num3 = Common.RollControl.NewMeasurement(sp, 0f - C.Roll.FDeg, GameTimer.Instance.TimeCache);
-			if (num3 > 0f)
+			float rollOut = Common.RollControl.NewMeasurement(sp, -C.Roll.FDeg, GameTimer.Instance.TimeCache);
+			if (rollOut > 0f)
 			{
-				C.MakeRequest(AiControlType.RollRight, num3);
-				Messenger.Write($"{text}. Rolling right ({Rounding.R1(num3)})");
+				C.MakeRequest(AiControlType.RollRight, rollOut);
+				Messenger.Write($"{reason}. Rolling right ({Rounding.R1(rollOut)})");
 			}
 			else
 			{
-				C.MakeRequest(AiControlType.RollLeft, 0f - num3);
-				Messenger.Write($"{text}. Rolling left ({Rounding.R1(0f - num3)})");
+				C.MakeRequest(AiControlType.RollLeft, 0f - rollOut);
+				Messenger.Write($"{reason}. Rolling left ({Rounding.R1(0f - rollOut)})");
 			}
 		}
 

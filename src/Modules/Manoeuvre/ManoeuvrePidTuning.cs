@@ -60,37 +60,37 @@ namespace SeltaVel.Ai.Modules.Manoeuvre
 
 			// Position is expressed in the captured frame: x is the sideways drift from the line
 			// and z is the distance along it.
-			Vector3 vector = Transforms.GlobalToLocal(p.OurPos, _pointMoveFrom, _directionQuaternion);
-			float sp = Common.StrafeControl.NewMeasurement(0f, vector.x, GameTimer.Instance.TimeCache);
-			if (sp < 0f)
+			Vector3 localPos = Transforms.GlobalToLocal(p.OurPos, _pointMoveFrom, _directionQuaternion);
+			float strafeOut = Common.StrafeControl.NewMeasurement(0f, localPos.x, GameTimer.Instance.TimeCache);
+			if (strafeOut < 0f)
 			{
-				C.MakeRequest(AiControlType.StrafeLeft, 0f - sp);
+				C.MakeRequest(AiControlType.StrafeLeft, -strafeOut);
 			}
 			else
 			{
-				C.MakeRequest(AiControlType.StrafeRight, sp);
+				C.MakeRequest(AiControlType.StrafeRight, strafeOut);
 			}
 
 			// A set point 10000 m ahead keeps forward demand effectively constant, so the forward
 			// loop is exercised steadily.
-			float sp2 = Common.ForwardBackwardControl.NewMeasurement(10000f, vector.z, GameTimer.Instance.TimeCache);
-			if (sp2 < 0f)
+			float forwardOut = Common.ForwardBackwardControl.NewMeasurement(10000f, localPos.z, GameTimer.Instance.TimeCache);
+			if (forwardOut < 0f)
 			{
-				C.MakeRequest(AiControlType.ThrustBackward, 0f - sp2);
+				C.MakeRequest(AiControlType.ThrustBackward, -forwardOut);
 			}
 			else
 			{
-				C.MakeRequest(AiControlType.ThrustForward, sp2);
+				C.MakeRequest(AiControlType.ThrustForward, forwardOut);
 			}
 
-			float num = Common.HoverControl.NewMeasurement(p.GamePos.y, p.OurPos.y, GameTimer.Instance.TimeCache);
-			if (num > 0f)
+			float hoverOut = Common.HoverControl.NewMeasurement(p.GamePos.y, p.OurPos.y, GameTimer.Instance.TimeCache);
+			if (hoverOut > 0f)
 			{
-				C.MakeRequest(AiControlType.HoverUp, num);
+				C.MakeRequest(AiControlType.HoverUp, hoverOut);
 			}
 			else
 			{
-				C.MakeRequest(AiControlType.HoverDown, 0f - num);
+				C.MakeRequest(AiControlType.HoverDown, -hoverOut);
 			}
 
 			Common.RollPlatformToThisPlatformRollAngle(Angle.Zero, p, GameTimer.Instance.TimeCache);

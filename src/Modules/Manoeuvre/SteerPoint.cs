@@ -117,21 +117,21 @@ namespace SeltaVel.Ai.Modules.Manoeuvre
             OurRotation = ourRotation;
             OurVelocity = ourVelocity;
             UsingVelocityToDetermineDirection = useVelocity;
-            Angles.SanitiseRollPitchYaw(ourRotation, out float a, out float b, out float f);
+            Angles.SanitiseRollPitchYaw(ourRotation, out float roll, out float pitch, out float yaw);
             // Roll sign is flipped here, so IsRollLevel and the roll checks elsewhere read it in
             // that flipped sense.
-            PlatformRollAngle = -a;
-            PlatformPitchAngle = b;
+            PlatformRollAngle = -roll;
+            PlatformPitchAngle = pitch;
             OurForward = OurRotation * Vector3.forward;
             OurRight = OurRotation * Vector3.right;
             if (useVelocity)
             {
-                float p = 1f;
-                float r = 2f;
+                float noseWeight = 1f;
+                float velocityWeight = 2f;
                 // Velocity weighs twice the nose. Straight flight gives the nose; sliding sideways
                 // gives a direction two thirds towards the slide. At zero velocity the normalized
                 // term is zero and this falls back to the nose.
-                OurForwardOrVelocity = (r * ourVelocity.normalized + p * OurForward) / (r + p);
+                OurForwardOrVelocity = (velocityWeight * ourVelocity.normalized + noseWeight * OurForward) / (velocityWeight + noseWeight);
                 OurForwardOrVelocity = OurForwardOrVelocity.normalized;
             }
             else
@@ -177,20 +177,20 @@ namespace SeltaVel.Ai.Modules.Manoeuvre
             // The altitude argument is the goal's own height, so this is the elevation to the goal
             // with nothing changed.
             this.ElevationForAltitudeComponentOnly = this.CalcElevationAngleForThisAltitude(this.AltitudeAboveMeanSeaLevel);
-            Vector3 v = (gamePos - OurPos).normalized;
+            Vector3 toGoal = (gamePos - OurPos).normalized;
             // Azimuth is measured from the blended forward about world up, so it follows the slide
             // when velocity is in use.
-            this.Azimuth = Angles.SignedAngleInPlane (this.OurForwardOrVelocity, v, Vector3.up);
+            this.Azimuth = Angles.SignedAngleInPlane (this.OurForwardOrVelocity, toGoal, Vector3.up);
             // Elevation is taken about our own right axis from the nose alone, not the blended
             // direction.
-            this.Elevation = -Angles.SignedAngleInPlane(v, this.OurForward, this.OurRight);
+            this.Elevation = -Angles.SignedAngleInPlane(toGoal, this.OurForward, this.OurRight);
         }
 
         public float CalcElevationAngleForThisAltitude(float altitude)
         {
-            Vector3 a = this.GamePos;
-            a.y = altitude;
-            return Angles.Elevation(this.OurForwardOrVelocity, a - this.OurPos);
+            Vector3 goalAtAltitude = this.GamePos;
+            goalAtAltitude.y = altitude;
+            return Angles.Elevation(this.OurForwardOrVelocity, goalAtAltitude - this.OurPos);
         }
 
         /// <summary>
@@ -209,10 +209,10 @@ namespace SeltaVel.Ai.Modules.Manoeuvre
         /// </summary>
         public Vector2 AzElOfPointAfterEndPoint(float distance)
         {
-            Vector3 vector = RotationToEndOn * Vector3.forward * distance + GamePos;
-            Vector3 localPos = Transforms.GlobalToLocal(vector, OurPos, OurRotation);
-            float azimuth = 57.29578f * Mathf.Atan2(localPos.x, localPos.z);
-            float elevation = Angles.Elevation(OurForwardOrVelocity, vector - OurPos);
+            Vector3 pointAfter = RotationToEndOn * Vector3.forward * distance + GamePos;
+            Vector3 localPos = Transforms.GlobalToLocal(pointAfter, OurPos, OurRotation);
+            float azimuth = Mathf.Rad2Deg * Mathf.Atan2(localPos.x, localPos.z);
+            float elevation = Angles.Elevation(OurForwardOrVelocity, pointAfter - OurPos);
             return new Vector2(azimuth, elevation);
         }
     }

@@ -101,10 +101,10 @@ namespace SeltaVel.Ai.Modules.Manoeuvre.Examples {
 			// Aims yaw and pitch at a point LookAheadDistance past the goal along the end
 			// rotation, so higher values look more along the told heading. With a 50 m default and
 			// a goal 10 m ahead, the aim is 60 m out.
-			Vector2 vector = p.AzElOfPointAfterEndPoint(this.LookAheadDistance.Us);
-			float x = vector.x;
-			this.Common.PitchPlatformToThisPitchAngle(new Angle((double)vector.y, AngleUnit.Degrees), p, GameTimer.Instance.TimeCache);
-			num = this.Common.YawControl.NewMeasurement(0f, x, GameTimer.Instance.TimeCache);
+			Vector2 aimAzEl = p.AzElOfPointAfterEndPoint(this.LookAheadDistance.Us);
+			float aimAzimuth = aimAzEl.x;
+			this.Common.PitchPlatformToThisPitchAngle(new Angle(aimAzEl.y, AngleUnit.Degrees), p, GameTimer.Instance.TimeCache);
+			num = this.Common.YawControl.NewMeasurement(0f, aimAzimuth, GameTimer.Instance.TimeCache);
 			// Only one yaw direction is requested per update; the early return keeps YawLeft from
 			// also firing.
 			if (num < 0f)

@@ -55,26 +55,26 @@ namespace SeltaVel.Ai.Modules.Behaviour.Examples.Ui {
 
 			window.DisplayTextPrompt = false;
 
-			ScreenSegmentStandard z = window.Screen.CreateStandardSegment();
-			z.SpaceAbove = 20;
+			ScreenSegmentStandard bankingSegment = window.Screen.CreateStandardSegment();
+			bankingSegment.SpaceAbove = 20;
 			// Sliders are found by property name through nameof, so renaming a property on
 			// ManoeuvreAirplane keeps the binding in step.
-			z.AddInterpretter(Quick.Slider(this._focus, t => nameof(t.BankingTurnRoll)));
-			z.AddInterpretter(Quick.Slider(this._focus, t => nameof(t.BankingTurnAbove)));
-			z.AddInterpretter(Quick.Slider(this._focus, t => nameof(t.BankingTurnRollRange)));
+			bankingSegment.AddInterpretter(Quick.Slider(this._focus, t => nameof(t.BankingTurnRoll)));
+			bankingSegment.AddInterpretter(Quick.Slider(this._focus, t => nameof(t.BankingTurnAbove)));
+			bankingSegment.AddInterpretter(Quick.Slider(this._focus, t => nameof(t.BankingTurnRollRange)));
 
-			ScreenSegmentStandard q = window.Screen.CreateStandardSegment();
-			q.SpaceAbove = 20;
-			q.AddInterpretter(Quick.Slider(this._focus, t => nameof(t.IdleThrust)));
-			q.AddInterpretter(Quick.Slider(this._focus, t => nameof(t.IdleDistance)));
+			ScreenSegmentStandard idleSegment = window.Screen.CreateStandardSegment();
+			idleSegment.SpaceAbove = 20;
+			idleSegment.AddInterpretter(Quick.Slider(this._focus, t => nameof(t.IdleThrust)));
+			idleSegment.AddInterpretter(Quick.Slider(this._focus, t => nameof(t.IdleDistance)));
 
-			ScreenSegmentStandard p = window.Screen.CreateStandardSegment();
-			p.SpaceAbove = 30;
-			p.AddInterpretter(Quick.Slider(this._focus, t => nameof(t.PitchForAltitude)));
+			ScreenSegmentStandard pitchSegment = window.Screen.CreateStandardSegment();
+			pitchSegment.SpaceAbove = 30;
+			pitchSegment.AddInterpretter(Quick.Slider(this._focus, t => nameof(t.PitchForAltitude)));
 			// The drop-down marks the entry equal to PitchTypeToUse as selected and writes the
 			// chosen value back through its Us member.
-			p.AddInterpretter<DropDown<ManoeuvreAirplane, PitchType>>(new DropDown<ManoeuvreAirplane, PitchType>(this._focus, this._pitchTypeOptions, (I, f) => I.PitchTypeToUse == f, (I, f) => I.PitchTypeToUse.Us = f));
-			p.AddInterpretter<SubjectiveToggle<Core.Serialisation.Parameters.Prototypes.Var<bool>>>(
+			pitchSegment.AddInterpretter(new DropDown<ManoeuvreAirplane, PitchType>(this._focus, this._pitchTypeOptions, (I, f) => I.PitchTypeToUse == f, (I, f) => I.PitchTypeToUse.Us = f));
+			pitchSegment.AddInterpretter(
 				Quick.Toggle(this._focus, t => nameof(t.IgnorePitchLock))
 				);
 

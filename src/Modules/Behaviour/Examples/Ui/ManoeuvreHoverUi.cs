@@ -23,18 +23,18 @@ namespace SeltaVel.Ai.Modules.Behaviour.Examples.Ui {
 
 			window.DisplayTextPrompt = false;
 
-			ScreenSegmentStandard q = window.Screen.CreateStandardSegment();
-			q.SpaceAbove = 30;
-			q.AddInterpretter(Quick.Slider(this._focus, t => nameof(t.YawLockDistance)));
-			q.AddInterpretter(Quick.Slider(this._focus, t => nameof(t.MoveWithinAzi)));
+			ScreenSegmentStandard movementSegment = window.Screen.CreateStandardSegment();
+			movementSegment.SpaceAbove = 30;
+			movementSegment.AddInterpretter(Quick.Slider(this._focus, t => nameof(t.YawLockDistance)));
+			movementSegment.AddInterpretter(Quick.Slider(this._focus, t => nameof(t.MoveWithinAzi)));
 
-			ScreenSegmentStandard p = window.Screen.CreateStandardSegment();
-			p.SpaceAbove = 20;
+			ScreenSegmentStandard tiltSegment = window.Screen.CreateStandardSegment();
+			tiltSegment.SpaceAbove = 20;
 			// Pitch and roll sliders come from the shared base helpers, so they bind the same
 			// properties as in other manoeuvre screens.
-			p.AddInterpretter(this.GetPitchForForwardSlider());
-			p.AddInterpretter(this.GetRollForStrafeSlider());
-			p.AddInterpretter<SubjectiveToggle<Core.Serialisation.Parameters.Prototypes.Var<bool>>>(
+			tiltSegment.AddInterpretter(this.GetPitchForForwardSlider());
+			tiltSegment.AddInterpretter(this.GetRollForStrafeSlider());
+			tiltSegment.AddInterpretter(
 				Quick.Toggle(this._focus, t => nameof(t.IgnorePitchLock))
 				);
 

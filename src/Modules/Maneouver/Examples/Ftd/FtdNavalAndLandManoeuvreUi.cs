@@ -50,14 +50,14 @@ namespace SeltaVel.Ai.Modules.Maneouver.Examples.Ftd
             consoleWindow.Screen.CreateHeader(_locFile.Get("Header_SpecificSettings", "Specific settings"), new ToolTip(_locFile.Get("Header_SpecificSettings_Tip","Configure the specific behaviour of the manoeuvre routine"), 200)).SpaceAbove = 20;
 
             // Two columns, four rows, filled in the order the interpretters are added below.
-            var segment2 = consoleWindow.Screen.CreateTableSegment(2, 4);
-            segment2.SqueezeTable = false;
+            var settingsTable = consoleWindow.Screen.CreateTableSegment(2, 4);
+            settingsTable.SqueezeTable = false;
             // Each control is bound by the member name returned from the lambda, so these strings
             // must match the property names on FtdNavalAndLandManoeuvre exactly.
-            segment2.AddInterpretter(Toggle<FtdNavalAndLandManoeuvre>(_focus, I => "AllowHover"));
-            segment2.AddInterpretter(Toggle<FtdNavalAndLandManoeuvre>(_focus, I => "UsePitchControls"));
-            segment2.AddInterpretter(SliderFromMiddle<FtdNavalAndLandManoeuvre>(_focus, I => "IdealPitch"));
-            segment2.AddInterpretter(SliderFromMiddle<FtdNavalAndLandManoeuvre>(_focus, I => "TarryDistance"));
+            settingsTable.AddInterpretter(Toggle<FtdNavalAndLandManoeuvre>(_focus, I => "AllowHover"));
+            settingsTable.AddInterpretter(Toggle<FtdNavalAndLandManoeuvre>(_focus, I => "UsePitchControls"));
+            settingsTable.AddInterpretter(SliderFromMiddle<FtdNavalAndLandManoeuvre>(_focus, I => "IdealPitch"));
+            settingsTable.AddInterpretter(SliderFromMiddle<FtdNavalAndLandManoeuvre>(_focus, I => "TarryDistance"));
 
 
             // Added last so the control module descriptions sit below all the settings.

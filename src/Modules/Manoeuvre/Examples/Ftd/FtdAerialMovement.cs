@@ -83,8 +83,7 @@ namespace SeltaVel.Ai.Modules.Manoeuvre.Examples.Ftd
 
 		public override bool ExternalMessage(MessageType type, float val)
 		{
-			bool flag = false;
-			return flag;
+			return false;
 		}
 
 		protected override void SteerHere(SteerPoint point)
@@ -177,29 +176,29 @@ namespace SeltaVel.Ai.Modules.Manoeuvre.Examples.Ftd
 		{
 			// Nose down cuts the bank target to three quarters: with the default 100 that is 75
 			// degrees.
-			float num = (float)this.RollToExtremeAngle * (point.IsNosingDown(0f) ? 0.75f : 1f);
+			float bankAngle = (float)this.RollToExtremeAngle * (point.IsNosingDown(0f) ? 0.75f : 1f);
 			// Bank only beyond the upper turn angle, 50 by default; below it we level and use yaw.
 			if (point.Azimuth >= this.AngleBeforeTurnAndRollUse.Upper && this.CanBankTurn())
 			{
 				this.Messenger.Write(FtdAerialMovement._locFile.Format("Display_RightTurn", "Rolling to {0}° for right turn", new object[]
 				{
-					Rounding.R0(num)
+					Rounding.R0(bankAngle)
 				}));
-				this.RollTo(point, new Angle((double)num, AngleUnit.Degrees), true);
+				this.RollTo(point, new Angle(bankAngle, AngleUnit.Degrees), true);
 				return true;
 			}
 			if (point.Azimuth <= -this.AngleBeforeTurnAndRollUse.Upper && this.CanBankTurn())
 			{
 				this.Messenger.Write(FtdAerialMovement._locFile.Format("Display_LeftTurn", "Rolling to {0}° for left turn", new object[]
 				{
-					Rounding.R0(-num)
+					Rounding.R0(-bankAngle)
 				}));
-				this.RollTo(point, new Angle((double)(-(double)num), AngleUnit.Degrees), true);
+				this.RollTo(point, new Angle(-bankAngle, AngleUnit.Degrees), true);
 				return true;
 			}
 			this.NotNeedingBankTurn();
 			this.RollTo(point, Angle.Zero, false);
-			AiControlType yawRequest = this.Common.CancelYawToTarget(new Angle((double)point.Azimuth, AngleUnit.Degrees));
+			AiControlType yawRequest = this.Common.CancelYawToTarget(new Angle(point.Azimuth, AngleUnit.Degrees));
 			if (yawRequest == AiControlType.YawLeft)
 			{
 				this.Messenger.Write(FtdAerialMovement._locFile.Get("Display_YawLeft", "Leveling out to yaw left"));

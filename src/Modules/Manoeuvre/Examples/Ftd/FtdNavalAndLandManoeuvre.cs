@@ -160,11 +160,11 @@ namespace SeltaVel.Ai.Modules.Manoeuvre.Examples.Ftd
 					// Throttle eases with how far off the nose the point lies: full at 50°, 0.2 at
 					// 135°. At 92.5° it gives 0.6. The clamp keeps the result between 0.2 and 1
 					// outside that span.
-					float value = Interp.TwoPoints(new Vector2(50f, 1f), new Vector2(135f, 0.2f), Mathf.Abs(point.Azimuth));
-					value = Mathf.Clamp(value, 0.2f, 1f);
+					float azimuthThrottle = Interp.TwoPoints(new Vector2(50f, 1f), new Vector2(135f, 0.2f), Mathf.Abs(point.Azimuth));
+					azimuthThrottle = Mathf.Clamp(azimuthThrottle, 0.2f, 1f);
 					// Whichever is lower, the pitch limit or the azimuth easing, sets forward
 					// thrust.
-					this.C.MakeRequest(AiControlType.ThrustForward, Mathf.Min(pitchFactor, value));
+					this.C.MakeRequest(AiControlType.ThrustForward, Mathf.Min(pitchFactor, azimuthThrottle));
 				}
 				// When moving forward, the vehicle yaws to bring the azimuth to zero. When stopped
 				// or reversing, it always yaws at full rate using TurnTo180.

@@ -43,29 +43,29 @@ namespace SeltaVel.FromTheDepths.Game.UserInterfaces
 			screenSegmentTable.SqueezeTable = false;
 			// Lower edge of the turn bracket, clamped to 0..180°. Deviation over this value starts
 			// a turn.
-			SubjectiveFloatClampedWithBarFromMiddle<FtdAerialMovement> interpretterSliderFromMiddle = screenSegmentTable.AddInterpretter(SubjectiveFloatClampedWithBarFromMiddle<FtdAerialMovement>.Quick(this._focus, 0f, 180f, 1f, 10f, M.m<FtdAerialMovement>((FtdAerialMovement I) => I.AngleBeforeTurnAndRollUse.Lower), AerialAiManoeuvreUi._locFile.Get("Bar_StartTurning", "Start turning when the angle deviation is over {0}°", true), delegate(FtdAerialMovement I, float f)
+			SubjectiveFloatClampedWithBarFromMiddle<FtdAerialMovement> lowerAngleSlider = screenSegmentTable.AddInterpretter(SubjectiveFloatClampedWithBarFromMiddle<FtdAerialMovement>.Quick(this._focus, 0f, 180f, 1f, 10f, M.m<FtdAerialMovement>((FtdAerialMovement I) => I.AngleBeforeTurnAndRollUse.Lower), AerialAiManoeuvreUi._locFile.Get("Bar_StartTurning", "Start turning when the angle deviation is over {0}°", true), delegate(FtdAerialMovement I, float f)
 			{
 				I.AngleBeforeTurnAndRollUse.Lower = f;
 			}, new ToolTip(AerialAiManoeuvreUi._locFile.Get("Bar_StartTurning_Tip", "The angle deviation before starting to turn", true), 200f)));
-			interpretterSliderFromMiddle.ToolTipCode = "lower angle";
+			lowerAngleSlider.ToolTipCode = "lower angle";
 			// Upper edge of the same bracket, also clamped to 0..180°. Deviation over this value
 			// switches to a rolling turn.
-			SubjectiveFloatClampedWithBarFromMiddle<FtdAerialMovement> interpretterSliderFromMiddle2 = screenSegmentTable.AddInterpretter(SubjectiveFloatClampedWithBarFromMiddle<FtdAerialMovement>.Quick(this._focus, 0f, 180f, 1f, 50f, M.m<FtdAerialMovement>((FtdAerialMovement I) => I.AngleBeforeTurnAndRollUse.Upper), AerialAiManoeuvreUi._locFile.Get("Bar_RollToTurn", "Roll to turn if angle deviation is over {0}°", true), delegate(FtdAerialMovement I, float f)
+			SubjectiveFloatClampedWithBarFromMiddle<FtdAerialMovement> upperAngleSlider = screenSegmentTable.AddInterpretter(SubjectiveFloatClampedWithBarFromMiddle<FtdAerialMovement>.Quick(this._focus, 0f, 180f, 1f, 50f, M.m<FtdAerialMovement>((FtdAerialMovement I) => I.AngleBeforeTurnAndRollUse.Upper), AerialAiManoeuvreUi._locFile.Get("Bar_RollToTurn", "Roll to turn if angle deviation is over {0}°", true), delegate(FtdAerialMovement I, float f)
 			{
 				I.AngleBeforeTurnAndRollUse.Upper = f;
 			}, new ToolTip(AerialAiManoeuvreUi._locFile.Get("Bar_RollToTurn_Tip", "Angle deviation before we roll to turn", true), 200f)));
-			interpretterSliderFromMiddle2.ToolTipCode = "upper angle";
+			upperAngleSlider.ToolTipCode = "upper angle";
 			// Clamped to 0..145°, so the slider never sets a roll near inverted flight. Like the
 			// engage time, it is read through a float cast and written through Us.
-			SubjectiveFloatClampedWithBarFromMiddle<FtdAerialMovement> interpretterSliderFromMiddle3 = screenSegmentTable.AddInterpretter(SubjectiveFloatClampedWithBarFromMiddle<FtdAerialMovement>.Quick(this._focus, 0f, 145f, 1f, 100f, M.m<FtdAerialMovement>((FtdAerialMovement I) => (float)I.RollToExtremeAngle), AerialAiManoeuvreUi._locFile.Get("Bar_ExtremeRollAngleIs", "The most extreme roll angle is {0}°", true), delegate(FtdAerialMovement I, float f)
+			SubjectiveFloatClampedWithBarFromMiddle<FtdAerialMovement> extremeRollSlider = screenSegmentTable.AddInterpretter(SubjectiveFloatClampedWithBarFromMiddle<FtdAerialMovement>.Quick(this._focus, 0f, 145f, 1f, 100f, M.m<FtdAerialMovement>((FtdAerialMovement I) => (float)I.RollToExtremeAngle), AerialAiManoeuvreUi._locFile.Get("Bar_ExtremeRollAngleIs", "The most extreme roll angle is {0}°", true), delegate(FtdAerialMovement I, float f)
 			{
 				I.RollToExtremeAngle.Us = f;
 			}, new ToolTip(AerialAiManoeuvreUi._locFile.Get("Bar_ExtremeRollAngleIs_Tip", "The most extreme roll we aim for to facilitate a roll-based turn", true), 200f)));
-			interpretterSliderFromMiddle3.ToolTipCode = "max roll";
+			extremeRollSlider.ToolTipCode = "max roll";
 			consoleWindow.Screen.CreateSpace(0);
-			ScreenSegmentTable screenSegmentTable2 = consoleWindow.Screen.CreateTableSegment(1, 1);
-			screenSegmentTable2.SqueezeTable = false;
-			screenSegmentTable2.AddInterpretter(SubjectiveButton<FtdAerialMovement>.Quick(this._focus, AerialAiManoeuvreUi._locFile.Get("Button_Reset", "Reset", true), new ToolTip(AerialAiManoeuvreUi._locFile.Get("Button_Reset_Tip", "Reset to initial values", true), 200f), delegate(FtdAerialMovement I)
+			ScreenSegmentTable resetTable = consoleWindow.Screen.CreateTableSegment(1, 1);
+			resetTable.SqueezeTable = false;
+			resetTable.AddInterpretter(SubjectiveButton<FtdAerialMovement>.Quick(this._focus, AerialAiManoeuvreUi._locFile.Get("Button_Reset", "Reset", true), new ToolTip(AerialAiManoeuvreUi._locFile.Get("Button_Reset_Tip", "Reset to initial values", true), 200f), delegate(FtdAerialMovement I)
 			{
 				I.ResetToDefault();
 			}));
