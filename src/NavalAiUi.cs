@@ -63,16 +63,16 @@ public class NavalAiUi : BaseRoutineUi<FtdNaval>
         // sliders as they move.
         ss.AddInterpretter(new SubjectiveDisplay<FtdNaval>(_focus, M.m((FtdNaval I) =>
         {
-            var text = _locFile.Format("String_BelowMetresEngage", "Below {0} metres engage with a broadside at an angle of {1} degrees. Above {2} metres turn to close on the target again.", I.BroadsideDistance.Lower.ToString(), I.NominalBroadsideAngle, I.BroadsideDistance.Upper);
+            var summary = _locFile.Format("String_BelowMetresEngage", "Below {0} metres engage with a broadside at an angle of {1} degrees. Above {2} metres turn to close on the target again.", I.BroadsideDistance.Lower.ToString(), I.NominalBroadsideAngle, I.BroadsideDistance.Upper);
 
             // The extra sentence is only added when a positive minimum range is set.
             if (I.MinimumBroadsideDistanceToMaintain > 0)
             {
-                text += _locFile.Format("String_NotAllow", " When broadsiding do not allow them closer than {0} metres, disengaging and retreating when neccessary.", I.MinimumBroadsideDistanceToMaintain.ToString());
+                summary += _locFile.Format("String_NotAllow", " When broadsiding do not allow them closer than {0} metres, disengaging and retreating when neccessary.", I.MinimumBroadsideDistanceToMaintain.ToString());
 
             }
 
-            return text;
+            return summary;
         }), M.m<FtdNaval>(new ToolTip(_locFile.Get("String_BelowMetresEngage_Tip", "A description of the behaviour")))){Justify = TextAnchor.UpperLeft});
         window.Screen.CreateSpace();
 

@@ -30,19 +30,19 @@ namespace SeltaVel.Ai
 				_lastWanderDistance = wanderDistance;
 				_currentlyWandering = false;
 			}
-			Vector3 vector = pointToAimFor - com;
-			vector.y = 0f;
-			if (vector.magnitude <= wanderDistance)
+			Vector3 flatToPoint = pointToAimFor - com;
+			flatToPoint.y = 0f;
+			if (flatToPoint.magnitude <= wanderDistance)
 			{
 				if (!_currentlyWandering)
 				{
 					_currentlyWandering = true;
-					_wanderDirection = vector.normalized;
+					_wanderDirection = flatToPoint.normalized;
 				}
 			}
 			else if (_currentlyWandering)
 			{
-				_wanderDirection = vector.normalized;
+				_wanderDirection = flatToPoint.normalized;
 			}
 			if (_currentlyWandering)
 			{

@@ -122,24 +122,24 @@ namespace SeltaVel.Ai.Modules.Behaviour
 				// The rotation must be computed before the point, because both read RunActive and
 				// the rotation may set PitchLocked.
 				Quaternion targetRotation = this.GetTargetRotation(p, target);
-				Vector3 vector = this.GetTargetPointWithAltitude(targetRotation, target);
+				Vector3 goal = this.GetTargetPointWithAltitude(targetRotation, target);
 				if (this.RunActive)
 				{
 					// During a run, the point is adjusted between the steer point and the target.
 					// Otherwise the run-away adjustment turns and extends the point away.
-					vector = adjustment.Adjust(p, new PointSeaSurfaceAdjustingData(AdjustmentOfSteerPointMethod.BetweenSteerPointAndThem, new Vector3?(target.Position)), new PointWeight[]
+					goal = adjustment.Adjust(p, new PointSeaSurfaceAdjustingData(AdjustmentOfSteerPointMethod.BetweenSteerPointAndThem, new Vector3?(target.Position)), new PointWeight[]
 					{
-						new PointWeight(vector, 1f)
+						new PointWeight(goal, 1f)
 					});
 				}
 				else
 				{
-					vector = adjustment.Adjust(p, this._runAwayAdjust, new PointWeight[]
+					goal = adjustment.Adjust(p, this._runAwayAdjust, new PointWeight[]
 					{
-						new PointWeight(vector, 1f)
+						new PointWeight(goal, 1f)
 					});
 				}
-				p.SetGoal(vector, SteerPoint.LargeDistance, targetRotation);
+				p.SetGoal(goal, SteerPoint.LargeDistance, targetRotation);
 				manoeuvre.GoHere(p);
 				result = true;
 			}
@@ -150,8 +150,8 @@ namespace SeltaVel.Ai.Modules.Behaviour
 		{
 			// Aims 100 ahead of the centre of mass along the desired rotation. When pitching in,
 			// the y of this point follows the pitched rotation.
-			Vector3 vector = this.C.CentreOfMass + rotationToHave * Vector3.forward * 100f;
-			float y = vector.y;
+			Vector3 aheadPoint = this.C.CentreOfMass + rotationToHave * Vector3.forward * 100f;
+			float y = aheadPoint.y;
 			// Altitude is overridden while retreating or beyond PitchDistance. For Relative it is
 			// the preferred altitude plus the target's height; for other options it keeps the
 			// projected y.
@@ -170,7 +170,7 @@ namespace SeltaVel.Ai.Modules.Behaviour
 					y = this.PreferredAltitude.Us;
 				}
 			}
-			return new Vector3(vector.x, y, vector.z);
+			return new Vector3(aheadPoint.x, y, aheadPoint.z);
 		}
 
 		protected Quaternion GetTargetRotation(SteerPoint p, TargetPositionInfo target)
@@ -180,26 +180,26 @@ namespace SeltaVel.Ai.Modules.Behaviour
 			{
 				// While retreating, the vehicle faces directly away from the target, flattened to
 				// yaw only.
-				Quaternion quaternion = Quaternion.LookRotation((this.C.CentreOfMass - target.Position).normalized, Vector3.up);
-				Vector3 eulerAngles = quaternion.eulerAngles;
+				Quaternion awayFromTarget = Quaternion.LookRotation((this.C.CentreOfMass - target.Position).normalized, Vector3.up);
+				Vector3 eulerAngles = awayFromTarget.eulerAngles;
 				result = Quaternion.Euler(0f, eulerAngles.y, 0f);
 			}
 			else
 			{
-				Quaternion quaternion = Quaternion.LookRotation((target.Position - this.C.CentreOfMass).normalized, Vector3.up);
-				Vector3 eulerAngles = quaternion.eulerAngles;
+				Quaternion towardTarget = Quaternion.LookRotation((target.Position - this.C.CentreOfMass).normalized, Vector3.up);
+				Vector3 eulerAngles = towardTarget.eulerAngles;
 				// It pitches at the target only when within 10° of azimuth and inside
 				// PitchDistance; otherwise it flattens to level yaw. Pitch-locking the steer point
 				// keeps the pitched heading.
 				if (Mathf.Abs(target.Azimuth) > 10f || target.GroundDistance > this.PitchDistance.Us)
 				{
-					quaternion = Quaternion.Euler(0f, eulerAngles.y, 0f);
+					towardTarget = Quaternion.Euler(0f, eulerAngles.y, 0f);
 				}
 				else
 				{
 					p.PitchLocked = true;
 				}
-				result = quaternion;
+				result = towardTarget;
 			}
 			return result;
 		}

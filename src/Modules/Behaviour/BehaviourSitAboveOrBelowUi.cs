@@ -31,7 +31,7 @@ namespace SeltaVel.Ai.Modules.Behaviour
             ConsoleWindow consoleWindow = base.BuildInterface(BehaviourSitAboveOrBelowUi._locFile.Get("WindowTitle", "Hover above/below", true));
             // The description is a lambda over the focus, so the displayed metre value follows
             // RelativeHoverAltitude as the slider moves.
-            consoleWindow.Screen.CreateStandardSegment(InsertPosition.ZeroCursor).AddInterpretter(new SubjectiveDisplay<BehaviourSitAboveOrBelow>(this._focus, M.m<BehaviourSitAboveOrBelow>((Func<BehaviourSitAboveOrBelow, string>) (I => BehaviourSitAboveOrBelowUi._locFile.Format("Display_ASimpleRoutine", "A simple routine that tries to hover {0}m above the target and face the direction that the target is moving.", (object) I.RelativeHoverAltitude))), M.m<BehaviourSitAboveOrBelow>(new ToolTip(BehaviourSitAboveOrBelowUi._locFile.Get("Display_ASimpleRoutine_Tip", "The description of how the hover above/below routine works", true), 200f)))
+            consoleWindow.Screen.CreateStandardSegment(InsertPosition.ZeroCursor).AddInterpretter(new SubjectiveDisplay<BehaviourSitAboveOrBelow>(this._focus, M.m<BehaviourSitAboveOrBelow>(I => BehaviourSitAboveOrBelowUi._locFile.Format("Display_ASimpleRoutine", "A simple routine that tries to hover {0}m above the target and face the direction that the target is moving.", I.RelativeHoverAltitude)), M.m<BehaviourSitAboveOrBelow>(new ToolTip(BehaviourSitAboveOrBelowUi._locFile.Get("Display_ASimpleRoutine_Tip", "The description of how the hover above/below routine works", true), 200f)))
             {
                 WrapText = new bool?(true)
             });

@@ -31,9 +31,9 @@ namespace SeltaVel.Ai.Modules.Behaviour
         /// </summary>
         public override bool ExternalMessage(MessageType type, float val)
         {
-            bool flag = base.ExternalMessage(type, val);
+            bool baseHandled = base.ExternalMessage(type, val);
             if (type != MessageType.CombatAltitude)
-                return flag;
+                return baseHandled;
             // Written through the clamped variable, so for example a value of 5000 is expected to
             // settle at the 3000 limit.
             this.PreferredAltitude.Us = val;

@@ -43,32 +43,32 @@ namespace SeltaVel.Ai.Modules.Behaviour.Examples
 			}
 			Vector3 centreOfMass = C.CentreOfMass;
 			Vector3 position = target.Position;
-			Vector3 a = (position - centreOfMass).normalized;
+			Vector3 toTarget = (position - centreOfMass).normalized;
 			// The negative yaw turns the target direction anticlockwise seen from above; with the
 			// default 90 the target ends up on our right side.
-			Quaternion quaternion = Quaternion.Euler(0f, -(float)AngleToMaintain, 0f);
-			Vector3 vector = quaternion * a;
+			Quaternion yawOffset = Quaternion.Euler(0f, -(float)AngleToMaintain, 0f);
+			Vector3 heading = yawOffset * toTarget;
 			// 100m ahead along the rotated direction; the same unscaled-length direction also sets
 			// the goal's facing below.
-			vector *= 100f;
-			Vector3 vector2 = centreOfMass + vector;
-			Vector3 a2 = vector2 - position;
-			float magnitude = a2.magnitude;
+			heading *= 100f;
+			Vector3 goal = centreOfMass + heading;
+			Vector3 targetToGoal = goal - position;
+			float magnitude = targetToGoal.magnitude;
 			// Example: a goal 80m from the target with Lower 100 is scaled by 1.25 along the same
 			// line to 100m. A zero magnitude, the goal exactly on the target, would divide by zero
 			// here.
 			if (magnitude < DistanceToMaintain.Lower)
 			{
-				float d = DistanceToMaintain.Lower / magnitude;
-				vector2 = position + a2 * d;
+				float scaleUp = DistanceToMaintain.Lower / magnitude;
+				goal = position + targetToGoal * scaleUp;
 			}
 			else if (magnitude > DistanceToMaintain.Upper)
 			{
-				float d2 = DistanceToMaintain.Upper / magnitude;
-				vector2 = position + a2 * d2;
+				float scaleDown = DistanceToMaintain.Upper / magnitude;
+				goal = position + targetToGoal * scaleDown;
 			}
-			vector2 = adjustment.Adjust(p, _pointSeaSurfaceAdjustingData, new PointWeight(vector2, 1f));
-			p.SetGoal(vector2, SteerPoint.LargeDistance, Quaternion.LookRotation(vector, Vector3.up));
+			goal = adjustment.Adjust(p, _pointSeaSurfaceAdjustingData, new PointWeight(goal, 1f));
+			p.SetGoal(goal, SteerPoint.LargeDistance, Quaternion.LookRotation(heading, Vector3.up));
 			manoeuvre.GoHere(p);
 			return true;
 		}

@@ -41,16 +41,16 @@ namespace SeltaVel.Ai.Modules.Behaviour.Examples
 			}
 			Vector3 centreOfMass = C.CentreOfMass;
 			Vector3 position = target.Position;
-			float num = Vector3.Distance(centreOfMass, position);
+			float distance = Vector3.Distance(centreOfMass, position);
 			if (Charging)
 			{
 				// Track the closest approach during this charge so that moving away afterwards can
 				// be measured.
-				if (num < _minDistance)
+				if (distance < _minDistance)
 				{
-					_minDistance = num;
+					_minDistance = distance;
 				}
-				else if (num < (float)DisengagePossibleBelow && num > _minDistance + (float)DisengageWhenRangeIncreasesBy)
+				else if (distance < (float)DisengagePossibleBelow && distance > _minDistance + (float)DisengageWhenRangeIncreasesBy)
 				{
 					Charging = false;
 					// Flatten and store the heading at the moment of disengaging; the ship keeps
@@ -63,8 +63,8 @@ namespace SeltaVel.Ai.Modules.Behaviour.Examples
 			}
 			else
 			{
-				Messenger.Write(string.Format("Disengaged until distance ({0:0}) exceeds {1:0}m", num, EngageAbove.Us));
-				if (num > (float)EngageAbove)
+				Messenger.Write(string.Format("Disengaged until distance ({0:0}) exceeds {1:0}m", distance, EngageAbove.Us));
+				if (distance > (float)EngageAbove)
 				{
 					Charging = true;
 					// Reset the closest approach so the next charge measures from scratch.
@@ -73,17 +73,17 @@ namespace SeltaVel.Ai.Modules.Behaviour.Examples
 			}
 			if (Charging)
 			{
-				Vector3 vector = position - centreOfMass;
-				float magnitude = vector.magnitude;
+				Vector3 toTarget = position - centreOfMass;
+				float magnitude = toTarget.magnitude;
 				Vector3 point = position;
-				Quaternion quaternion = Quaternion.LookRotation(vector, Vector3.up);
+				Quaternion facing = Quaternion.LookRotation(toTarget, Vector3.up);
 				// With the default 0 the adjuster is always used; raising it lets the final
 				// approach aim straight at the target.
 				if (magnitude > (float)DisableAdjusterBelow)
 				{
 					point = adjustment.Adjust(p, null, new PointWeight(point, 1f));
 				}
-				p.SetGoal(point, SteerPoint.LargeDistance, quaternion);
+				p.SetGoal(point, SteerPoint.LargeDistance, facing);
 				manoeuvre.GoHere(p);
 			}
 			else

@@ -42,26 +42,26 @@ namespace SeltaVel.Ai.Modules.Behaviour.Examples
 			}
 			Vector3 centreOfMass = C.CentreOfMass;
 			Vector3 position = target.Position;
-			Vector3 directionAndDirectionWithoutVertical = Vectors.GetDirectionAndDirectionWithoutVertical(centreOfMass, position, out Vector3 vector, out _, out _);
-			// vector is the horizontal direction to the target, so the standoff point keeps the
+			Vector3 directionAndDirectionWithoutVertical = Vectors.GetDirectionAndDirectionWithoutVertical(centreOfMass, position, out Vector3 flatDirection, out _, out _);
+			// flatDirection is the horizontal direction to the target, so the standoff point keeps the
 			// target's height; for example, a target 500m east with distance 300 gives a point
 			// 200m east of us.
-			Vector3 vector2 = position - vector * (float)DistanceToMaintain;
-			Quaternion quaternion = Quaternion.identity;
-			vector2 = adjustment.Adjust(p, null, new PointWeight(vector2, 1f));
+			Vector3 goal = position - flatDirection * (float)DistanceToMaintain;
+			Quaternion facing = Quaternion.identity;
+			goal = adjustment.Adjust(p, null, new PointWeight(goal, 1f));
 			// Facing is computed after adjustment so it points from the adjusted goal. Any other
 			// LookDirection value keeps the identity rotation.
 			if ((LookOptions)LookDirection == LookOptions.AtThem)
 			{
-				quaternion = Quaternion.LookRotation((target.Position - vector2).normalized, Vector3.up);
+				facing = Quaternion.LookRotation((target.Position - goal).normalized, Vector3.up);
 			}
 			else if ((LookOptions)LookDirection == LookOptions.Level)
 			{
-				quaternion = Quaternion.LookRotation(Vectors.NormaliseNoY(target.Position - vector2), Vector3.up);
+				facing = Quaternion.LookRotation(Vectors.NormaliseNoY(target.Position - goal), Vector3.up);
 			}
 			// The goal's distance argument is our current range to the goal, unlike the other
 			// behaviours' fixed large distance.
-			p.SetGoal(vector2, Vector3.Distance(centreOfMass, vector2), quaternion);
+			p.SetGoal(goal, Vector3.Distance(centreOfMass, goal), facing);
 			manoeuvre.GoHere(p);
 			return true;
 		}

@@ -36,16 +36,16 @@ namespace SeltaVel.Ai.Modules.Behaviour.Examples.Ftd
         public override bool ExternalMessage(MessageType type, float val)
         {
 
-            var flag = false;
+            var handled = false;
 
             switch (type)
             {
                 case MessageType.CombatAltitude:
                     MinimumAndCruiseAltitude.Upper = val;
-                    flag = true;
+                    handled = true;
                     break;
             }
-            return flag;
+            return handled;
         }
 
         [LocalVariableScraped(1, "###AI_Modules_Behaviour_FtdAerial.Attribute_CruiseAltitude",
@@ -127,13 +127,13 @@ namespace SeltaVel.Ai.Modules.Behaviour.Examples.Ftd
                     _azimuthToFlyAwayAt = C.Yaw.FDeg;
                 }
 
-                var p2 = target.Position;
+                var goal = target.Position;
                 // Adds the flyover offset to the target height; with the default 0 the goal is the
                 // target itself, with -100 it is 100m below.
-                p2.y += FlyoverHeight;
+                goal.y += FlyoverHeight;
 
-                p2 = pathfindTool.Adjust(p, null, new PointWeight(p2, 1));
-                p.SetGoal(p2, SteerPoint.LargeDistance, true);
+                goal = pathfindTool.Adjust(p, null, new PointWeight(goal, 1));
+                p.SetGoal(goal, SteerPoint.LargeDistance, true);
 
                 Manoeuvre.GoHere(p);
             }
@@ -150,17 +150,17 @@ namespace SeltaVel.Ai.Modules.Behaviour.Examples.Ftd
 
                 // Goal is 250m ahead along the stored heading from our centre of mass, so it moves
                 // with us and never lets the craft arrive.
-                var p2 = C.CentreOfMass + Quaternion.Euler(0, _azimuthToFlyAwayAt, 0) * Vector3.forward * 250f;
+                var goal = C.CentreOfMass + Quaternion.Euler(0, _azimuthToFlyAwayAt, 0) * Vector3.forward * 250f;
                 // Absolute height is replaced by cruise altitude rather than offset from ours.
-                p2.y = MinimumAndCruiseAltitude.Upper;
+                goal.y = MinimumAndCruiseAltitude.Upper;
 
                 // Sea-surface adjustment may change the bearing around us, so the escape path can
                 // bend away from the stored heading.
-                p2 = pathfindTool.Adjust(p,
+                goal = pathfindTool.Adjust(p,
                     new PointSeaSurfaceAdjustingData(AdjustmentOfSteerPointMethod.BetweenSteerPointAndUs |
                                                      AdjustmentOfSteerPointMethod.ChangeBearingAroundUs, null), new
-                    PointWeight(p2, 1));
-                p.SetGoal(p2, SteerPoint.LargeDistance, true);
+                    PointWeight(goal, 1));
+                p.SetGoal(goal, SteerPoint.LargeDistance, true);
 
                 Manoeuvre.GoHere(p);
             }

@@ -40,20 +40,20 @@ namespace SeltaVel.Ai.Modules.Behaviour.Examples.Ftd
         /// </summary>
         public void StartAPathfindToAchieveFiringAngle(Vector3 pos, List<PointWeight> coordSetter, float firingAngle, TargetPositionInfo target, float minBroadsideDistanceToMaintain, float enterBelow, IAdjustment adjustment)
         {
-            var vector = target.Position - pos;
-            vector.y = 0f;
-            vector.Normalize();
+            var flatToTarget = target.Position - pos;
+            flatToTarget.y = 0f;
+            flatToTarget.Normalize();
             var firingAngleCalculator = new FiringAngleCalculator(adjustment, C, pos, target.Position,
                 minBroadsideDistanceToMaintain, enterBelow);
-            var vector2 = firingAngleCalculator.TestFiringAngle(vector, firingAngle);
-            if (vector2 != Vector3.zero)
+            var candidate = firingAngleCalculator.TestFiringAngle(flatToTarget, firingAngle);
+            if (candidate != Vector3.zero)
             {
-                coordSetter.Add(new PointWeight(vector2, 1f));
+                coordSetter.Add(new PointWeight(candidate, 1f));
             }
-            vector2 = firingAngleCalculator.TestFiringAngle(vector, firingAngle * 0.75f);
-            if (vector2 != Vector3.zero)
+            candidate = firingAngleCalculator.TestFiringAngle(flatToTarget, firingAngle * 0.75f);
+            if (candidate != Vector3.zero)
             {
-                coordSetter.Add(new PointWeight(vector2, 1.5f));
+                coordSetter.Add(new PointWeight(candidate, 1.5f));
             }
             // The count checks assume coordSetter starts empty; a non-empty list can skip these
             // early returns or exceed three entries.
@@ -61,19 +61,19 @@ namespace SeltaVel.Ai.Modules.Behaviour.Examples.Ftd
             {
                 return;
             }
-            vector2 = firingAngleCalculator.TestFiringAngle(vector, firingAngle * 0.5f);
-            if (vector2 != Vector3.zero)
+            candidate = firingAngleCalculator.TestFiringAngle(flatToTarget, firingAngle * 0.5f);
+            if (candidate != Vector3.zero)
             {
-                coordSetter.Add(new PointWeight(vector2, 2f));
+                coordSetter.Add(new PointWeight(candidate, 2f));
             }
             if (coordSetter.Count == 3)
             {
                 return;
             }
-            vector2 = firingAngleCalculator.TestFiringAngle(vector, firingAngle * 0.25f);
-            if (vector2 != Vector3.zero)
+            candidate = firingAngleCalculator.TestFiringAngle(flatToTarget, firingAngle * 0.25f);
+            if (candidate != Vector3.zero)
             {
-                coordSetter.Add(new PointWeight(vector2, 2.5f));
+                coordSetter.Add(new PointWeight(candidate, 2.5f));
             }
             if (coordSetter.Count == 3)
             {
@@ -98,37 +98,37 @@ namespace SeltaVel.Ai.Modules.Behaviour.Examples.Ftd
             }
             broadSideChangeDisabledUntil = GameTimer.Instance.TimeCache + 15f;
             // Negated angles test the mirrored side, starting nearest the target line this time.
-            vector2 = firingAngleCalculator.TestFiringAngle(vector, -firingAngle * 0.25f);
-            if (vector2 != Vector3.zero)
+            candidate = firingAngleCalculator.TestFiringAngle(flatToTarget, -firingAngle * 0.25f);
+            if (candidate != Vector3.zero)
             {
-                coordSetter.Add(new PointWeight(vector2, 1f));
+                coordSetter.Add(new PointWeight(candidate, 1f));
             }
             if (coordSetter.Count == 3)
             {
                 return;
             }
-            vector2 = firingAngleCalculator.TestFiringAngle(vector, -firingAngle * 0.5f);
-            if (vector2 != Vector3.zero)
+            candidate = firingAngleCalculator.TestFiringAngle(flatToTarget, -firingAngle * 0.5f);
+            if (candidate != Vector3.zero)
             {
-                coordSetter.Add(new PointWeight(vector2, 1.5f));
+                coordSetter.Add(new PointWeight(candidate, 1.5f));
             }
             if (coordSetter.Count == 3)
             {
                 return;
             }
-            vector2 = firingAngleCalculator.TestFiringAngle(vector, -firingAngle * 0.75f);
-            if (vector2 != Vector3.zero)
+            candidate = firingAngleCalculator.TestFiringAngle(flatToTarget, -firingAngle * 0.75f);
+            if (candidate != Vector3.zero)
             {
-                coordSetter.Add(new PointWeight(vector2, 2f));
+                coordSetter.Add(new PointWeight(candidate, 2f));
             }
             if (coordSetter.Count == 3)
             {
                 return;
             }
-            vector2 = firingAngleCalculator.TestFiringAngle(vector, -firingAngle);
-            if (vector2 != Vector3.zero)
+            candidate = firingAngleCalculator.TestFiringAngle(flatToTarget, -firingAngle);
+            if (candidate != Vector3.zero)
             {
-                coordSetter.Add(new PointWeight(vector2, 2.5f));
+                coordSetter.Add(new PointWeight(candidate, 2.5f));
             }
             if (coordSetter.Count == 3)
             {
@@ -147,24 +147,24 @@ namespace SeltaVel.Ai.Modules.Behaviour.Examples.Ftd
             var leftFirepower = C.GetLeftFirepower();
             var rightFirepower = C.GetRightFirepower();
             // Without a change, side re-evaluation is blocked for 2s; after a change, for 15s.
-            float num = 2f;
+            float lockoutSeconds = 2f;
             if (state == enumState.broadside)
             {
                 // Initial side follows the target's azimuth sign: positive picks left.
                 state = target.Azimuth > 0f ? enumState.broadsideLeft : enumState.broadsideRight;
-                num = 15f;
+                lockoutSeconds = 15f;
             }
             else if (state == enumState.broadsideLeft && rightFirepower > 1.5 * leftFirepower)
             {
                 state = enumState.broadsideRight;
-                num = 15f;
+                lockoutSeconds = 15f;
             }
             else if (state == enumState.broadsideRight && leftFirepower > 1.5 * rightFirepower)
             {
                 state = enumState.broadsideLeft;
-                num = 15f;
+                lockoutSeconds = 15f;
             }
-            broadSideChangeDisabledUntil = GameTimer.Instance.TimeCache + num;
+            broadSideChangeDisabledUntil = GameTimer.Instance.TimeCache + lockoutSeconds;
         }
 
         public void CloseAndBoardside(IManoeuvre Manoeuvre, SteerPoint p, TargetPositionInfo target, IAdjustment adjustment, float enterBelow, float leaveAbove, float broadsideAngle, float minBroadsideDistanceToMaintain)
@@ -217,16 +217,16 @@ namespace SeltaVel.Ai.Modules.Behaviour.Examples.Ftd
             }
             else if (state == enumState.broadsideLeft)
             {
-                var list = new List<PointWeight>();
-                StartAPathfindToAchieveFiringAngle(C.CentreOfMass, list, broadsideAngle, target, minBroadsideDistanceToMaintain, enterBelow, adjustment);
-                pos = adjustment.Adjust(p, null, list.ToArray());
+                var leftCandidates = new List<PointWeight>();
+                StartAPathfindToAchieveFiringAngle(C.CentreOfMass, leftCandidates, broadsideAngle, target, minBroadsideDistanceToMaintain, enterBelow, adjustment);
+                pos = adjustment.Adjust(p, null, leftCandidates.ToArray());
             }
             else if (state == enumState.broadsideRight)
             {
-                var list2 = new List<PointWeight>();
+                var rightCandidates = new List<PointWeight>();
                 // The right side uses the negated angle, mirroring the left-side search.
-                StartAPathfindToAchieveFiringAngle(C.CentreOfMass, list2, -broadsideAngle, target, minBroadsideDistanceToMaintain, enterBelow, adjustment);
-                pos = adjustment.Adjust(p, null, list2.ToArray());
+                StartAPathfindToAchieveFiringAngle(C.CentreOfMass, rightCandidates, -broadsideAngle, target, minBroadsideDistanceToMaintain, enterBelow, adjustment);
+                pos = adjustment.Adjust(p, null, rightCandidates.ToArray());
             }
             // p.Reverse keeps what adjustment.Adjust set from the pathfinder.
             p.SetGoal(pos, SteerPoint.LargeDistance, true);

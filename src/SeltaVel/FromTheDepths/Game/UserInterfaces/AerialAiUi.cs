@@ -61,18 +61,18 @@ namespace SeltaVel.FromTheDepths.Game.UserInterfaces
 			}, new ToolTip(AerialAiUi._locFile.Get("Bar_CruisingAltitude_Tip", "The nominal cruising altitude", true), 200f)));
 			// This slider is bound by the string "FlyoverHeight" rather than a typed getter, so
 			// renaming that parameter is not caught at compile time.
-			SubjectiveFloatClampedWithBarFromMiddle<Var<float>> interpretterSliderFromMiddle = screenSegmentTable.AddInterpretter(Quick.SliderFromMiddle<FtdAerial>(this._focus, (FtdAerial I) => "FlyoverHeight", null));
-			interpretterSliderFromMiddle.ToolTipCode = "flyover";
+			SubjectiveFloatClampedWithBarFromMiddle<Var<float>> flyoverSlider = screenSegmentTable.AddInterpretter(Quick.SliderFromMiddle<FtdAerial>(this._focus, (FtdAerial I) => "FlyoverHeight", null));
+			flyoverSlider.ToolTipCode = "flyover";
 			consoleWindow.Screen.CreateHeader(AerialAiUi._locFile.Get("Header_DistanceSettings", "Distance settings", true), new ToolTip(AerialAiUi._locFile.Get("Header_DistanceSettings_Tip", "Configure the distance to enemy behaviour of the AI", true), 200f), InsertPosition.OnCursor);
 			ScreenSegmentTable screenSegmentTable2 = consoleWindow.Screen.CreateTableSegment(2, 1);
 			screenSegmentTable2.SqueezeTable = false;
 			// Upper edge of the attack-run bracket, clamped to 10..2000 m. An attack run starts
 			// when the distance is beyond this value.
-			SubjectiveFloatClampedWithBarFromMiddle<FtdAerial> interpretterSliderFromMiddle2 = screenSegmentTable2.AddInterpretter(SubjectiveFloatClampedWithBarFromMiddle<FtdAerial>.Quick(this._focus, 10f, 2000f, 1f, 250f, M.m<FtdAerial>((FtdAerial I) => I.BombingRunRangeBracket.Upper), AerialAiUi._locFile.Get("Bar_BeginAttackRun", "Begin attack run when beyond {0}m", true), delegate(FtdAerial I, float f)
+			SubjectiveFloatClampedWithBarFromMiddle<FtdAerial> beginAttackSlider = screenSegmentTable2.AddInterpretter(SubjectiveFloatClampedWithBarFromMiddle<FtdAerial>.Quick(this._focus, 10f, 2000f, 1f, 250f, M.m<FtdAerial>((FtdAerial I) => I.BombingRunRangeBracket.Upper), AerialAiUi._locFile.Get("Bar_BeginAttackRun", "Begin attack run when beyond {0}m", true), delegate(FtdAerial I, float f)
 			{
 				I.BombingRunRangeBracket.Upper = f;
 			}, new ToolTip(AerialAiUi._locFile.Get("Bar_BeginAttackRun_Tip", "The distance beyond which we begin attack run", true), 200f)));
-			interpretterSliderFromMiddle2.ToolTipCode = "begin attack";
+			beginAttackSlider.ToolTipCode = "begin attack";
 			// Lower edge of the same bracket, clamped to 0..1000 m. Each slider clamps only its
 			// own range.
 			screenSegmentTable2.AddInterpretter(SubjectiveFloatClampedWithBarFromMiddle<FtdAerial>.Quick(this._focus, 0f, 1000f, 1f, 50f, M.m<FtdAerial>((FtdAerial I) => I.BombingRunRangeBracket.Lower), AerialAiUi._locFile.Get("Bar_AbortAttackRun", "Abort attack run when below {0}m", true), delegate(FtdAerial I, float f)

@@ -48,8 +48,8 @@ namespace SeltaVel.Blocks.Ai.Cards.AiRoutines
             // the target.
             var distanceToGoto = Mathf.Min(currentDistance - 5, AimingDistance);
 
-            var vector = _ourPosition + rotation*dir2Target*distanceToGoto;
-            var distanceToTarget = vector - _theirPosition;
+            var waypoint = _ourPosition + rotation*dir2Target*distanceToGoto;
+            var distanceToTarget = waypoint - _theirPosition;
             var distanceToTargetMag = distanceToTarget.magnitude;
             if (distanceToTargetMag >= _minDistance)
             {
@@ -59,26 +59,26 @@ namespace SeltaVel.Blocks.Ai.Cards.AiRoutines
                 var f = AngleFromBroadside(firingAngle) < 30 ? GetFactor(_meanDistance, distanceToTargetMag) : 1;
 
                 rotation = QuaternionExtensions.Euler(0f, Clamping.Clamp(firingAngle*f, -180, 180), 0f);
-                vector = _ourPosition + rotation*dir2Target*distanceToGoto;
+                waypoint = _ourPosition + rotation*dir2Target*distanceToGoto;
             }
             else if (distanceToTargetMag < _minDistance)
             {
                 // A point too close to the target is pushed out along the line from the target
                 // until it sits exactly at the minimum distance.
                 var fraction = _minDistance/distanceToTargetMag;
-                vector = _theirPosition + distanceToTarget*fraction;
+                waypoint = _theirPosition + distanceToTarget*fraction;
             }
 
 
             // A point nearer than 300 to us is carried 300 further in the same direction.
-            vector = MoveToDistance(vector, _ourPosition, WaypointDistance);
-            if (_adjustment != null && !_adjustment.CheckPointSuitsDepth(vector))
+            waypoint = MoveToDistance(waypoint, _ourPosition, WaypointDistance);
+            if (_adjustment != null && !_adjustment.CheckPointSuitsDepth(waypoint))
             {
                 // Vector3.zero means the point fails the depth check.
                 return Vector3.zero;
             }
 
-            return vector;
+            return waypoint;
         }
 
         private float AngleFromBroadside(float firingAngle)
