@@ -117,22 +117,22 @@ namespace SeltaVel.Ai.Modules.Manoeuvre
 		{
 			// Full thrust applies unless the vehicle is idling within IdleDistance + 200 m.
 			// IdleThrust is a percentage, so it is scaled to 0..1 here and sent as forward thrust.
-			float num = 1f;
+			float thrust = 1f;
 			if (!p.TargetPosition.Valid && p.ActualImpliedTravelDistance < IdleDistance + 200f)
 			{
-				num = IdleThrust / 100f;
+				thrust = IdleThrust / 100f;
 			}
 
-			if (num < 0f)
+			if (thrust < 0f)
 			{
-				C.MakeRequest(AiControlType.ThrustBackward, 0f - num);
+				C.MakeRequest(AiControlType.ThrustBackward, -thrust);
 			}
 			else
 			{
-				C.MakeRequest(AiControlType.ThrustForward, num);
+				C.MakeRequest(AiControlType.ThrustForward, thrust);
 			}
 
-			return num;
+			return thrust;
 		}
 
 		protected void ControlPitch(SteerPoint p, float approachAngle, float altitudeOut)
@@ -222,32 +222,32 @@ namespace SeltaVel.Ai.Modules.Manoeuvre
 
 		protected void ControlYaw(float approachAngle, float altitudeOut)
 		{
-			float num = 0f;
-			string arg = "";
+			float yawOut = 0f;
+			string reason = "";
 			// Past 45° of roll, yaw moves the nose up or down, so the yaw loop chases a pitch
 			// target derived from the altitude output. It falls back to 10° when PitchForAltitude
 			// is not positive, and the sign of the output follows the roll side.
 			if (Math.Abs(C.Roll.FDeg) > 45f)
 			{
-				arg = "Yawing to control pitch";
-				float num3 = (0f - (((float)PitchForAltitude > 0f) ? PitchForAltitude.Us : 10f)) * altitudeOut;
-				num = Common.YawControl.NewMeasurement(num3, Angles.FixRot180To180(C.Pitch.FDeg), GameTimer.Instance.TimeCache);
-				num *= 0f - Mathf.Sign(C.Roll.FDeg);
+				reason = "Yawing to control pitch";
+				float pitchTarget = -(((float)PitchForAltitude > 0f) ? PitchForAltitude.Us : 10f) * altitudeOut;
+				yawOut = Common.YawControl.NewMeasurement(pitchTarget, Angles.FixRot180To180(C.Pitch.FDeg), GameTimer.Instance.TimeCache);
+				yawOut *= -Mathf.Sign(C.Roll.FDeg);
 			}
 			else
 			{
-				num = Common.YawControl.NewMeasurement(0f, 0f - approachAngle, GameTimer.Instance.TimeCache);
+				yawOut = Common.YawControl.NewMeasurement(0f, -approachAngle, GameTimer.Instance.TimeCache);
 			}
 
-			if (num > 0f)
+			if (yawOut > 0f)
 			{
-				C.MakeRequest(AiControlType.YawRight, num);
-				Messenger.Write($"{arg}. Yawing right ({Rounding.R1(num)})");
+				C.MakeRequest(AiControlType.YawRight, yawOut);
+				Messenger.Write($"{reason}. Yawing right ({Rounding.R1(yawOut)})");
 			}
 			else
 			{
-				C.MakeRequest(AiControlType.YawLeft, 0f - num);
-				Messenger.Write($"{arg}. Yawing left ({Rounding.R1(0f - num)})");
+				C.MakeRequest(AiControlType.YawLeft, 0f - yawOut);
+				Messenger.Write($"{reason}. Yawing left ({Rounding.R1(0f - yawOut)})");
 			}
 		}
 
@@ -255,17 +255,17 @@ namespace SeltaVel.Ai.Modules.Manoeuvre
 		{
 			// The output is sent to the hover axis and is also returned as the altitude demand
 			// used by yaw and pitch.
-			float num = Common.HoverControl.NewMeasurement(p.GamePos.y, C.CentreOfMass.y, GameTimer.Instance.TimeCache);
-			if (num > 0f)
+			float altitudeOut = Common.HoverControl.NewMeasurement(p.GamePos.y, C.CentreOfMass.y, GameTimer.Instance.TimeCache);
+			if (altitudeOut > 0f)
 			{
-				C.MakeRequest(AiControlType.HoverUp, num);
+				C.MakeRequest(AiControlType.HoverUp, altitudeOut);
 			}
 			else
 			{
-				C.MakeRequest(AiControlType.HoverDown, 0f - num);
+				C.MakeRequest(AiControlType.HoverDown, 0f - altitudeOut);
 			}
 
-			return num;
+			return altitudeOut;
 		}
 
 		protected void ControlStrafe(SteerPoint p)
@@ -274,19 +274,19 @@ namespace SeltaVel.Ai.Modules.Manoeuvre
 			// The output is inverted for a left roll so it still corrects height.
 			if (!(Mathf.Abs(C.Roll.FDeg) < 45f))
 			{
-				float num = Common.StrafeControl.NewMeasurement(p.GamePos.y, C.CentreOfMass.y, GameTimer.Instance.TimeCache);
+				float strafeOut = Common.StrafeControl.NewMeasurement(p.GamePos.y, C.CentreOfMass.y, GameTimer.Instance.TimeCache);
 				if (C.Roll.FDeg > 0f)
 				{
-					num = 0f - num;
+					strafeOut = -strafeOut;
 				}
 
-				if (num > 0f)
+				if (strafeOut > 0f)
 				{
-					C.MakeRequest(AiControlType.StrafeLeft, num);
+					C.MakeRequest(AiControlType.StrafeLeft, strafeOut);
 				}
 				else
 				{
-					C.MakeRequest(AiControlType.StrafeRight, 0f - num);
+					C.MakeRequest(AiControlType.StrafeRight, 0f - strafeOut);
 				}
 			}
 		}

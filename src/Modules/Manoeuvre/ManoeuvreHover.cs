@@ -86,26 +86,26 @@ namespace SeltaVel.Ai.Modules.Manoeuvre
 		protected float ControlForward(SteerPoint p)
 		{
 			float localForwardShift = p.LocalForwardShift;
-			float num = Common.ForwardBackwardControl.NewMeasurement(0f, localForwardShift, GameTimer.Instance.TimeCache);
+			float forwardOut = Common.ForwardBackwardControl.NewMeasurement(0f, localForwardShift, GameTimer.Instance.TimeCache);
 			if (Mathf.Abs(TargetPointAzi) > MoveWithinAzi)
 			{
 				// When facing more than MoveWithinAzi away, forward drive is cut to 30% so the
 				// craft can turn instead of overshooting.
-				num *= 0.3f;
+				forwardOut *= 0.3f;
 			}
 
-			if (num < 0f)
+			if (forwardOut < 0f)
 			{
-				C.MakeRequest(AiControlType.ThrustForward, 0f - num);
+				C.MakeRequest(AiControlType.ThrustForward, -forwardOut);
 			}
 			else
 			{
-				C.MakeRequest(AiControlType.ThrustBackward, num);
+				C.MakeRequest(AiControlType.ThrustBackward, forwardOut);
 			}
 
 			// Negated so that the returned value is positive for forward drive, which is what
 			// ControlPitch expects.
-			return 0f - num;
+			return -forwardOut;
 		}
 
 		public override string ForwardUsage => _locFile.Get("String_ForwardUsage", "The distance is fed into the control module as the process variable and a set point of 0 is always maintained. A NEGATIVE control value will be a forwards command and a POSITIVE control value will be a backwards command. The control value is reduced to 30% depending on the setting of \"Reduce forward and remove strafe above azimuth\" slider and the current azimuth to target.", true);
@@ -119,52 +119,52 @@ namespace SeltaVel.Ai.Modules.Manoeuvre
 				return 0f;
 			}
 
-			float num = 0f;
+			float strafeOut = 0f;
 			// Near the waypoint or with a target, the loop closes the lateral offset. Otherwise it
 			// only cancels sideways speed.
 			if (p.TargetPosition.Valid || p.ActualImpliedTravelDistance < YawLockDistance)
 			{
-				num = Common.StrafeControl.NewMeasurement(0f, 0f - p.LocalLateralShift, GameTimer.Instance.TimeCache);
+				strafeOut = Common.StrafeControl.NewMeasurement(0f, -p.LocalLateralShift, GameTimer.Instance.TimeCache);
 			}
 			else
 			{
-				num = Common.StrafeControl.NewMeasurement(0f, p.LateralSpeed, GameTimer.Instance.TimeCache);
+				strafeOut = Common.StrafeControl.NewMeasurement(0f, p.LateralSpeed, GameTimer.Instance.TimeCache);
 			}
 
-			if (num > 0f)
+			if (strafeOut > 0f)
 			{
-				C.MakeRequest(AiControlType.StrafeRight, num);
+				C.MakeRequest(AiControlType.StrafeRight, strafeOut);
 			}
 			else
 			{
-				C.MakeRequest(AiControlType.StrafeLeft, 0f - num);
+				C.MakeRequest(AiControlType.StrafeLeft, 0f - strafeOut);
 			}
 
-			return num;
+			return strafeOut;
 		}
 
 		public override string StrafeUsage => _locFile.Get("String_StrafeUsage", "A POSITIVE control variable is strafe right. The set point is always 0. When above \"Yaw lock distance\" we cancel our lateral speed (using lateral speed as the process variable). When below \"Yaw lock distance\" the process variable is the left/right offset to the waypoint.", true);
 
 		protected void ControlPitch(SteerPoint p, float forwardDrive)
 		{
-			float num = 0f;
+			float desiredPitch = 0f;
 			if (p.PitchLocked && !IgnorePitchLock.Us)
 			{
-				num = Angles.FixRot180To180(EulerRotationToEndOn.x);
+				desiredPitch = Angles.FixRot180To180(EulerRotationToEndOn.x);
 			}
 			else if (Math.Abs(forwardDrive) > 0.2f)
 			{
-				num = PitchForForward * forwardDrive;
+				desiredPitch = PitchForForward * forwardDrive;
 			}
 
-			float num2 = Common.PitchControl.NewMeasurement(num, C.Pitch.FDeg, GameTimer.Instance.TimeCache);
-			if (num2 < 0f)
+			float pitchOut = Common.PitchControl.NewMeasurement(desiredPitch, C.Pitch.FDeg, GameTimer.Instance.TimeCache);
+			if (pitchOut < 0f)
 			{
-				C.MakeRequest(AiControlType.PitchUp, 0f - num2);
+				C.MakeRequest(AiControlType.PitchUp, -pitchOut);
 			}
 			else
 			{
-				C.MakeRequest(AiControlType.PitchDown, num2);
+				C.MakeRequest(AiControlType.PitchDown, pitchOut);
 			}
 		}
 
@@ -172,24 +172,24 @@ namespace SeltaVel.Ai.Modules.Manoeuvre
 
 		protected void ControlRoll(SteerPoint p, float strafeDrive)
 		{
-			float num = 0f;
+			float desiredRoll = 0f;
 			if (p.RollLocked)
 			{
-				num = Angles.FixRot180To180(0f - EulerRotationToEndOn.z);
+				desiredRoll = Angles.FixRot180To180(-EulerRotationToEndOn.z);
 			}
 			else if (RollForStrafe > 0f || p.ActualImpliedTravelDistance < YawLockDistance)
 			{
-				num = RollForStrafe * strafeDrive;
+				desiredRoll = RollForStrafe * strafeDrive;
 			}
 
-			float num2 = Common.RollControl.NewMeasurement(num, 0f - C.Roll.FDeg, GameTimer.Instance.TimeCache);
-			if (num2 > 0f)
+			float rollOut = Common.RollControl.NewMeasurement(desiredRoll, -C.Roll.FDeg, GameTimer.Instance.TimeCache);
+			if (rollOut > 0f)
 			{
-				C.MakeRequest(AiControlType.RollRight, num2);
+				C.MakeRequest(AiControlType.RollRight, rollOut);
 			}
 			else
 			{
-				C.MakeRequest(AiControlType.RollLeft, 0f - num2);
+				C.MakeRequest(AiControlType.RollLeft, 0f - rollOut);
 			}
 		}
 
@@ -199,14 +199,14 @@ namespace SeltaVel.Ai.Modules.Manoeuvre
 		{
 			// Set point 0 with the azimuth as the process variable: a negative output is yaw right
 			// and a positive output is yaw left.
-			float num = Common.YawControl.NewMeasurement(0f, TargetPointAzi, GameTimer.Instance.TimeCache);
-			if (num < 0f)
+			float yawOut = Common.YawControl.NewMeasurement(0f, TargetPointAzi, GameTimer.Instance.TimeCache);
+			if (yawOut < 0f)
 			{
-				C.MakeRequest(AiControlType.YawRight, 0f - num);
+				C.MakeRequest(AiControlType.YawRight, -yawOut);
 			}
 			else
 			{
-				C.MakeRequest(AiControlType.YawLeft, num);
+				C.MakeRequest(AiControlType.YawLeft, yawOut);
 			}
 		}
 
@@ -214,14 +214,14 @@ namespace SeltaVel.Ai.Modules.Manoeuvre
 
 		protected void ControlAltitude(SteerPoint p)
 		{
-			float num = Common.HoverControl.NewMeasurement(p.GamePos.y, C.CentreOfMass.y, GameTimer.Instance.TimeCache);
-			if (num > 0f)
+			float altitudeOut = Common.HoverControl.NewMeasurement(p.GamePos.y, C.CentreOfMass.y, GameTimer.Instance.TimeCache);
+			if (altitudeOut > 0f)
 			{
-				C.MakeRequest(AiControlType.HoverUp, num);
+				C.MakeRequest(AiControlType.HoverUp, altitudeOut);
 			}
 			else
 			{
-				C.MakeRequest(AiControlType.HoverDown, 0f - num);
+				C.MakeRequest(AiControlType.HoverDown, 0f - altitudeOut);
 			}
 		}
 

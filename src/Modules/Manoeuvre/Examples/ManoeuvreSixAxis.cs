@@ -67,35 +67,35 @@ namespace SeltaVel.Ai.Modules.Manoeuvre.Examples {
 		{
 			// Set point 0 drives lateral offset to zero. Output sign picks the axis: negative
 			// strafes right by its magnitude.
-			float num = this.Common.StrafeControl.NewMeasurement(0f, p.LocalLateralShift, GameTimer.Instance.TimeCache);
-			if (num < 0f)
+			float controlOut = this.Common.StrafeControl.NewMeasurement(0f, p.LocalLateralShift, GameTimer.Instance.TimeCache);
+			if (controlOut < 0f)
 			{
-				C.MakeRequest(AiControlType.StrafeRight, -1f * num);
+				C.MakeRequest(AiControlType.StrafeRight, -1f * controlOut);
 			}
 			else
 			{
-				C.MakeRequest(AiControlType.StrafeLeft, num);
+				C.MakeRequest(AiControlType.StrafeLeft, controlOut);
 			}
 			// Same rule on the forward axis: negative output means thrust forward.
-			num = this.Common.ForwardBackwardControl.NewMeasurement(0f, p.LocalPos.z, GameTimer.Instance.TimeCache);
-			if (num < 0f)
+			controlOut = this.Common.ForwardBackwardControl.NewMeasurement(0f, p.LocalPos.z, GameTimer.Instance.TimeCache);
+			if (controlOut < 0f)
 			{
-				C.MakeRequest(AiControlType.ThrustForward, -1f * num);
+				C.MakeRequest(AiControlType.ThrustForward, -1f * controlOut);
 			}
 			else
 			{
-				C.MakeRequest(AiControlType.ThrustBackward, num);
+				C.MakeRequest(AiControlType.ThrustBackward, controlOut);
 			}
 			// Here the set point is the goal's height, and positive output means hover up, the
 			// opposite sign rule to strafe and thrust.
-			num = this.Common.HoverControl.NewMeasurement(p.GamePos.y, p.OurPos.y, GameTimer.Instance.TimeCache);
-			if (num > 0f)
+			controlOut = this.Common.HoverControl.NewMeasurement(p.GamePos.y, p.OurPos.y, GameTimer.Instance.TimeCache);
+			if (controlOut > 0f)
 			{
-				C.MakeRequest(AiControlType.HoverUp, num);
+				C.MakeRequest(AiControlType.HoverUp, controlOut);
 			}
 			else
 			{
-				C.MakeRequest(AiControlType.HoverDown, -1f * num);
+				C.MakeRequest(AiControlType.HoverDown, -1f * controlOut);
 			}
 			this.Common.RollPlatformToThisPlatformRollAngle(Angle.Zero, p, GameTimer.Instance.TimeCache);
 			// Aims yaw and pitch at a point LookAheadDistance past the goal along the end
@@ -104,15 +104,15 @@ namespace SeltaVel.Ai.Modules.Manoeuvre.Examples {
 			Vector2 aimAzEl = p.AzElOfPointAfterEndPoint(this.LookAheadDistance.Us);
 			float aimAzimuth = aimAzEl.x;
 			this.Common.PitchPlatformToThisPitchAngle(new Angle(aimAzEl.y, AngleUnit.Degrees), p, GameTimer.Instance.TimeCache);
-			num = this.Common.YawControl.NewMeasurement(0f, aimAzimuth, GameTimer.Instance.TimeCache);
+			controlOut = this.Common.YawControl.NewMeasurement(0f, aimAzimuth, GameTimer.Instance.TimeCache);
 			// Only one yaw direction is requested per update; the early return keeps YawLeft from
 			// also firing.
-			if (num < 0f)
+			if (controlOut < 0f)
 			{
-				C.MakeRequest(AiControlType.YawRight, -1f * num);
+				C.MakeRequest(AiControlType.YawRight, -1f * controlOut);
 				return;
 			}
-			C.MakeRequest(AiControlType.YawLeft, num);
+			C.MakeRequest(AiControlType.YawLeft, controlOut);
 		}
 
 		public override void OnMovementDisabled()
