@@ -88,13 +88,13 @@ namespace SeltaVel.Ai.Uis {
             // dimensions), so the tab appears from top to bottom in the order of these calls.
             // Moving a call moves its control on screen.
             this.AddSegment<ScreenSegmentGif>(new ScreenSegmentGif(this, new GifReaderResources("Gifs/AI UI/Adjustments")), InsertPosition.LastElement);
-            ScreenSegmentStandard screenSegmentStandard = this.CreateStandardSegment(InsertPosition.LastElement);
-            StringDisplay stringDisplay = screenSegmentStandard.AddInterpretter<StringDisplay>(StringDisplay.Quick(_locFile.Get("Display_AdjustTheseWaypointsIn", "Behaviours pass waypoints to manoeuvre routines. This common pack of settings allow you to \'adjust\' these waypoints in a way specific to your vehicle. Examples include:\n-Pathfinding across oceans, avoiding land and other boats.\n-Pathfinding over land, avoiding oceans and other tanks.\n-Maintaining a certain altitude above the waves or land.\n-Maintaining a certain depth under the ocean.", true)));
+            ScreenSegmentStandard introSegment = this.CreateStandardSegment(InsertPosition.LastElement);
+            StringDisplay stringDisplay = introSegment.AddInterpretter<StringDisplay>(StringDisplay.Quick(_locFile.Get("Display_AdjustTheseWaypointsIn", "Behaviours pass waypoints to manoeuvre routines. This common pack of settings allow you to \'adjust\' these waypoints in a way specific to your vehicle. Examples include:\n-Pathfinding across oceans, avoiding land and other boats.\n-Pathfinding over land, avoiding oceans and other tanks.\n-Maintaining a certain altitude above the waves or land.\n-Maintaining a certain depth under the ocean.", true)));
             stringDisplay.Justify = TextAnchor.UpperLeft;
             this.CreateHeader(_locFile.Get("Header_SelectVehicleType", "Select vehicle type", true), new ToolTip(_locFile.Get("Header_SelectVehicleType_Tip", "Select the type of vehicle you have. This will determine what options are available to you", true), 200f), InsertPosition.LastElement).SpaceAbove = 20f;
-            ScreenSegmentStandard screenSegmentStandard2 = this.CreateStandardSegment(InsertPosition.LastElement);
-            screenSegmentStandard2.SqueezeSides = true;
-            DropDown<Adjustment, AltRefType> dropDown = screenSegmentStandard2.AddInterpretter<DropDown<Adjustment, AltRefType>>(new DropDown<Adjustment, AltRefType>(this._focus, this._typeDropDown, (t, f) => t.AltReferenceType == f, delegate(Adjustment t, AltRefType f)
+            ScreenSegmentStandard vehicleTypeSegment = this.CreateStandardSegment(InsertPosition.LastElement);
+            vehicleTypeSegment.SqueezeSides = true;
+            DropDown<Adjustment, AltRefType> vehicleTypeDropDown = vehicleTypeSegment.AddInterpretter<DropDown<Adjustment, AltRefType>>(new DropDown<Adjustment, AltRefType>(this._focus, this._typeDropDown, (t, f) => t.AltReferenceType == f, delegate(Adjustment t, AltRefType f)
             {
                 // The comparer on the line above tests the property itself against the option, but
                 // the setter writes through .Us, so the property is a wrapper object and not a
@@ -104,11 +104,11 @@ namespace SeltaVel.Ai.Uis {
             }));
             // The tooltip codes on this drop-down and on the altitude sliders are plain English
             // keys and are not localised.
-            dropDown.ToolTipCode = "vehicle type";
+            vehicleTypeDropDown.ToolTipCode = "vehicle type";
             this.CreateHeader(_locFile.Get("Header_CollisionAvoidance", "Collision avoidance", true), new ToolTip(_locFile.Get("Header_CollisionAvoidance_Tip", "Adjust your collision avoidance settings", true), 200f), InsertPosition.LastElement).SpaceAbove = 20f;
-            ScreenSegmentStandard screenSegmentStandard3 = this.CreateStandardSegment(InsertPosition.LastElement);
-            screenSegmentStandard3.SqueezeSides = true;
-            DropDown<Adjustment, CollisionAvoidType> dropDown2 = screenSegmentStandard3.AddInterpretter<DropDown<Adjustment, CollisionAvoidType>>(new DropDown<Adjustment, CollisionAvoidType>(this._focus, this._avoidDropDown, (t, f) => t.CollisionAvoidSettings == f, delegate(Adjustment t, CollisionAvoidType f)
+            ScreenSegmentStandard avoidanceSegment = this.CreateStandardSegment(InsertPosition.LastElement);
+            avoidanceSegment.SqueezeSides = true;
+            DropDown<Adjustment, CollisionAvoidType> avoidanceDropDown = avoidanceSegment.AddInterpretter<DropDown<Adjustment, CollisionAvoidType>>(new DropDown<Adjustment, CollisionAvoidType>(this._focus, this._avoidDropDown, (t, f) => t.CollisionAvoidSettings == f, delegate(Adjustment t, CollisionAvoidType f)
             {
                 // Same wrapper pattern as the vehicle type drop-down: selection compares
                 // CollisionAvoidSettings to the option, and the choice is written into its .Us
@@ -116,62 +116,62 @@ namespace SeltaVel.Ai.Uis {
                 t.CollisionAvoidSettings.Us = f;
             }));
             this.CreateHeader(_locFile.Get("Header_AltitudeClamping", "Altitude clamping", true), new ToolTip(_locFile.Get("Header_AltitudeClamping_Tip", "Change the altitude clamping settings for waypoint altitudes", true), 200f), InsertPosition.LastElement).SpaceAbove = 20f;
-            ScreenSegmentStandard screenSegmentStandard4 = this.CreateStandardSegment(InsertPosition.LastElement);
+            ScreenSegmentStandard altitudeSegment = this.CreateStandardSegment(InsertPosition.LastElement);
             // Each slider is bound by a property name string rather than by a member access.
             // Renaming the property on Adjustment gives no compile error, so these strings must be
             // kept in step with it by hand.
-            SubjectiveFloatClampedWithBar<Var<float>> subjectiveFloatClampedWithBar = screenSegmentStandard4.AddInterpretter<SubjectiveFloatClampedWithBar<Var<float>>>(Quick.Slider<Adjustment>(this._focus, (Adjustment I) => "MinimumAltitudeAboveLand", null));
-            subjectiveFloatClampedWithBar.ToolTipCode = "above land";
-            SubjectiveFloatClampedWithBarFromMiddle<Var<float>> subjectiveFloatClampedWithBarFromMiddle = screenSegmentStandard4.AddInterpretter<SubjectiveFloatClampedWithBarFromMiddle<Var<float>>>(Quick.SliderFromMiddle<Adjustment>(this._focus, (Adjustment I) => "MinimumAltitudeAboveWater", null));
-            subjectiveFloatClampedWithBarFromMiddle.ToolTipCode = "above water";
-            SubjectiveFloatClampedWithBarFromMiddle<Var<float>> subjectiveFloatClampedWithBarFromMiddle2 = screenSegmentStandard4.AddInterpretter<SubjectiveFloatClampedWithBarFromMiddle<Var<float>>>(Quick.SliderFromMiddle<Adjustment>(this._focus, (Adjustment I) => "MaximumAltitude", null));
-            subjectiveFloatClampedWithBarFromMiddle2.ToolTipCode = "max alt";
-            ScreenSegmentStandard screenSegmentStandard5 = this.CreateStandardSegment(InsertPosition.LastElement);
+            SubjectiveFloatClampedWithBar<Var<float>> aboveLandSlider = altitudeSegment.AddInterpretter<SubjectiveFloatClampedWithBar<Var<float>>>(Quick.Slider<Adjustment>(this._focus, (Adjustment I) => "MinimumAltitudeAboveLand", null));
+            aboveLandSlider.ToolTipCode = "above land";
+            SubjectiveFloatClampedWithBarFromMiddle<Var<float>> aboveWaterSlider = altitudeSegment.AddInterpretter<SubjectiveFloatClampedWithBarFromMiddle<Var<float>>>(Quick.SliderFromMiddle<Adjustment>(this._focus, (Adjustment I) => "MinimumAltitudeAboveWater", null));
+            aboveWaterSlider.ToolTipCode = "above water";
+            SubjectiveFloatClampedWithBarFromMiddle<Var<float>> maximumAltitudeSlider = altitudeSegment.AddInterpretter<SubjectiveFloatClampedWithBarFromMiddle<Var<float>>>(Quick.SliderFromMiddle<Adjustment>(this._focus, (Adjustment I) => "MaximumAltitude", null));
+            maximumAltitudeSlider.ToolTipCode = "max alt";
+            ScreenSegmentStandard clampingSegment = this.CreateStandardSegment(InsertPosition.LastElement);
             // This text is rebuilt from _focus through the delegate, so it tracks the three
             // sliders above as they change.
-            screenSegmentStandard5.AddInterpretter<SubjectiveDisplay<Adjustment>>(new SubjectiveDisplay<Adjustment>(this._focus, M.m<Adjustment>((Adjustment I) => I.DescribeAltitudeClamping()), M.m<Adjustment>(new ToolTip(_locFile.Get("Display_AltitudeClamping_Tip", "A description of how the altitude of waypoints is adjusted is given here", true), 200f))));
+            clampingSegment.AddInterpretter<SubjectiveDisplay<Adjustment>>(new SubjectiveDisplay<Adjustment>(this._focus, M.m<Adjustment>((Adjustment I) => I.DescribeAltitudeClamping()), M.m<Adjustment>(new ToolTip(_locFile.Get("Display_AltitudeClamping_Tip", "A description of how the altitude of waypoints is adjusted is given here", true), 200f))));
             // This header and every segment down to the land section are shown only while the
             // vehicle type is OnWater. The four visibility lambdas must test the same value, or a
             // header can appear without its table or the other way round.
             this.CreateHeader(_locFile.Get("Header_SeaSurfacePath-Finding", "Sea surface path-finding", true), new ToolTip(_locFile.Get("Header_SeaSurfacePath-Finding_Tip", "Settings that help your ship stay away from both land and other vehicles navigating the sea", true), 200f), InsertPosition.LastElement).SetConditionalDisplay(() => this._focus.AltReferenceType == AltRefType.OnWater).SpaceAbove = 20f;
             // A 2 by 2 table holding exactly the four controls added below: two toggles and two
             // sliders. Adding a fifth control means changing these dimensions.
-            ScreenSegmentTable screenSegmentTable = this.CreateTableSegment(2, 2);
-            screenSegmentTable.SqueezeTable = false;
-            screenSegmentTable.SetConditionalDisplay(() => this._focus.AltReferenceType == AltRefType.OnWater);
-            screenSegmentTable.AddInterpretter<SubjectiveToggle<Var<bool>>>(Quick.Toggle<Adjustment>(this._focus, (Adjustment I) => "AllowReverse"));
-            screenSegmentTable.AddInterpretter<SubjectiveToggle<Var<bool>>>(Quick.Toggle<Adjustment>(this._focus, (Adjustment I) => "AllowUpwind"));
-            screenSegmentTable.AddInterpretter<SubjectiveFloatClampedWithBarFromMiddle<Var<float>>>(Quick.SliderFromMiddle<Adjustment>(this._focus, (Adjustment I) => "WaterDepthRequired", null));
-            screenSegmentTable.AddInterpretter<SubjectiveFloatClampedWithBar<Var<float>>>(Quick.Slider<Adjustment>(this._focus, (Adjustment I) => "TurningCircle", null));
-            ScreenSegmentStandard screenSegmentStandard6 = this.CreateStandardSegment(InsertPosition.LastElement);
-            screenSegmentStandard6.SetConditionalDisplay(() => this._focus.AltReferenceType == AltRefType.OnWater);
-            screenSegmentStandard6.AddInterpretter<SubjectiveDisplay<Adjustment>>(SubjectiveDisplay<Adjustment>.Quick(this._focus, M.m<Adjustment>((Adjustment I) => I.DescribeTurningCircle()), _locFile.Get("Display_TurningCircle_Tip", "Description of the turning circle used for pathfinding", true)));
-            screenSegmentStandard6.AddInterpretter<SubjectiveDisplay<Adjustment>>(SubjectiveDisplay<Adjustment>.Quick(this._focus, M.m<Adjustment>((Adjustment I) => I.DescribePathingHeightsAndDepths()), _locFile.Get("Display_HeightsAndDepths_Tip", "Description of the terrain usage limitations used for pathfinding", true)));
+            ScreenSegmentTable waterTable = this.CreateTableSegment(2, 2);
+            waterTable.SqueezeTable = false;
+            waterTable.SetConditionalDisplay(() => this._focus.AltReferenceType == AltRefType.OnWater);
+            waterTable.AddInterpretter<SubjectiveToggle<Var<bool>>>(Quick.Toggle<Adjustment>(this._focus, (Adjustment I) => "AllowReverse"));
+            waterTable.AddInterpretter<SubjectiveToggle<Var<bool>>>(Quick.Toggle<Adjustment>(this._focus, (Adjustment I) => "AllowUpwind"));
+            waterTable.AddInterpretter<SubjectiveFloatClampedWithBarFromMiddle<Var<float>>>(Quick.SliderFromMiddle<Adjustment>(this._focus, (Adjustment I) => "WaterDepthRequired", null));
+            waterTable.AddInterpretter<SubjectiveFloatClampedWithBar<Var<float>>>(Quick.Slider<Adjustment>(this._focus, (Adjustment I) => "TurningCircle", null));
+            ScreenSegmentStandard waterDescriptionSegment = this.CreateStandardSegment(InsertPosition.LastElement);
+            waterDescriptionSegment.SetConditionalDisplay(() => this._focus.AltReferenceType == AltRefType.OnWater);
+            waterDescriptionSegment.AddInterpretter<SubjectiveDisplay<Adjustment>>(SubjectiveDisplay<Adjustment>.Quick(this._focus, M.m<Adjustment>((Adjustment I) => I.DescribeTurningCircle()), _locFile.Get("Display_TurningCircle_Tip", "Description of the turning circle used for pathfinding", true)));
+            waterDescriptionSegment.AddInterpretter<SubjectiveDisplay<Adjustment>>(SubjectiveDisplay<Adjustment>.Quick(this._focus, M.m<Adjustment>((Adjustment I) => I.DescribePathingHeightsAndDepths()), _locFile.Get("Display_HeightsAndDepths_Tip", "Description of the terrain usage limitations used for pathfinding", true)));
             // Land section, shown only while the vehicle type is OnLand. It mirrors the water
             // section, except that LandHeightRequired takes the slot WaterDepthRequired has there.
             // At most one of the two sections is visible at a time, because each tests a different
             // value of AltReferenceType.
             this.CreateHeader(_locFile.Get("Header_LandSurfacePath-Finding", "Land surface path-finding", true), new ToolTip(_locFile.Get("Header_LandSurfacePath-Finding_Tip", "Settings that help your tank stay away from both water and other vehicles navigating the land", true), 200f), InsertPosition.LastElement).SetConditionalDisplay(() => this._focus.AltReferenceType == AltRefType.OnLand).SpaceAbove = 20f;
-            ScreenSegmentTable screenSegmentTable2 = this.CreateTableSegment(2, 2);
-            screenSegmentTable2.SqueezeTable = false;
-            screenSegmentTable2.SetConditionalDisplay(() => this._focus.AltReferenceType == AltRefType.OnLand);
+            ScreenSegmentTable landTable = this.CreateTableSegment(2, 2);
+            landTable.SqueezeTable = false;
+            landTable.SetConditionalDisplay(() => this._focus.AltReferenceType == AltRefType.OnLand);
             // AllowReverse, AllowUpwind and TurningCircle are bound a second time here, by the
             // same name strings as in the water table. Both tables therefore edit the same fields
             // on _focus, so a value set while the vehicle is OnWater carries over when it is
             // switched to OnLand.
-            screenSegmentTable2.AddInterpretter<SubjectiveToggle<Var<bool>>>(Quick.Toggle<Adjustment>(this._focus, (Adjustment I) => "AllowReverse"));
-            screenSegmentTable2.AddInterpretter<SubjectiveToggle<Var<bool>>>(Quick.Toggle<Adjustment>(this._focus, (Adjustment I) => "AllowUpwind"));
-            screenSegmentTable2.AddInterpretter<SubjectiveFloatClampedWithBarFromMiddle<Var<float>>>(Quick.SliderFromMiddle<Adjustment>(this._focus, (Adjustment I) => "LandHeightRequired", null));
-            screenSegmentTable2.AddInterpretter<SubjectiveFloatClampedWithBar<Var<float>>>(Quick.Slider<Adjustment>(this._focus, (Adjustment I) => "TurningCircle", null));
-            ScreenSegmentStandard screenSegmentStandard7 = this.CreateStandardSegment(InsertPosition.LastElement);
-            screenSegmentStandard7.SetConditionalDisplay(() => this._focus.AltReferenceType == AltRefType.OnLand);
-            screenSegmentStandard7.AddInterpretter<SubjectiveDisplay<Adjustment>>(SubjectiveDisplay<Adjustment>.Quick(this._focus, M.m<Adjustment>((Adjustment I) => I.DescribeTurningCircle()), _locFile.Get("Display_TurningCircle_Tip", "Description of the turning circle used for pathfinding", true)));
-            screenSegmentStandard7.AddInterpretter<SubjectiveDisplay<Adjustment>>(SubjectiveDisplay<Adjustment>.Quick(this._focus, M.m<Adjustment>((Adjustment I) => I.DescribePathingHeightsAndDepths()), _locFile.Get("Display_HeightsAndDepths_Tip", "Description of the terrain usage limitations used for pathfinding", true)));
+            landTable.AddInterpretter<SubjectiveToggle<Var<bool>>>(Quick.Toggle<Adjustment>(this._focus, (Adjustment I) => "AllowReverse"));
+            landTable.AddInterpretter<SubjectiveToggle<Var<bool>>>(Quick.Toggle<Adjustment>(this._focus, (Adjustment I) => "AllowUpwind"));
+            landTable.AddInterpretter<SubjectiveFloatClampedWithBarFromMiddle<Var<float>>>(Quick.SliderFromMiddle<Adjustment>(this._focus, (Adjustment I) => "LandHeightRequired", null));
+            landTable.AddInterpretter<SubjectiveFloatClampedWithBar<Var<float>>>(Quick.Slider<Adjustment>(this._focus, (Adjustment I) => "TurningCircle", null));
+            ScreenSegmentStandard landDescriptionSegment = this.CreateStandardSegment(InsertPosition.LastElement);
+            landDescriptionSegment.SetConditionalDisplay(() => this._focus.AltReferenceType == AltRefType.OnLand);
+            landDescriptionSegment.AddInterpretter<SubjectiveDisplay<Adjustment>>(SubjectiveDisplay<Adjustment>.Quick(this._focus, M.m<Adjustment>((Adjustment I) => I.DescribeTurningCircle()), _locFile.Get("Display_TurningCircle_Tip", "Description of the turning circle used for pathfinding", true)));
+            landDescriptionSegment.AddInterpretter<SubjectiveDisplay<Adjustment>>(SubjectiveDisplay<Adjustment>.Quick(this._focus, M.m<Adjustment>((Adjustment I) => I.DescribePathingHeightsAndDepths()), _locFile.Get("Display_HeightsAndDepths_Tip", "Description of the terrain usage limitations used for pathfinding", true)));
             // Shown for every vehicle type, including Unset and Above. The larger space above
             // marks it off from the conditional sections before it, which may all be hidden.
             this.CreateHeader(_locFile.Get("Header_ExtraOptions", "Extra options", true), new ToolTip(_locFile.Get("Header_ExtraOptions_Tip", "Extra options you can play with", true), 200f), InsertPosition.LastElement).SpaceAbove = 40f;
-            ScreenSegmentStandard screenSegmentStandard8 = this.CreateStandardSegment(InsertPosition.LastElement);
-            screenSegmentStandard8.AddInterpretter<SubjectiveFloatClampedWithBar<Var<float>>>(Quick.Slider<Adjustment>(this._focus, (Adjustment I) => "TerrainPredictionTime", null));
+            ScreenSegmentStandard extraSegment = this.CreateStandardSegment(InsertPosition.LastElement);
+            extraSegment.AddInterpretter<SubjectiveFloatClampedWithBar<Var<float>>>(Quick.Slider<Adjustment>(this._focus, (Adjustment I) => "TerrainPredictionTime", null));
         }
     }
 }

@@ -66,7 +66,6 @@ namespace SeltaVel.Ai.Uis
 			// delete button. This keeps the three-column layout aligned.
 			if (!hardCodedForSimpleAi)
 			{
-				ScreenSegmentTable screenSegmentTable = table;
 				SubjectiveButtonSpecialDelete<IAiBase> subjectiveButtonSpecialDelete = new SubjectiveButtonSpecialDelete<IAiBase>(routine, M.m<IAiBase>(new ToolTip(AiTab._locFile.Get("Button_DeleteThisRoutine", "Delete this routine", true), 200f)), M.m<IAiBase>(""), delegate(IAiBase I)
 				{
 					fnDelete(I);
@@ -75,17 +74,15 @@ namespace SeltaVel.Ai.Uis
 				}, new string[0]);
 				subjectiveButtonSpecialDelete.PrescribedHeight = heightPrescribed;
 				subjectiveButtonSpecialDelete.PrescribedWidth = widthPrescribed;
-				screenSegmentTable.AddInterpretter<SubjectiveButtonSpecialDelete<IAiBase>>(subjectiveButtonSpecialDelete);
+				table.AddInterpretter<SubjectiveButtonSpecialDelete<IAiBase>>(subjectiveButtonSpecialDelete);
 			}
 			else
 			{
-				ScreenSegmentTable screenSegmentTable2 = table;
 				Empty empty = new Empty();
 				empty.PrescribedHeight = heightPrescribed;
 				empty.PrescribedWidth = widthPrescribed;
-				screenSegmentTable2.AddInterpretter<Empty>(empty);
+				table.AddInterpretter<Empty>(empty);
 			}
-			ScreenSegmentTable screenSegmentTable3 = table;
 			SubjectiveButtonSpecialUiDefinition<IAiBase> subjectiveButtonSpecialUiDefinition = new SubjectiveButtonSpecialUiDefinition<IAiBase>(routine, M.m<IAiBase>((IAiBase I) => new ToolTip(AiTab._locFile.Get("Button_OpenEditor_Tip", "Left click to select and right click to open an editor for this routine", true), 200f)), M.m<IAiBase>((IAiBase I) => AiTab._locFile.Get("Button_OpenEditor", "Open editor", true)), fnSelect, M.m<IAiBase>((IAiBase I) => new UiDef("def", (Guid)I.IconGuid)), new string[0])
 			{
 				fnEffectRightClick = delegate(IAiBase I)
@@ -95,11 +92,10 @@ namespace SeltaVel.Ai.Uis
 			};
 			subjectiveButtonSpecialUiDefinition.PrescribedHeight = heightPrescribed;
 			subjectiveButtonSpecialUiDefinition.PrescribedWidth = widthPrescribed;
-			SubjectiveButtonSpecialUiDefinition<IAiBase> subjectiveButtonSpecialUiDefinition2 = screenSegmentTable3.AddInterpretter<SubjectiveButtonSpecialUiDefinition<IAiBase>>(subjectiveButtonSpecialUiDefinition);
+			SubjectiveButtonSpecialUiDefinition<IAiBase> subjectiveButtonSpecialUiDefinition2 = table.AddInterpretter<SubjectiveButtonSpecialUiDefinition<IAiBase>>(subjectiveButtonSpecialUiDefinition);
 			// The selection highlight comes from the caller's predicate rather than the button's
 			// own state. This lets each tab decide which routine counts as active.
 			subjectiveButtonSpecialUiDefinition2.fnIsSelectedOverride = M.m<IAiBase>(isSelected);
-			ScreenSegmentTable screenSegmentTable4 = table;
 			// The label shows the routine name, an optional simple-AI note and an optional active
 			// marker. Empty strings drop the parts that do not apply.
 			SubjectiveButton<IAiBase> subjectiveButton = new SubjectiveButton<IAiBase>(routine, M.m<IAiBase>((IAiBase I) => AiTab._locFile.Format("OpenButton", "{0} {1}\t<color=green>{2}</color>", new object[]
@@ -116,7 +112,7 @@ namespace SeltaVel.Ai.Uis
 			};
 			subjectiveButton.TextColor = M.m<IAiBase>((IAiBase I) => isSelected(I) ? Color.cyan : Color.white);
 			subjectiveButton.PrescribedHeight = heightPrescribed;
-			screenSegmentTable4.AddInterpretter<SubjectiveButton<IAiBase>>(subjectiveButton);
+			table.AddInterpretter<SubjectiveButton<IAiBase>>(subjectiveButton);
 		}
 
 		protected void ListCapacity()

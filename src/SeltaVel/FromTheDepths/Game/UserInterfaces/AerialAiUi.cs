@@ -52,48 +52,48 @@ namespace SeltaVel.FromTheDepths.Game.UserInterfaces
 			})), M.m<FtdAerial>(new ToolTip(AerialAiUi._locFile.Get("Display_SimpleAerialAiFtdHas_Tip", "A description of FTD's aerial AI routine", true), 200f))));
 			consoleWindow.DisplayTextPrompt = false;
 			consoleWindow.Screen.CreateHeader(AerialAiUi._locFile.Get("Header_AltitudeSettings", "Altitude settings", true), new ToolTip(AerialAiUi._locFile.Get("Header_AltitudeSettings_Tip", "Configure the altitude behaviour of the AI", true), 200f), InsertPosition.OnCursor);
-			ScreenSegmentTable screenSegmentTable = consoleWindow.Screen.CreateTableSegment(2, 2);
-			screenSegmentTable.SqueezeTable = false;
+			ScreenSegmentTable altitudeTable = consoleWindow.Screen.CreateTableSegment(2, 2);
+			altitudeTable.SqueezeTable = false;
 			// Cruising altitude is clamped to -500..2600 m, which allows a negative cruise height.
-			screenSegmentTable.AddInterpretter(SubjectiveFloatClampedWithBarFromMiddle<FtdAerial>.Quick(this._focus, -500f, 2600f, 1f, 75f, M.m<FtdAerial>((FtdAerial I) => I.MinimumAndCruiseAltitude.Upper), AerialAiUi._locFile.Get("Bar_CruisingAltitude", "Cruising altitude {0}m", true), delegate(FtdAerial I, float f)
+			altitudeTable.AddInterpretter(SubjectiveFloatClampedWithBarFromMiddle<FtdAerial>.Quick(this._focus, -500f, 2600f, 1f, 75f, M.m<FtdAerial>((FtdAerial I) => I.MinimumAndCruiseAltitude.Upper), AerialAiUi._locFile.Get("Bar_CruisingAltitude", "Cruising altitude {0}m", true), delegate(FtdAerial I, float f)
 			{
 				I.MinimumAndCruiseAltitude.Upper = f;
 			}, new ToolTip(AerialAiUi._locFile.Get("Bar_CruisingAltitude_Tip", "The nominal cruising altitude", true), 200f)));
 			// This slider is bound by the string "FlyoverHeight" rather than a typed getter, so
 			// renaming that parameter is not caught at compile time.
-			SubjectiveFloatClampedWithBarFromMiddle<Var<float>> flyoverSlider = screenSegmentTable.AddInterpretter(Quick.SliderFromMiddle<FtdAerial>(this._focus, (FtdAerial I) => "FlyoverHeight", null));
+			SubjectiveFloatClampedWithBarFromMiddle<Var<float>> flyoverSlider = altitudeTable.AddInterpretter(Quick.SliderFromMiddle<FtdAerial>(this._focus, (FtdAerial I) => "FlyoverHeight", null));
 			flyoverSlider.ToolTipCode = "flyover";
 			consoleWindow.Screen.CreateHeader(AerialAiUi._locFile.Get("Header_DistanceSettings", "Distance settings", true), new ToolTip(AerialAiUi._locFile.Get("Header_DistanceSettings_Tip", "Configure the distance to enemy behaviour of the AI", true), 200f), InsertPosition.OnCursor);
-			ScreenSegmentTable screenSegmentTable2 = consoleWindow.Screen.CreateTableSegment(2, 1);
-			screenSegmentTable2.SqueezeTable = false;
+			ScreenSegmentTable distanceTable = consoleWindow.Screen.CreateTableSegment(2, 1);
+			distanceTable.SqueezeTable = false;
 			// Upper edge of the attack-run bracket, clamped to 10..2000 m. An attack run starts
 			// when the distance is beyond this value.
-			SubjectiveFloatClampedWithBarFromMiddle<FtdAerial> beginAttackSlider = screenSegmentTable2.AddInterpretter(SubjectiveFloatClampedWithBarFromMiddle<FtdAerial>.Quick(this._focus, 10f, 2000f, 1f, 250f, M.m<FtdAerial>((FtdAerial I) => I.BombingRunRangeBracket.Upper), AerialAiUi._locFile.Get("Bar_BeginAttackRun", "Begin attack run when beyond {0}m", true), delegate(FtdAerial I, float f)
+			SubjectiveFloatClampedWithBarFromMiddle<FtdAerial> beginAttackSlider = distanceTable.AddInterpretter(SubjectiveFloatClampedWithBarFromMiddle<FtdAerial>.Quick(this._focus, 10f, 2000f, 1f, 250f, M.m<FtdAerial>((FtdAerial I) => I.BombingRunRangeBracket.Upper), AerialAiUi._locFile.Get("Bar_BeginAttackRun", "Begin attack run when beyond {0}m", true), delegate(FtdAerial I, float f)
 			{
 				I.BombingRunRangeBracket.Upper = f;
 			}, new ToolTip(AerialAiUi._locFile.Get("Bar_BeginAttackRun_Tip", "The distance beyond which we begin attack run", true), 200f)));
 			beginAttackSlider.ToolTipCode = "begin attack";
 			// Lower edge of the same bracket, clamped to 0..1000 m. Each slider clamps only its
 			// own range.
-			screenSegmentTable2.AddInterpretter(SubjectiveFloatClampedWithBarFromMiddle<FtdAerial>.Quick(this._focus, 0f, 1000f, 1f, 50f, M.m<FtdAerial>((FtdAerial I) => I.BombingRunRangeBracket.Lower), AerialAiUi._locFile.Get("Bar_AbortAttackRun", "Abort attack run when below {0}m", true), delegate(FtdAerial I, float f)
+			distanceTable.AddInterpretter(SubjectiveFloatClampedWithBarFromMiddle<FtdAerial>.Quick(this._focus, 0f, 1000f, 1f, 50f, M.m<FtdAerial>((FtdAerial I) => I.BombingRunRangeBracket.Lower), AerialAiUi._locFile.Get("Bar_AbortAttackRun", "Abort attack run when below {0}m", true), delegate(FtdAerial I, float f)
 			{
 				I.BombingRunRangeBracket.Lower = f;
 			}, new ToolTip(AerialAiUi._locFile.Get("Bar_AbortAttackRun_Tip", "The distance below which we abort attack run", true), 200f)));
 			consoleWindow.Screen.CreateHeader(AerialAiUi._locFile.Get("Header_MiscConfiguration", "Misc configuration", true), new ToolTip(AerialAiUi._locFile.Get("Header_MiscConfiguration_Tip", "Configure attack runs", true), 200f), InsertPosition.OnCursor);
-			ScreenSegmentTable screenSegmentTable3 = consoleWindow.Screen.CreateTableSegment(1, 2);
-			screenSegmentTable3.SqueezeTable = false;
+			ScreenSegmentTable miscTable = consoleWindow.Screen.CreateTableSegment(1, 2);
+			miscTable.SqueezeTable = false;
 			// EngageOverrideTime is a wrapped value. It is read through a float cast and written
 			// through Us, so both sides must change together if its type changes.
-			screenSegmentTable3.AddInterpretter(SubjectiveFloatClampedWithBarFromMiddle<FtdAerial>.Quick(this._focus, 1f, 120f, 1f, 15f, M.m<FtdAerial>((FtdAerial I) => (float)I.EngageOverrideTime), AerialAiUi._locFile.Get("Bar_NewAttackRun", "Wait {0}s before starting a new attack run", true), delegate(FtdAerial I, float f)
+			miscTable.AddInterpretter(SubjectiveFloatClampedWithBarFromMiddle<FtdAerial>.Quick(this._focus, 1f, 120f, 1f, 15f, M.m<FtdAerial>((FtdAerial I) => (float)I.EngageOverrideTime), AerialAiUi._locFile.Get("Bar_NewAttackRun", "Wait {0}s before starting a new attack run", true), delegate(FtdAerial I, float f)
 			{
 				I.EngageOverrideTime.Us = f;
 			}, new ToolTip(AerialAiUi._locFile.Get("Bar_NewAttackRun_Tip", "The elapsed time before we force another attack run", true), 200f)));
 			consoleWindow.Screen.CreateSpace(0);
-			ScreenSegmentTable screenSegmentTable4 = consoleWindow.Screen.CreateTableSegment(1, 1);
-			screenSegmentTable4.SqueezeTable = false;
+			ScreenSegmentTable resetTable = consoleWindow.Screen.CreateTableSegment(1, 1);
+			resetTable.SqueezeTable = false;
 			// Reset acts on the focused routine, and the sliders show the restored values on their
 			// next read.
-			screenSegmentTable4.AddInterpretter(SubjectiveButton<FtdAerial>.Quick(this._focus, AerialAiUi._locFile.Get("Button_Reset", "Reset", true), new ToolTip(AerialAiUi._locFile.Get("Button_Reset_Tip", "Reset to initial values", true), 200f), delegate(FtdAerial I)
+			resetTable.AddInterpretter(SubjectiveButton<FtdAerial>.Quick(this._focus, AerialAiUi._locFile.Get("Button_Reset", "Reset", true), new ToolTip(AerialAiUi._locFile.Get("Button_Reset_Tip", "Reset to initial values", true), 200f), delegate(FtdAerial I)
 			{
 				I.ResetToDefault();
 			}));
