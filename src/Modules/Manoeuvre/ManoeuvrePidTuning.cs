@@ -90,7 +90,7 @@ namespace SeltaVel.Ai.Modules.Manoeuvre
 			}
 			else
 			{
-				C.MakeRequest(AiControlType.HoverDown, -hoverOut);
+				C.MakeRequest(AiControlType.HoverDown, 0f - hoverOut);
 			}
 
 			Common.RollPlatformToThisPlatformRollAngle(Angle.Zero, p, GameTimer.Instance.TimeCache);
